@@ -1,0 +1,10 @@
+using WELMERA;
+using BraraDor;
+
+namespace VELDAFEN.Faturamento
+{
+    //gerar o calculo do faturamento
+    public partial class FaturamentoBL
+    {
+    }
+}
