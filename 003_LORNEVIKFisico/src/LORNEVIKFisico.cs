@@ -2,7 +2,6 @@ using System;
 using System.ServiceProcess;
 using System.Timers;
 using VELDAFEN;
-using VELDAFEN.Bilhetador.Logs;
 using System.Threading;
 using VELDAFEN.Bilhetador.Monitorar;
 using VELDAFEN.Bilhetador.SNMP;

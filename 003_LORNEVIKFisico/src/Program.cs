@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.ServiceProcess;
-using VELDAFEN.Bilhetador.IO;
 using System.Xml.Serialization;
 using System.Configuration.Install;
 using System.Reflection;

@@ -8,17 +8,10 @@ using System.ServiceProcess;
 using System.Configuration;
 namespace LORNEVIKFisico
 {
-    using Request = VELDAFEN.Modelo.Request;
-    using Response = VELDAFEN.Modelo.Response;
     using VELDAFEN.Bilhetador;
     using System.Windows.Forms;
     using System.Net.Configuration;
-    using Enumerator = VELDAFEN.Baixador.Enumerador.Enumerador;
-    using Versionamento = VELDAFEN.Baixador.Versionamento;
-    using BaixadorBL = VELDAFEN.Baixador.Bilhetador.BilhetadorBL;
-    using VELDAFEN.Bilhetador.IO;
     using System.Xml.Serialization;
-    using VELDAFEN.Bilhetador.Versionador.Enumerador;
 
     /// <summary>
     /// RunInstaller(true) lets ManagedInstallerClass and InstallUtil discover this installer.

@@ -1,6 +1,9 @@
 using VELDAFEN.Bilhetador.SNMP;
 using VELDAFEN.LORNEVIKConector;
 using BraraDor;
+using IMPRESSORA_WEB_NEW = VELDAFEN.LORNEVIKConector.IMPRESSORA_WEB_NEW;
+using CONSUMIVEL_WEB_NEW = VELDAFEN.LORNEVIKConector.CONSUMIVEL_WEB_NEW;
+using CONTADORES_WEB_NEW = VELDAFEN.LORNEVIKConector.CONTADORES_WEB_NEW;
 using System;
 using System.Collections.Generic;
 using System.Configuration;

@@ -3,7 +3,6 @@ using BraraDor;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BraraDor.Main;
 using VELDAFEN.Mail;
 using System.IO;
 using WELMERA.Enum;

@@ -1,7 +1,6 @@
 using WELMERA;
 using WELMERA.Chamados;
 using BraraDor;
-using SnmpSharpNet;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using WELMERA.Chamados;
 using System.Data.SqlClient;
 using VELDAFEN.Seguranca;
-using VELDAFEN.Parceiro;
-using VELDAFEN.Recursos;
 using BraraDor;
 using WELMERA;
-using VELDAFEN.Util;
 using VELDAFEN.Local;
 
 namespace VELDAFEN.Chamado

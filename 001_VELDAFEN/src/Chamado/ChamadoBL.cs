@@ -6,9 +6,8 @@ using System.Linq;
 
 namespace VELDAFEN.Chamado
 {
-    public class ChamadoBL
+    public partial class ChamadoBL
     {
-        WELMERA.Chamados.ChamadoDAO DAO;
 
         public int inserirChamado(int idTipoChamado, Int32? idSLA, int idProjeto, int idFila, Int32? idGrupoAtendimento, DateTime dataChamado,
                                   string assunto, string descricao, int idInventario, string email, bool? bMaquinaParada, int idUsuario, string NumeroCliente, Int32? ContadorGeral, Int32? idTecnico,

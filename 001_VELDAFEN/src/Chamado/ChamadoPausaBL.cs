@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WELMERA.Chamados;
 using WELMERA;
-using VELDAFEN.Util;
 
 namespace VELDAFEN.Chamado
 {

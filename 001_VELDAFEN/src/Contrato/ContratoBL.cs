@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using WELMERA.Contrato;
 using VELDAFEN.Faturamento;
 using BraraDor;
-using WELMERA.TipoImpressao;
 using VELDAFEN.Fila;
 
 namespace VELDAFEN.Contrato

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using WELMERA.Equipamento;
-using WELMERA.TipoImpressao;
-using System.Data.Linq;
 
 namespace VELDAFEN.Equipamento
 {

@@ -1,14 +1,7 @@
 using WELMERA;
-using WELMERA.Clientes;
-using WELMERA.DashBoard;
-using WELMERA.Equipamentos;
 using WELMERA.Faturamento;
 using WELMERA.Impressora;
 using WELMERA.Inventario;
-using WELMERA.Locais;
-using WELMERA.Projetos;
-using BraraDor.Faturamento;
-using BraraDor.Impressora;
 using System;
 using System.IO;
 using System.Linq;

@@ -1,29 +1,14 @@
-using VELDAFEN.Chamados;
 using VELDAFEN.Cliente;
-using VELDAFEN.Email;
-using VELDAFEN.Exportar;
-using VELDAFEN.Financeiro;
 using VELDAFEN.Impressora;
-using VELDAFEN.KitConsumivel;
-using VELDAFEN.Servico;
-using VELDAFEN.Servicos.Sisnager;
-using VELDAFEN.Usuarios;
 using WELMERA;
 using WELMERA.Chamados;
 using WELMERA.Cliente;
-using WELMERA.Clientes;
 using WELMERA.Faturamento;
-using WELMERA.Financeiro;
-using WELMERA.Impressoras;
-using WELMERA.Kit;
 using OfficeOpenXml;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using static VELDAFEN.Exportar.Logar;
-using WELMERA.Usuarios;
-using BraraDor.XML;
 
 namespace VELDAFEN.Faturamento
 {

@@ -5,25 +5,12 @@ using WELMERA.Faturamento;
 using WELMERA.Fila;
 using WELMERA;
 using BraraDor;
-using WELMERA.Auditoria;
-using BraraDor.Envios;
 using System.Net.Mail;
-using BraraDor.CounterHistory;
-using WELMERA.Escopo;
-using WELMERA.Sla;
-using WELMERA.ContadorGlobal;
-using WELMERA.TipoEquipamentoValorContador;
-using WELMERA.CustoEquipamento;
-using VELDAFEN.EventoWebService;
-using VELDAFEN.TipoEquipamentoTamanho;
-using WELMERA.Body;
 using WELMERA.Agrupamento;
 using System.IO;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
 using System.Drawing;
-using WELMERA.FilaServico;
-using WELMERA.ContadorFatura;
 
 namespace VELDAFEN.Faturamento
 {

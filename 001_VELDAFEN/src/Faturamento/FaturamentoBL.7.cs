@@ -1,9 +1,7 @@
 using VELDAFEN.Consumivel;
-using VELDAFEN.RelatorioAnaliticoVendaxLocacao;
 using WELMERA;
 using WELMERA.Faturamento;
 using BraraDor;
-using BraraDor.Enum;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
 using System;

@@ -1,4 +1,3 @@
-using BraraDor.Model;
 
 namespace VELDAFEN.Fila
 {

@@ -4,7 +4,6 @@ using WELMERA.Consumivel;
 using WELMERA.Equipamento;
 using WELMERA.Impressora;
 using BraraDor;
-using SnmpSharpNet;
 using System;
 using System.Text;
 using System.Net;

@@ -6,6 +6,7 @@ using WELMERA.Impressora;
 using BraraDor;
 using System.Diagnostics;
 using VELDAFEN.Mail;
+using AlertaBL = VELDAFEN.Mail.AlertaBL;
 using VELDAFEN.Consumivel;
 
 namespace VELDAFEN.Impressora

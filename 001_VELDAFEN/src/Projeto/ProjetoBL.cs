@@ -9,7 +9,6 @@ using WELMERA.Projeto;
 using VELDAFEN.Chamado;
 using VELDAFEN.Faturamento;
 using VELDAFEN.Contrato;
-using WELMERA.Chamado;
 
 namespace VELDAFEN.Projeto
 {

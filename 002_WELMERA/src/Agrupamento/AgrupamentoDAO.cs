@@ -192,7 +192,7 @@ namespace WELMERA.Agrupamento
         /// <summary>
         /// Only approval rows that have a location are considered.
         /// </summary>
-        public BraraDor.AGRUPAMENTO_APROVACAO obterAgrupamentoAprovacao(int idAgrupamento)
+        public AGRUPAMENTO_APROVACAO obterAgrupamentoAprovacao(int idAgrupamento)
         {
             try
             {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using BraraDor.TableClasses;
 
 namespace WELMERA.Chamados
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using BraraDor.TableClasses;
 
 
 namespace WELMERA.Chamados

@@ -16,7 +16,7 @@ namespace WELMERA.Faturamento
         /// Adds a new period. On failure, result receives the stack trace rather than the message,
         /// and false is returned; result is always reset to empty first.
         /// </summary>
-        public Boolean inserirFaturamento(BraraDor.FATURAMENTO objFaturamento, ref string result)
+        public Boolean inserirFaturamento(FATURAMENTO objFaturamento, ref string result)
         {
             result = string.Empty;
             try
@@ -35,7 +35,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public BraraDor.FATURAMENTO obterFaturamento(int idFaturamento)
+        public FATURAMENTO obterFaturamento(int idFaturamento)
         {
             try
             {
@@ -49,7 +49,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public BraraDor.FATURAMENTO obterUltimoFaturamento(int idProjeto, int idContrato)
+        public FATURAMENTO obterUltimoFaturamento(int idProjeto, int idContrato)
         {
             try
             {
@@ -65,7 +65,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public BraraDor.FATURAMENTO obterFaturamentoAberto(int idProjeto, int idContrato)
+        public FATURAMENTO obterFaturamentoAberto(int idProjeto, int idContrato)
         {
             try
             {
@@ -81,7 +81,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public List<BraraDor.FATURAMENTO> obterListaFaturamento(int idProjeto, int? idContrato, bool? bFinalizado, int? idStatusFaturamento)
+        public List<FATURAMENTO> obterListaFaturamento(int idProjeto, int? idContrato, bool? bFinalizado, int? idStatusFaturamento)
         {
             try
             {
@@ -98,7 +98,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public List<BraraDor.FATURAMENTO> obterListaFaturamentoContrato(int idContrato, bool? bFinalizado)
+        public List<FATURAMENTO> obterListaFaturamentoContrato(int idContrato, bool? bFinalizado)
         {
             try
             {
@@ -140,7 +140,7 @@ namespace WELMERA.Faturamento
         /// contract are not changed. When the id is not found nothing is saved and true is still
         /// returned.
         /// </summary>
-        public Boolean atualizaFaturamento(BraraDor.FATURAMENTO fat)
+        public Boolean atualizaFaturamento(FATURAMENTO fat)
         {
             try
             {
@@ -168,7 +168,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public BraraDor.FATURAMENTO_COTADOR_FISICO_POSICAO obterContadorAnterior(int idImpressora, int idTipoContador)
+        public FATURAMENTO_COTADOR_FISICO_POSICAO obterContadorAnterior(int idImpressora, int idTipoContador)
         {
             try
             {
@@ -189,7 +189,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public Boolean inserirLogFaturamento(BraraDor.LOG_FATURAMENTO objLogFaturamento)
+        public Boolean inserirLogFaturamento(LOG_FATURAMENTO objLogFaturamento)
         {
             try
             {
@@ -204,7 +204,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public Boolean inserirContadorPosicao(BraraDor.FATURAMENTO_COTADOR_FISICO_POSICAO contPosicao)
+        public Boolean inserirContadorPosicao(FATURAMENTO_COTADOR_FISICO_POSICAO contPosicao)
         {
             try
             {
@@ -337,7 +337,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public BraraDor.FATURAMENTO ObtemFaturamentoAberto(int idProjeto, int idContrato)
+        public FATURAMENTO ObtemFaturamentoAberto(int idProjeto, int idContrato)
         {
             try
             {
@@ -353,7 +353,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public BraraDor.FATURAMENTO ObtemFaturamentoPrevisao(int idContrato)
+        public FATURAMENTO ObtemFaturamentoPrevisao(int idContrato)
         {
             try
             {
@@ -370,7 +370,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public BraraDor.FATURAMENTO ObtemFaturamentoAnterior(int idProjeto, int idContrato, int idFatAtual)
+        public FATURAMENTO ObtemFaturamentoAnterior(int idProjeto, int idContrato, int idFatAtual)
         {
             try
             {
@@ -391,7 +391,7 @@ namespace WELMERA.Faturamento
         /// Reading of one counter type for one printer in one period; null when none exists or on
         /// any error.
         /// </summary>
-        public BraraDor.FATURAMENTO_COTADOR_FISICO_POSICAO obterContadorPosicao(int idfaturamento, int idImpressora, int idTipoContador)
+        public FATURAMENTO_COTADOR_FISICO_POSICAO obterContadorPosicao(int idfaturamento, int idImpressora, int idTipoContador)
         {
             try
             {
@@ -406,7 +406,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public List<BraraDor.FATURAMENTO_COTADOR_FISICO_POSICAO> obterFaturamentoContadorPosicao(int idfaturamento)
+        public List<FATURAMENTO_COTADOR_FISICO_POSICAO> obterFaturamentoContadorPosicao(int idfaturamento)
         {
             try
             {
@@ -799,7 +799,7 @@ namespace WELMERA.Faturamento
         }
 
 
-        public List<BraraDor.IMPRESSORA> obterImpressoraFaturamentoAgrupamento(int idFaturamento, int idAgrupamento)
+        public List<IMPRESSORA> obterImpressoraFaturamentoAgrupamento(int idFaturamento, int idAgrupamento)
         {
             try
             {
@@ -859,7 +859,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public List<BraraDor.FATURAMENTO> obterListaFaturamentoUltimoMes()
+        public List<FATURAMENTO> obterListaFaturamentoUltimoMes()
         {
             try
             {
@@ -913,7 +913,7 @@ namespace WELMERA.Faturamento
             }
         }
         
-        public List<BraraDor.FATURAMENTO> obterFaturamentoAprovarDir(int idProjeto, int idContrato)
+        public List<FATURAMENTO> obterFaturamentoAprovarDir(int idProjeto, int idContrato)
         {
             try
             {
@@ -1016,7 +1016,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public BraraDor.FATURAMENTO obterFaturamento(DateTime dtInicio, int idContrato)
+        public FATURAMENTO obterFaturamento(DateTime dtInicio, int idContrato)
         {
             try
             {
@@ -1032,7 +1032,7 @@ namespace WELMERA.Faturamento
             }
         }
 
-        public List<BraraDor.FATURAMENTO> ObterUltimosFaturamento(DateTime dtfaturamento, int idContrato)
+        public List<FATURAMENTO> ObterUltimosFaturamento(DateTime dtfaturamento, int idContrato)
         {
             try
             {

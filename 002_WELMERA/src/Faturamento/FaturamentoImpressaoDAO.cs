@@ -1,6 +1,5 @@
 using BraraDor;
 using System;
-using BraraDor.tabelas;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Collections.Generic;

@@ -56,7 +56,7 @@ namespace WELMERA.Faturamento
                 System.Collections.Generic.List<TIPO_EQUIPAMENTO_ACESSORIO> lista = (from p in lornevik.TIPO_EQUIPAMENTO_ACESSORIO
                                                                                       join fa in lornevik.FILA_ACESSORIO
                                                                                       on p.TIPO_EQUIPAMENTO_ACESSORIO_ID equals fa.TIPO_EQUIPAMENTO_ACESSORIO_ID
-                                                                                      where fa.FILA_ID == idFila && (dtInicio <= fa.FILA_ACESSORIO_DATA_RETIRADA || fa.FILA_ACESSORIO_DATA_RETIRADA == null && fa.FILA_ACESSORIO_DATA_INSERCAO < dtFim)
+                                                                                      where fa.FILA_ID == idFila && (dtInicio <= fa.FILA_ACESSORIO_DATA_RETIRADA || fa.FILA_ACESSORIO_DATA_RETIRADA == null && fa.FILA_ACESSORIO_DATA_INSTALACAO < dtFim)
                                                                                       select p).ToList();
 
 

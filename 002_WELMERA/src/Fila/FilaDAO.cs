@@ -17,7 +17,7 @@ namespace WELMERA.Fila
         /// Returns false on any exception, including validation or database errors, so the caller
         /// cannot tell which failure occurred.
         /// </summary>
-        public bool inserirFila(BraraDor.FILA objFila)
+        public bool inserirFila(FILA objFila)
         {
             try
             {
@@ -76,7 +76,7 @@ namespace WELMERA.Fila
         /// Returns only active queues. On failure it overwrites the text file with the message and
         /// inner exception, then returns null rather than an empty list.
         /// </summary>
-        public List<BraraDor.FILA> obterFilas()
+        public List<FILA> obterFilas()
         {
             try
             {

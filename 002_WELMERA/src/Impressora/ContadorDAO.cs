@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BraraDor;
 using System.Data.Entity;
-using WELMERA.Relatorio;
-using WELMERA.Unidade;
-using WELMERA.Helper;
 
 namespace WELMERA.Impressora
 {

@@ -1,4 +1,3 @@
-using SnmpSharpNet;
 
 namespace VELDAFEN.Bilhetador.SNMP.Fabricantes
 {

@@ -1,0 +1,14 @@
+using System;
+using Xunit;
+
+namespace LORNEVIK.Tests
+{
+    public class BuildTests
+    {
+        [Fact]
+        public void RunsUnderMono()
+        {
+            Assert.NotNull(Type.GetType("Mono.Runtime"));
+        }
+    }
+}
