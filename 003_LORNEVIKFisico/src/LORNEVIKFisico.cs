@@ -2,6 +2,7 @@ using System;
 using System.ServiceProcess;
 using System.Timers;
 using VELDAFEN;
+using VELDAFEN.Bilhetador;
 using System.Threading;
 using VELDAFEN.Bilhetador.Monitorar;
 using VELDAFEN.Bilhetador.SNMP;
@@ -158,15 +159,15 @@ namespace LORNEVIKFisico
             string erro = string.Empty;
             string log = string.Empty;
             BilhetarBL blBilhetador = new BilhetarBL();
-            // log and erro are filled by reference. Both go to the server only when EnviarLog is
+            // log and erro are filled by the call. Both go to the server only when EnviarLog is
             // set.
-            blBilhetador.BilhetarImpressoras(idBilhetador, ref log, ref erro);
+            blBilhetador.BilhetarImpressoras(idBilhetador, out log, out erro);
             if (GerarLogDebug)
                 EventLog.WriteEntry("Resultado do Log!\n" + log);
             if (enviarLog)
             {
                 string erroEnviarLog = string.Empty;
-                blBilhetador.enviarLogServidor(log, erro, "Bilhetagem", ref erroEnviarLog);
+                blBilhetador.enviarLogServidor(log, erro, "Bilhetagem", out erroEnviarLog);
                 if (!string.IsNullOrEmpty(erroEnviarLog))
                     EventLog.WriteEntry("Erro ao enviar LOG!" + erroEnviarLog);
             }
@@ -182,7 +183,7 @@ namespace LORNEVIKFisico
         {
             string msgErro = string.Empty;
             MonitoramentoBL blMonitor = new MonitoramentoBL();
-            blMonitor.VarreClasseD(IP, ref msgErro);
+            blMonitor.VarreClasseD(IP, out msgErro);
             // Scan errors reach the event log only when debug logging is on.
             if (!string.IsNullOrEmpty(msgErro) && GerarLogDebug)
                 EventLog.WriteEntry("Retorno monitoramento de impressoras!" + DateTime.Now.Hour.ToString() + ": \n" + msgErro);

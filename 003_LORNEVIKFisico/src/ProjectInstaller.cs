@@ -74,13 +74,15 @@ namespace LORNEVIKFisico
         /// <summary>
         /// Runs after the service is registered. It stores the dialog values in the executable's
         /// config and then tries to start the service. A start failure is ignored so the install
-        /// still succeeds.
+        /// still succeeds. A cancelled dialog writes nothing.
         /// </summary>
         private void serviceInstaller1_AfterInstall(object sender, InstallEventArgs e)
         {
-            UpdateAppSettings("IntervaloEnvio", intervalo.ToString());
+            if (cancelar)
+                return;
+            UpdateAppSettings("Intervalo", intervalo.ToString());
             UpdateAppSettings("BilhetadorId", idBilhetador.ToString());
-            UpdateAppSettings("endereco", urlPortal);
+            UpdateAppSettings("Endereco", urlPortal);
 
             if (!string.IsNullOrEmpty(Proxy))
             {
@@ -101,7 +103,7 @@ namespace LORNEVIKFisico
         /// </summary>
         public static void UpdateAppSettings(String chave, String valor)
         {
-            Configuration configFile = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            Configuration configFile = ConfigurationManager.OpenExeConfiguration(System.Reflection.Assembly.GetExecutingAssembly().Location);
             configFile.AppSettings.Settings.Remove(chave);
             configFile.AppSettings.Settings.Add(chave, valor);
 
@@ -190,8 +192,8 @@ namespace LORNEVIKFisico
             this.serviceInstaller1.DisplayName = "LORNEVIKFisico";
             this.serviceInstaller1.ServiceName = "LORNEVIKFisico";
             this.serviceInstaller1.StartType = ServiceStartMode.Automatic;
-            this.serviceInstaller1.AfterInstall += new InstallEventHandler(this.serviceInstaller1_AfterInstall);
-            this.serviceInstaller1.BeforeInstall += new InstallEventHandler(this.serviceInstaller1_BeforeInstall);
+            this.AfterInstall += new InstallEventHandler(this.serviceInstaller1_AfterInstall);
+            this.BeforeInstall += new InstallEventHandler(this.serviceInstaller1_BeforeInstall);
             // 
             // ProjectInstaller
             // 

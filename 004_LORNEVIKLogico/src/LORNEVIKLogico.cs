@@ -111,6 +111,8 @@ namespace LORNEVIKLogico
             {
                 if (FilaVirtual)
                 {
+                    try
+                    {
                     string WMIPrintJob = "SELECT * FROM Win32_PrintJob";
                     ManagementObjectSearcher searcher = new ManagementObjectSearcher(WMIPrintJob);
                     ManagementObjectCollection queryCollection = searcher.Get();
@@ -151,6 +153,11 @@ namespace LORNEVIKLogico
 
                     if (debug)
                         EventLog.WriteEntry("Jobs apagados " + contadorJob.ToString());
+                    }
+                    catch (Exception ex)
+                    {
+                        EventLog.WriteEntry("Erro ao apagar jobs antigos: " + ex.Message);
+                    }
 
                     
                     try
@@ -326,15 +333,15 @@ namespace LORNEVIKLogico
                 try
                 {
                     path = System.Reflection.Assembly.GetEntryAssembly().Location.Replace("LORNEVIKLogico.exe", "");
-                    path += @"\arquivos";
+                    path += Path.DirectorySeparatorChar + "arquivos";
 
                     if (!Directory.Exists(path))
                         Directory.CreateDirectory(path);
 
                     // The file name has a resolution of one second, so two saves within the same
                     // second write to the same name and the second replaces the first.
-                    xXml.Save(path + "\\" + Environment.MachineName + "_Logic_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xml");
-                    System.Diagnostics.EventLog.WriteEntry("LORNEVIKLogico", "GerarXMLColetado em : " + path + "\\" + Environment.MachineName + "_Logic_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xml", System.Diagnostics.EventLogEntryType.Information);
+                    xXml.Save(path + Path.DirectorySeparatorChar + Environment.MachineName + "_Logic_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xml");
+                    System.Diagnostics.EventLog.WriteEntry("LORNEVIKLogico", "GerarXMLColetado em : " + path + Path.DirectorySeparatorChar + Environment.MachineName + "_Logic_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xml", System.Diagnostics.EventLogEntryType.Information);
 
                    
                 }
@@ -805,7 +812,7 @@ namespace LORNEVIKLogico
             //Verifica se o diretório existe senão existir ele vai criar
             string path = string.Empty;
             path = System.Reflection.Assembly.GetEntryAssembly().Location.Replace("LORNEVIKLogico.exe", "");
-            path += @"\Jobs";
+            path += Path.DirectorySeparatorChar + "Jobs";
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
 
@@ -825,14 +832,14 @@ namespace LORNEVIKLogico
             xXml.Add(new XElement("Machine", machine));
 
             //verificar se exise job com o mesmo id. Se existir apaga o anterior
-            string arquivo = path + "\\" + serialXML + ".xml";
+            string arquivo = path + Path.DirectorySeparatorChar + serialXML + ".xml";
             if (System.IO.File.Exists(arquivo)) System.IO.File.Delete(arquivo);
             xXml.Save(arquivo);
 
 
             //Criando o arquivo pelo IP da impressora
             path = System.Reflection.Assembly.GetEntryAssembly().Location.Replace("LORNEVIKLogico.exe", "");
-            path += @"\IP";
+            path += Path.DirectorySeparatorChar + "IP";
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
 
@@ -843,7 +850,7 @@ namespace LORNEVIKLogico
 
             
             //verificar se exise job com o mesmo IP da impressora. Se existir apaga o anterior
-            arquivo = path + "\\" + serialXML + ".xml";
+            arquivo = path + Path.DirectorySeparatorChar + serialXML + ".xml";
             if (System.IO.File.Exists(arquivo)) System.IO.File.Delete(arquivo);
             xXml.Save(arquivo);
 
@@ -1135,7 +1142,14 @@ namespace LORNEVIKLogico
                             EventLog.WriteEntry("LORNEVIKLogico", "Não esta configurado para fila virtual! Jobs será pausado!", EventLogEntryType.Information);
 
                         //Pausar job para o mesmo aguardar o LORNEVIKDesktop reiniciar o job
-                        PausePrintJob(pje.PrintJob.PrinterName, pje.PrintJob.JobId);
+                        try
+                        {
+                            PausePrintJob(pje.PrintJob.PrinterName, pje.PrintJob.JobId);
+                        }
+                        catch (Exception ex)
+                        {
+                            EventLog.WriteEntry("LORNEVIKLogico", "Não foi possivel pausar o job: " + ex.Message, EventLogEntryType.Error);
+                        }
 
                         //Se for okidata vai fazer essa gambiarra louca pra obter o contador da impressora pois por algum motivo ele ficar diferente do snmp (por algum motivo ele fica pelo menos 5 paginas a mais)
                         int fabricante = 0;
@@ -1234,7 +1248,14 @@ namespace LORNEVIKLogico
                             debugMsg = "Não esta configurado para cota!";
                             // With quotas off, the job is resumed at once, and the page count
                             // below only feeds registration.
-                            resumePrinterJob(pje.PrintJob.PrinterName, pje.PrintJob.JobId);
+                            try
+                            {
+                                resumePrinterJob(pje.PrintJob.PrinterName, pje.PrintJob.JobId);
+                            }
+                            catch (Exception ex)
+                            {
+                                EventLog.WriteEntry("LORNEVIKLogico", "Não foi possivel liberar o job: " + ex.Message, EventLogEntryType.Error);
+                            }
 
 
                             debugMsg += "\nPrinted: " + pje.PrintJob.Printed;

@@ -578,7 +578,7 @@ namespace VELDAFEN.Chamado
             }
             chamado.CHAMADO_DATA_SOLUCAO = DateTime.Now;
             chamado.CHAMADO_SOLUCAO = solucao;
-            chamado.CHAMADO_STATUS_ID = Convert.ToInt32(EnumStatusChamado.FINALIZADO);
+            chamado.CHAMADO_STATUS_ID = Convert.ToInt32(EnumStatusChamado.AguardandoConfirmacao);
             chamado.USUARIO_ATENDENTE_ID = idUsuario;
             chamado.CHAMADO_CONTADOR_GERAL = ContadorGeral;
             // The closing e-mail is sent before the update is saved, and an exception here is not
@@ -618,7 +618,7 @@ namespace VELDAFEN.Chamado
 
 
                 CHAMADO chamado = obterChamado(idchamado);
-                chamado.CHAMADO_STATUS_ID = Convert.ToInt32(EnumStatusChamado.CONFIRMADO);
+                chamado.CHAMADO_STATUS_ID = Convert.ToInt32(EnumStatusChamado.Finalizado);
                 chamado.CHAMADO_FINALIZADO = true;
                 chamado.CHAMADO_PESQUISA_OBSERVACAO = Observacao;
                 chamado.CHAMADO_PESQUISA_NOTA = NotaPesquisa;

@@ -32,7 +32,7 @@ namespace VELDAFEN.Chamado
             string msgretorno = string.Empty;
             // Atualiza o chamado para pendente em peça
             if (AtualizarChamado(chamado.TIPO_CHAMADO_ID, chamado.SLA_ID, chamado.GRUPO_ATENDIMENTO_ID,
-                Convert.ToInt32(EnumStatusChamado.CHAMADO_PENDENTE_PECA), idUsuario, chamado.CHAMADO_ASSUNTO,
+                Convert.ToInt32(EnumStatusChamado.AguardandoPeca), idUsuario, chamado.CHAMADO_ASSUNTO,
                 chamado.CHAMADO_DESCRICAO, chamado.CHAMADO_DATA_CHAMADO, chamado.CHAMADO_SOLUCAO, chamado.CHAMADO_CANCELADO,
                 chamado.CHAMADO_FINALIZADO, chamado.CHAMADO_EMAIL_ACOMPANHAMENTO, chamado.CHAMADO_DATA_SOLUCAO, idChamado, Motivo, true, idUsuario,
                 string.Empty, null, null, null, 6, true, out msgretorno))
@@ -62,7 +62,7 @@ namespace VELDAFEN.Chamado
             CHAMADO chamado = obterChamado(idChamado);
             string msgretorno = string.Empty;
             return AtualizarChamado(chamado.TIPO_CHAMADO_ID, chamado.SLA_ID, chamado.GRUPO_ATENDIMENTO_ID,
-                Convert.ToInt32(EnumStatusChamado.CHAMADO_PENDENTE), null, chamado.CHAMADO_ASSUNTO,
+                Convert.ToInt32(EnumStatusChamado.AguardandoAtendimento), null, chamado.CHAMADO_ASSUNTO,
                 chamado.CHAMADO_DESCRICAO, chamado.CHAMADO_DATA_CHAMADO, chamado.CHAMADO_SOLUCAO, chamado.CHAMADO_CANCELADO,
                 chamado.CHAMADO_FINALIZADO, chamado.CHAMADO_EMAIL_ACOMPANHAMENTO, chamado.CHAMADO_DATA_SOLUCAO, idChamado, Motivo, true, idUsuario,
                 string.Empty, null, null, null, null, false, out msgretorno);
@@ -86,7 +86,7 @@ namespace VELDAFEN.Chamado
                 foreach (CHAMADO c in lstChamados)
                 {
                     if (!AtualizarChamado(c.TIPO_CHAMADO_ID, c.SLA_ID, c.GRUPO_ATENDIMENTO_ID,
-                      Convert.ToInt32(EnumStatusChamado.CHAMADO_ENCERRADO), c.USUARIO_ATENDENTE_ID, c.CHAMADO_ASSUNTO,
+                      Convert.ToInt32(EnumStatusChamado.Finalizado), c.USUARIO_ATENDENTE_ID, c.CHAMADO_ASSUNTO,
                       c.CHAMADO_DESCRICAO, c.CHAMADO_DATA_CHAMADO, c.CHAMADO_SOLUCAO, c.CHAMADO_CANCELADO,
                       c.CHAMADO_FINALIZADO, c.CHAMADO_EMAIL_ACOMPANHAMENTO, c.CHAMADO_DATA_SOLUCAO, c.CHAMADO_ID, "Finalizado chamado",
                       c.CHAMADO_EQUIPAMENTO_PARADO,5, string.Empty, null, null, null, 1, true, out erro))
@@ -148,7 +148,7 @@ namespace VELDAFEN.Chamado
                         // technician's serial, IP and counters. contadorGeral must then be
                         // non-null, because .Value throws and the inner catch turns that into
                         // false.
-                        if (idStatus == (int)EnumStatusChamado.CHAMADO_FINALIZADO)
+                        if (idStatus == (int)EnumStatusChamado.AguardandoConfirmacao)
                         {
                             string SqlResultFila = string.Empty;
                             VELDAFEN.Fila.FilaBL blFila = new VELDAFEN.Fila.FilaBL();
@@ -161,7 +161,7 @@ namespace VELDAFEN.Chamado
                                 // result is ignored, so true is returned even if this update
                                 // fails.
                                 AtualizarChamado(chamado.TIPO_CHAMADO_ID, chamado.SLA_ID, chamado.GRUPO_ATENDIMENTO_ID,
-                                    Convert.ToInt32(EnumStatusChamado.CHAMADO_FINALIZADO), chamado.USUARIO_ATENDENTE_ID, chamado.CHAMADO_ASSUNTO,
+                                    Convert.ToInt32(EnumStatusChamado.AguardandoConfirmacao), chamado.USUARIO_ATENDENTE_ID, chamado.CHAMADO_ASSUNTO,
                                     chamado.CHAMADO_DESCRICAO, chamado.CHAMADO_DATA_CHAMADO, "Impressora instalada", chamado.CHAMADO_CANCELADO,
                                     chamado.CHAMADO_FINALIZADO, chamado.CHAMADO_EMAIL_ACOMPANHAMENTO, DateTime.Now, chamado.CHAMADO_ID, chamado.CHAMADO_DESCRICAO,
                                     false, chamado.USUARIO_ATENDENTE_ID.Value, string.Empty, contadorGeral, null, null, null, true, out msgerro);
@@ -205,7 +205,7 @@ namespace VELDAFEN.Chamado
                 chamado.CHAMADO_STATUS_ID = idStatus;
                 // Finishing a ticket clears the assigned technician and records the description as
                 // the solution with the current time.
-                if (chamado.CHAMADO_STATUS_ID == Convert.ToInt32(EnumStatusChamado.CHAMADO_FINALIZADO))
+                if (chamado.CHAMADO_STATUS_ID == Convert.ToInt32(EnumStatusChamado.AguardandoConfirmacao))
                 {
                     chamado.USUARIO_ATENDENTE_ID = null;
                     chamado.CHAMADO_DATA_SOLUCAO = DateTime.Now;
@@ -214,7 +214,7 @@ namespace VELDAFEN.Chamado
                 // A ticket moving to "a liberar" loses its technician. Every other status assigns
                 // the ticket to the calling user, which overrides the null set just above for a
                 // finished ticket.
-                if (chamado.CHAMADO_STATUS_ID == Convert.ToInt32(EnumStatusChamado.CHAMADO_A_LIBERAR))
+                if (chamado.CHAMADO_STATUS_ID == Convert.ToInt32(EnumStatusChamado.AguardandoAtendimento))
                 {
                     try
                     {
@@ -229,7 +229,7 @@ namespace VELDAFEN.Chamado
                 else
                     chamado.USUARIO_ATENDENTE_ID = idUsuario;
                 // Vamos fazer a validacao de 01 chamado por pessoa EM ATENDIMENTO
-                if (chamado.CHAMADO_STATUS_ID == Convert.ToInt32(EnumStatusChamado.CHAMADO_EM_ATENDIMENTO))
+                if (chamado.CHAMADO_STATUS_ID == Convert.ToInt32(EnumStatusChamado.EmAtendimento))
                 {
                     // A user may have only one ticket in attendance at a time. The move is refused
                     // when any pending or in-attendance ticket is found for the user, and a lookup

@@ -18,7 +18,7 @@ namespace VELDAFEN.Chamado
                 string Cliente = ConfigurationManager.AppSettings["Cliente"].ToString();
 
                 //valida se o inventario ja possui chamado aberto
-                int ja_existe_chamado_saida = ExisteChamadoAberto(idInventario);
+                int ja_existe_chamado_saida = ExisteChamadoAberto(idInventario, null);
                 // When the inventory item already has an open ticket, that ticket's id is returned
                 // and nothing new is created or emailed. Callers cannot tell a reused id from a
                 // new one.

@@ -161,13 +161,13 @@ namespace VELDAFEN.Consumivel
                 List<CONSUMIVEL_RENDIMENTO> lstConsumiveis;
 
                 if (Porcentagem == null)
-                    lstConsumiveis = daoConsumivel.RelatorioRendimentoNovo(idcliente, idProjeto, idAgrupamento, idContrato, idImpressora, bAtivo, out Error);
+                    lstConsumiveis = daoConsumivel.RelatorioRendimentoNovoConsumivel(idcliente, idProjeto, idAgrupamento, idContrato, null, idImpressora);
                 else
                 {
                     // Both names refer to the same unfiltered list; only the filtered copy
                     // assigned next is kept. A row passes only when _QTDE_FINAL < Porcentagem, so
                     // Porcentagem = 20 keeps a level of 19 but drops 20.
-                    List<CONSUMIVEL_RENDIMENTO> lstTeste = lstConsumiveis = daoConsumivel.RelatorioRendimentoNovo(idcliente, idProjeto, idAgrupamento, idContrato, idImpressora, bAtivo, out Error);
+                    List<CONSUMIVEL_RENDIMENTO> lstTeste = lstConsumiveis = daoConsumivel.RelatorioRendimentoNovoConsumivel(idcliente, idProjeto, idAgrupamento, idContrato, null, idImpressora);
                     lstConsumiveis = (from f in lstTeste
                                       where f._QTDE_FINAL < Porcentagem
                                       select f).ToList<CONSUMIVEL_RENDIMENTO>();

@@ -268,7 +268,7 @@ namespace VELDAFEN.Consumivel
         public SOLICITACAO_CONSUMIVEL ObterSolicitacao(int idSolicitacao)
         {
             WELMERA.Consumivel.SolicitacaoDAO dao = new SolicitacaoDAO();
-            return dao.ObterSolicitacao(idSolicitacao);
+            return dao.obterSolicitcao(idSolicitacao);
         }
 
         /// <summary>

@@ -161,7 +161,7 @@ namespace VELDAFEN.Contrato
             // Manual billings are taken in any status. Automatic billings count only when closed,
             // so open automatic periods are left out of consumption.
             List<WELMERA.FATURAMENTO> faturadoManual = new FaturamentoBL().obterListaFaturamento(idProjeto, idContrato, true, null);
-            List<WELMERA.FATURAMENTO> faturadoAutomatico = new FaturamentoBL().obterListaFaturamento(idProjeto, idContrato, false, Convert.ToInt32(WELMERA.Enum.StatusFaturamento.Encerrado));
+            List<WELMERA.FATURAMENTO> faturadoAutomatico = new FaturamentoBL().obterListaFaturamento(idProjeto, idContrato, false, Convert.ToInt32(WELMERA.Enum.StatusFaturamento.Finalizado));
 
             //Juntar todos os faturamentos da lista
             faturadoManual.AddRange(faturadoAutomatico);

@@ -580,7 +580,7 @@ namespace VELDAFEN.Faturamento {
 
             foreach (WELMERA.AGRUPAMENTO ag in lstAgrupamento)
             {
-                if (!FaturamentoApr.VerificaTudoAprovado(ag.AGRUPAMENTO_ID, idFaturamento))
+                if (!FaturamentoApr.TodasFilasAprovadas(ag.AGRUPAMENTO_ID, idFaturamento))
                     return null;
             }
 

@@ -76,7 +76,7 @@ namespace VELDAFEN.Faturamento
                 bool Parzebra = true;
                 decimal totalCustoImpressao = 0;
 
-                List<BraraDor.RELATORIO_FATURAMENTO> lstNew = ObtemRelatorioFaturamentoFinal(idFaturamento);
+                List<BraraDor.RELATORIO_FATURAMENTO> lstNew = ObtemRelatorioFaturamentoFinal(idFaturamento, null);
                 foreach (var item in lstNew)
                 {
                     i = i + 1;
@@ -314,7 +314,7 @@ namespace VELDAFEN.Faturamento
 
 
                 int linha = 0;
-                List<AGRUPAMENTO> lstNew = new VELDAFEN.Agrupamento.AgrupamentoBL().obterAgrupamentos(faturamento.PROJETO_ID);
+                List<AGRUPAMENTO> lstNew = new VELDAFEN.Agrupamento.AgrupamentoBL().obterAgrupamentos(faturamento.PROJETO_ID, string.Empty);
                 foreach (WELMERA.AGRUPAMENTO item in lstNew)
                 {
                     linha = linha + 1;

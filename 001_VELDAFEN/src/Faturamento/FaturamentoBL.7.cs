@@ -65,7 +65,7 @@ namespace VELDAFEN.Faturamento
                 int countItem = 0, count = 0;
                 decimal sumtotal = 0;
                 FaturamentoLocacaoBL flBl = new FaturamentoLocacaoBL();
-                var listLocacao = flBl.ObtemListaFatLocacao(idFaturamento);
+                var listLocacao = flBl.ObtemListaFatLocacao(idFaturamento, null);
 
                 var listOfTipos = new TipoEquipamentoLocacaoBL().obterTipoEquipamentoLocacaoFaturamento(idFaturamento);
                 foreach (var item in listOfTipos)
@@ -161,7 +161,7 @@ namespace VELDAFEN.Faturamento
                 // Consumables are selected by the billing period's start and end dates and the
                 // project. They are not tied to the billing id the way the rental and print rows
                 // are.
-                var listSolicitacao = bl.ObterSolicitacaoFaturamento(fatDao.FATURAMENTO_DATA_INICIAL, fatDao.FATURAMENTO_DATA_FINAL, fatDao.PROJETO_ID);
+                var listSolicitacao = bl.ObterSolicitacaoFaturamento(fatDao.FATURAMENTO_DATA_INICIAL, fatDao.FATURAMENTO_DATA_FINAL, fatDao.PROJETO_ID, null);
 
                 var listOfTypes = listSolicitacao.Select(c => c.CONSUMIVEL_DESCRICAO).Distinct().ToList();
 

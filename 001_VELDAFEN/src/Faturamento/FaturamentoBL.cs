@@ -200,7 +200,7 @@ namespace VELDAFEN.Faturamento
 
         public FATURAMENTO obterFaturamentoAprovarUsuario(int idUsuario)
         {
-            return new WELMERA.Faturamento.FaturamentoDAO().obterFaturamentoAprovarUsuario(idUsuario);
+            return new WELMERA.Faturamento.FaturamentoAprovacaoDAO().ObterFaturamentoAprovacaoUsuario(idUsuario).FirstOrDefault();
         }
 
         public FATURAMENTO obterFaturamentoRelatorioFinal(int idProjeto)

@@ -47,7 +47,7 @@ namespace VELDAFEN.Implantacao
             if (obj.CONTRATO_ID != idContrato)
             {
                 // Any RAT on the plan blocks a contract change.
-                var objRat = new WELMERA.Implantacao.RatDAO().obterRat(obj.MAPEAMENTO_ID);
+                var objRat = new WELMERA.Implantacao.RatDAO().obterRat(obj.MAPEAMENTO_ID, null, null);
                 if (objRat.Count > 0)
                 {
                     retorno = "Esse mapeamento já possui maquinas instaladas, e por isso não pode ser alterado!";
@@ -58,7 +58,7 @@ namespace VELDAFEN.Implantacao
             if (obj.LOCAL_ID != idLocal)
             {
                 // Only RATs at the current site block a site change.
-                var objRat = new WELMERA.Implantacao.RatDAO().obterRat(obj.MAPEAMENTO_ID,obj.LOCAL_ID);
+                var objRat = new WELMERA.Implantacao.RatDAO().obterRat(obj.MAPEAMENTO_ID, obj.LOCAL_ID, null);
                 if (objRat.Count > 0)
                 {
                     retorno = "Esse mapeamento já possui maquinas instaladas, e por isso não pode ser alterado!";
@@ -89,7 +89,7 @@ namespace VELDAFEN.Implantacao
         public bool desativarMapeamento(int idMapeamento, out string result)
         {
             result = string.Empty;
-            var objRat = new WELMERA.Implantacao.RatDAO().obterRat(idMapeamento);
+            var objRat = new WELMERA.Implantacao.RatDAO().obterRat(idMapeamento, null, null);
             if (objRat.Count > 0)
             {
                 result = "Esse mapeamento já possui equipamentos instalados e por isso não pode ser excluidos!";

@@ -72,7 +72,7 @@ namespace VELDAFEN.Impressora
 
         public CONTADOR_FISICO obterUltimoContador(int idImpressora, DateTime dtBilhetagem, int idTipoContador, DateTime? dtInicio = null)
         {
-            return new ContadorDAO().obterUltimoContador(idImpressora, dtBilhetagem, idTipoContador, dtInicio);
+            return new ContadorDAO().obterUltimoContador(idImpressora, dtBilhetagem, idTipoContador, dtInicio, null);
         }
 
         public CONTADOR_FISICO obterProximoContador(int idImpressora, DateTime dtBilhetagem, int idTipoContador, DateTime? dtInicio = null)
@@ -711,7 +711,7 @@ namespace VELDAFEN.Impressora
                                         // must be loaded by then or the alert throws and is
                                         // logged.
                                         if (objContador.CONTADOR_CONSUMIVEL_GENUINO == false)
-                                            new AlertaBL().EnviarAlerta((int)AlertaTipos.consumivelNaoORiginal, impressora.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID, impressora.FILA.LOCAL_ID, impressora.INVENTARIO.INVENTARIO_SERIAL, impressora.IMPRESSORA_IP, objContador.CONSUMIVEL.CONSUMIVEL_DESCRICAO, objContador.CONTADOR_CONSUMIVEL_DATA_ATUAL);
+                                            new AlertaBL().EnviarAlerta((int)WELMERA.Enum.EnumTipoAlerta.Consumiveis_nao_originais, impressora.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID, impressora.FILA.LOCAL_ID, impressora.INVENTARIO.INVENTARIO_SERIAL, impressora.IMPRESSORA_IP, objContador.CONSUMIVEL.CONSUMIVEL_DESCRICAO, objContador.CONTADOR_CONSUMIVEL_DATA_ATUAL);
                                     }
                                     else
                                     {
@@ -940,7 +940,7 @@ namespace VELDAFEN.Impressora
                         dao.inserirOffLine(objOFFLine);
 
                         //Alertar Offline
-                        new AlertaBL().EnviarAlerta((int)AlertaTipos.Offline, impressora.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID, impressora.FILA.LOCAL_ID, impressora.INVENTARIO.INVENTARIO_SERIAL, impressora.IMPRESSORA_IP);
+                        new AlertaBL().EnviarAlerta((int)WELMERA.Enum.EnumTipoAlerta.Impressora_OffLine, impressora.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID, impressora.FILA.LOCAL_ID, impressora.INVENTARIO.INVENTARIO_SERIAL, impressora.IMPRESSORA_IP);
                     }
 
                     #endregion
@@ -1109,7 +1109,7 @@ namespace VELDAFEN.Impressora
                         new AlertaDAO().inserirAlerta(objAlert);
 
                         //Enviar Alerta por Email
-                        new AlertaBL().EnviarAlerta((int)AlertaTipos.consumivelAntePrazo, objcontador.IMPRESSORA.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID, objcontador.IMPRESSORA.FILA.LOCAL_ID, objcontador.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL, objcontador.IMPRESSORA.IMPRESSORA_IP, objcontador.CONSUMIVEL.CONSUMIVEL_DESCRICAO, objcontador.CONTADOR_CONSUMIVEL_DATA_ATUAL);
+                        new AlertaBL().EnviarAlerta((int)WELMERA.Enum.EnumTipoAlerta.Retirada_antecipada, objcontador.IMPRESSORA.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID, objcontador.IMPRESSORA.FILA.LOCAL_ID, objcontador.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL, objcontador.IMPRESSORA.IMPRESSORA_IP, objcontador.CONSUMIVEL.CONSUMIVEL_DESCRICAO, objcontador.CONTADOR_CONSUMIVEL_DATA_ATUAL);
                     }
 
                     //Desativar Contador

@@ -60,7 +60,7 @@ namespace VELDAFEN.Mail
         /// with no branch send nothing, and the result is always true.
         /// </summary>
         public bool EnviarAlerta(int idTipoAlerta, int? idProjeto, int? idLocal, string serial, string IP,
-            string consumivel, DateTime? dtPrevisao)
+            string consumivel = null, DateTime? dtPrevisao = null)
         {
 
             MailBL mailBL = new MailBL();

@@ -205,5 +205,24 @@ namespace WELMERA.Agrupamento
                 return null;
             }
         }
+
+        /// <summary>
+        /// Active groupings that hold a location with this ERP code.
+        /// </summary>
+        public List<AGRUPAMENTO> obterAgrupamentoERP(string CodERP)
+        {
+            try
+            {
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                return (from p in db.AGRUPAMENTOes
+                        join l in db.LOCAL on p.AGRUPAMENTO_ID equals l.AGRUPAMENTO_ID
+                        where l.LOCAL_CODIGO_ERP == CodERP && p.AGRUPAMENTO_ATIVO == true
+                        select p).Distinct().ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
     }
 }

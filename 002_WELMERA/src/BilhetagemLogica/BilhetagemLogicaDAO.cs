@@ -728,5 +728,73 @@ namespace WELMERA.BilhetagemLogica
                 return false;
             }
         }
+
+        /// <summary>
+        /// As obterBilhetagemLogicaComMaquina, without the queue-approver restriction: every job
+        /// that the filters select (a null filter or an empty Login selects all).
+        /// </summary>
+        public List<REL_LOGICO> obterBilhetagemLogica(int? idProjeto
+                                                          , int? idAgrupamento
+                                                          , int? idLocal
+                                                          , int? idCentroCusto
+                                                          , int? idTipo
+                                                          , int? idTamanho
+                                                          , DateTime? dtini
+                                                          , DateTime? dtFim
+                                                          , string Login
+                                                          , int? idEquipamento
+                                                          , int? idFila
+                                                          , int? idContrato
+                                                          , int? idAplicativo
+                                                          , int idPerfil
+                                                          , int idUsuario)
+        {
+            try
+            {
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                bool todosLogins = String.IsNullOrEmpty(Login);
+
+                var bilhetagem = (from b in db.BILHETAGEM_LOGICA
+                                  where (idProjeto == null || b.PROJETO_ID == idProjeto)
+                                         && (idCentroCusto == null || b.CENTRO_CUSTO_CLIENTE_ID == idCentroCusto || b.IMPRESSORA.FILA.CENTRO_CUSTO_CLIENTE_ID == idCentroCusto)
+                                         && (idTipo == null || b.TIPO_IMPRESSAO_ID == idTipo)
+                                         && (idAplicativo == null || b.APLICATIVO_ID == idAplicativo)
+                                         && (idTamanho == null || b.TAMANHO_PAPEL_ID == idTamanho)
+                                         && (dtini == null || b.BILHETAGEM_LOGICA_DATA > dtini)
+                                         && (dtFim == null || b.BILHETAGEM_LOGICA_DATA < dtFim)
+                                         && (todosLogins || b.USUARIO_BILHETAGEM.USUARIO_BILHEATEGM_LOGIN.Contains(Login))
+                                         && (idEquipamento == null || b.IMPRESSORA.INVENTARIO.EQUIPAMENTO_ID == idEquipamento)
+                                         && (idFila == null || b.IMPRESSORA.FILA_ID == idFila)
+                                         && (idContrato == null || b.IMPRESSORA.FILA.TIPO_EQUIPAMENTO.CONTRATO_ID == idContrato)
+                                         && (idAgrupamento == null || b.IMPRESSORA.FILA.LOCAL.AGRUPAMENTO_ID == idAgrupamento)
+                                         && (idLocal == null || b.IMPRESSORA.FILA.LOCAL_ID == idLocal)
+                                  select new REL_LOGICO
+                                  {
+                                      FILA_NOME = b.IMPRESSORA.FILA.FILA_NOME,
+                                      IMPRESSORA_ID = b.IMPRESSORA_ID,
+                                      EQUIPAMENTO_DESCRICAO = b.IMPRESSORA.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO,
+                                      CENTRO_CUSTO_CLIENTE_NOME = (b.IMPRESSORA.FILA.CENTRO_CUSTO_CLIENTE_ID != null ? b.IMPRESSORA.FILA.CENTRO_CUSTO_CLIENTE.CENTRO_CUSTO_CLIENTE_NOME : b.CENTRO_CUSTO_CLIENTE.CENTRO_CUSTO_CLIENTE_NOME),
+                                      INVENTARIO_SERIAL = b.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL,
+                                      TAMANHO_PAPEL_DESCRICAO = b.TAMANHO_PAPEL.TAMANHO_PAPEL_DESCRICAO,
+                                      TIPO_IMPRESSAO_DESCRICAO = b.TIPO_IMPRESSAO.TIPO_IMPRESSAO_DESCRICAO,
+                                      USUARIO_BILHEATEGM_LOGIN = b.USUARIO_BILHETAGEM.USUARIO_BILHEATEGM_LOGIN,
+                                      BILHETAGEM_LOGICA_CUSTO = b.BILHETAGEM_LOGICA_CUSTO,
+                                      BILHETAGEM_LOGICA_DATA = b.BILHETAGEM_LOGICA_DATA,
+                                      BILHETAGEM_LOGICA_DOCUMENTO = b.BILHETAGEM_LOGICA_DOCUMENTO,
+                                      BILHETAGEM_LOGICA_PAGINAS_IMPRESSA = b.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA ?? 0,
+                                      BILHETAGEM_LOGICA_QUALIDADE = b.BILHETAGEM_LOGICA_QUALIDADE,
+                                      IP_IMPRESSORA = b.IMPRESSORA.IMPRESSORA_IP,
+                                      BILHETAGEM_LOGICA_IP_ORIGEM = b.BILHETAGEM_LOGICA_IP_ORIGEM,
+                                      BILHETAGEM_LOGICA_MACHINE_NAME = b.BILHETAGEM_LOGICA_MACHINE_NAME,
+                                      APLICATIVO = b.APLICATIVO.APLICATIVO_NOME
+                                  }).OrderByDescending(p => p.BILHETAGEM_LOGICA_DATA).ToList();
+
+                return bilhetagem;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
     }
 }

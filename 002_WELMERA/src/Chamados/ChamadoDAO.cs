@@ -1176,6 +1176,368 @@ namespace WELMERA.Chamados
             }
 
         }
+
+        // Filtros comuns das listas de chamados do relatório (view VW_REL_CHAMADOS). Um argumento
+        // null (ou serial vazio, lista de status vazia) não filtra. Quem não é admin vê só os
+        // chamados que abriu ou os dos seus grupos de atendimento.
+        private IQueryable<VW_REL_CHAMADOS> filtrarListaChamados(LORNEVIKEntities db, int? idProjeto, int? idAgrupamento,
+                                                                int? idLocal, int? idTipoChamado, int? idGrupoAtendimento,
+                                                                DateTime? dtinicio, DateTime? fim, string serial, List<int> idstatus,
+                                                                int? idAtendente, int? idChamado, DateTime? fechadosIni, DateTime? fechadosFim,
+                                                                int idUsuario, List<int> lstProjetos, bool isAdmin, List<int> gruposAtendimento)
+        {
+            bool todosSeriais = String.IsNullOrEmpty(serial);
+            string serialBusca = todosSeriais ? "" : serial.ToUpper().Trim();
+            bool todosStatus = idstatus == null || idstatus.Count == 0;
+            List<int> status = idstatus ?? new List<int>();
+            bool todosProjetos = lstProjetos == null;
+            List<int> projetos = lstProjetos ?? new List<int>();
+            List<int> grupos = gruposAtendimento ?? new List<int>();
+
+            return db.VW_REL_CHAMADOS.Where(c => c.CHAMADO_ATIVO == true
+                && (idProjeto == null || c.PROJETO_ID == idProjeto)
+                && (todosProjetos || projetos.Contains(c.PROJETO_ID))
+                && (idAgrupamento == null || c.AGRUPAMENTO_ID == idAgrupamento)
+                && (idLocal == null || c.LOCAL_ID == idLocal)
+                && (idTipoChamado == null || c.TIPO_CHAMADO_ID == idTipoChamado)
+                && (idGrupoAtendimento == null || c.GRUPO_ATENDIMENTO_ID == idGrupoAtendimento)
+                && (dtinicio == null || c.CHAMADO_DATA_ABERTURA >= dtinicio)
+                && (fim == null || c.CHAMADO_DATA_ABERTURA <= fim)
+                && (todosSeriais || c.INVENTARIO_SERIAL.ToUpper().Trim() == serialBusca)
+                && (todosStatus || status.Contains(c.CHAMADO_STATUS_ID))
+                && (idAtendente == null || c.USUARIO_ATENDENTE_ID == idAtendente)
+                && (idChamado == null || c.CHAMADO_ID == idChamado)
+                && (fechadosIni == null || c.CHAMADO_DATA_SOLUCAO >= fechadosIni)
+                && (fechadosFim == null || c.CHAMADO_DATA_SOLUCAO <= fechadosFim)
+                && (isAdmin || c.USUARIO_ID == idUsuario || grupos.Contains(c.GRUPO_ATENDIMENTO_ID ?? 0)));
+        }
+
+        public List<REL_CHAMADOS> obterListaChamados(int? idProjeto, int? idAgrupamento, int? idLocal, int? idTipoChamado,
+                                                     int? idGrupoAtendimento, DateTime? dtinicio, DateTime? fim, string serial,
+                                                     List<int> idstatus, int? idAtendente, int? idChamado, DateTime? fechadosIni,
+                                                     DateTime? fechadosFim, int idUsuario, List<int> lstProjetos, bool isAdmin,
+                                                     int idPerfil, List<int> gruposAtendimento, out String erro)
+        {
+            try
+            {
+                erro = "";
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                // idPerfil já chega traduzido em isAdmin e gruposAtendimento pelo chamador.
+                var objChamado = from c in filtrarListaChamados(db, idProjeto, idAgrupamento, idLocal, idTipoChamado,
+                                                                idGrupoAtendimento, dtinicio, fim, serial, idstatus, idAtendente,
+                                                                idChamado, fechadosIni, fechadosFim, idUsuario, lstProjetos,
+                                                                isAdmin, gruposAtendimento)
+                                 select new REL_CHAMADOS
+                                 {
+                                     CHAMADO_DATA_CHAMADO = c.CHAMADO_DATA_ABERTURA,
+                                     CHAMADO_ID = c.CHAMADO_ID,
+                                     CHAMADO_STATUS_ID = c.CHAMADO_STATUS_ID,
+                                     CHAMADO_STATUS_DESCRICAO = c.CHAMADO_STATUS_DESCRICAO,
+                                     CHAMADO_ASSUNTO = c.CHAMADO_ASSUNTO,
+                                     GRUPO_ATENDIMENTO_DESCRICAO = c.GRUPO_ATENDIMENTO_DESCRICAO,
+                                     INVENTARIO_SERIAL = c.INVENTARIO_SERIAL,
+                                     TIPO_CHAMADO_DESCRICAO = c.TIPO_CHAMADO_DESCRICAO,
+                                     USUARIO_LOGIN = c.USUARIO_LOGIN,
+                                     SLA_ID = c.SLA_ID,
+                                     TEMPO_SLA = c.SLA_TEMPO,
+                                     TECNICO = c.USUARIO_NOME,
+                                     SLA_TEMPO = c.SLA_TEMPO,
+                                     CHAMADO_DESCRICAO = c.CHAMADO_DESCRICAO,
+                                     CHAMADO_DATA_SOLUCAO = c.CHAMADO_DATA_SOLUCAO,
+                                     CHAMADO_SOLUCAO = c.CHAMADO_SOLUCAO,
+                                     EQUIPAMENTO_DESCRICAO = c.EQUIPAMENTO_DESCRICAO,
+                                     TEMPO_SLA_1_ATEND = c.SLA_TEMPO_1_ATENDIMENTO,
+                                     CHAMADO_DATA_1_ATENDIMENTO = c.CHAMADO_PRIMEIRO_ATENDIMENTO,
+                                     AGRUPAMENTO_DESCRICAO = c.AGRUPAMENTO_DESCRICAO,
+                                     LOCAL_NOME = c.LOCAL_TIPO + " - " + c.LOCAL_NOME,
+                                     PROJETO = c.PROJETO_NOME,
+                                     CHAMADO_DATA_ULT_ATENDIMENTO = (c.ULT_ATENDIMENTO == null) ? c.CHAMADO_DATA_ABERTURA : c.ULT_ATENDIMENTO,
+                                     CIDADE_ID = c.CIDADE_ID,
+                                     CHAMADO_DATA_SLA_CALCULADO = c.CHAMADO_DATA_SLA_CALCULADO,
+                                     CHAMADO_SLA_CALCULADO = c.CHAMADO_SLA_CALCULADO,
+                                     CHAMADO_SLA_CALCULADO_DIAS = c.CHAMADO_SLA_CALCULADO_DIAS
+                                 };
+
+                return objChamado.Distinct().OrderBy(p => p.CHAMADO_ID).ToList();
+            }
+            catch (Exception ex)
+            {
+                erro = ex.Message;
+                return null;
+            }
+        }
+
+        public List<REL_CHAMADOS> obterListaChamadosView(int? idProjeto, int? idAgrupamento, int? idLocal, int? idTipoChamado,
+                                                         int? idGrupoAtendimento, DateTime? dtinicio, DateTime? fim, string serial,
+                                                         List<int> idstatus, int? idAtendente, int? idChamado, DateTime? fechadosIni,
+                                                         DateTime? fechadosFim, int idUsuario, List<int> lstProjetos, bool permVisualizaCliente,
+                                                         int idPerfil, List<int> gruposAtendimentoUsuario, out String erro)
+        {
+            try
+            {
+                erro = "";
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                // Mesmos filtros da lista acima; esta traz também contrato, contato e pausa.
+                var objChamado = from c in filtrarListaChamados(db, idProjeto, idAgrupamento, idLocal, idTipoChamado,
+                                                                idGrupoAtendimento, dtinicio, fim, serial, idstatus, idAtendente,
+                                                                idChamado, fechadosIni, fechadosFim, idUsuario, lstProjetos,
+                                                                permVisualizaCliente, gruposAtendimentoUsuario)
+                                 select new REL_CHAMADOS
+                                 {
+                                     CHAMADO_DATA_CHAMADO = c.CHAMADO_DATA_ABERTURA,
+                                     CHAMADO_ID = c.CHAMADO_ID,
+                                     CHAMADO_STATUS_ID = c.CHAMADO_STATUS_ID,
+                                     CHAMADO_STATUS_DESCRICAO = c.CHAMADO_STATUS_DESCRICAO,
+                                     CHAMADO_ASSUNTO = c.CHAMADO_ASSUNTO,
+                                     GRUPO_ATENDIMENTO_DESCRICAO = c.GRUPO_ATENDIMENTO_DESCRICAO,
+                                     INVENTARIO_SERIAL = c.INVENTARIO_SERIAL,
+                                     TIPO_CHAMADO_DESCRICAO = c.TIPO_CHAMADO_DESCRICAO,
+                                     USUARIO_LOGIN = c.USUARIO_LOGIN,
+                                     SLA_ID = c.SLA_ID,
+                                     TEMPO_SLA = c.SLA_TEMPO,
+                                     TECNICO = c.USUARIO_NOME,
+                                     SLA_TEMPO = c.SLA_TEMPO,
+                                     CHAMADO_DESCRICAO = c.CHAMADO_DESCRICAO,
+                                     CHAMADO_DATA_SOLUCAO = c.CHAMADO_DATA_SOLUCAO,
+                                     CHAMADO_SOLUCAO = c.CHAMADO_SOLUCAO,
+                                     EQUIPAMENTO_DESCRICAO = c.EQUIPAMENTO_DESCRICAO,
+                                     TEMPO_SLA_1_ATEND = c.SLA_TEMPO_1_ATENDIMENTO,
+                                     CHAMADO_DATA_1_ATENDIMENTO = c.CHAMADO_PRIMEIRO_ATENDIMENTO,
+                                     AGRUPAMENTO_DESCRICAO = c.AGRUPAMENTO_DESCRICAO,
+                                     CONTRATO_NUMERO = c.CONTRATO_NUMERO,
+                                     LOCAL_NOME = c.LOCAL_TIPO + " - " + c.LOCAL_NOME,
+                                     PROJETO = c.PROJETO_NOME,
+                                     CHAMADO_DATA_ULT_ATENDIMENTO = (c.ULT_ATENDIMENTO == null) ? c.CHAMADO_DATA_ABERTURA : c.ULT_ATENDIMENTO,
+                                     CIDADE_ID = c.CIDADE_ID,
+                                     CHAMADO_DATA_SLA_CALCULADO = c.CHAMADO_DATA_SLA_CALCULADO,
+                                     CHAMADO_SLA_CALCULADO = c.CHAMADO_SLA_CALCULADO,
+                                     CHAMADO_SLA_CALCULADO_DIAS = c.CHAMADO_SLA_CALCULADO_DIAS,
+                                     CHAMADO_COM_PAUSA = c.CHAMADO_COM_PAUSA
+                                 };
+
+                return objChamado.Distinct().OrderBy(p => p.CHAMADO_ID).ToList();
+            }
+            catch (Exception ex)
+            {
+                erro = ex.Message;
+                return null;
+            }
+        }
+
+        public List<REL_CHAMADOS> obterListaChamadosFechados(int? idProjeto, int? idGrupoAtendimento, int? idAtendente,
+                                                             DateTime? dtFechadoIni, DateTime? dtFechadoFim)
+        {
+            try
+            {
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                // Fechados são os status 4 e 6; as datas limitam a data de solução.
+                var objChamado = from c in db.VW_REL_CHAMADOS
+                                 where c.CHAMADO_ATIVO == true
+                                 && (c.CHAMADO_STATUS_ID == 4 || c.CHAMADO_STATUS_ID == 6)
+                                 && (idProjeto == null || c.PROJETO_ID == idProjeto)
+                                 && (idGrupoAtendimento == null || c.GRUPO_ATENDIMENTO_ID == idGrupoAtendimento)
+                                 && (idAtendente == null || c.USUARIO_ATENDENTE_ID == idAtendente)
+                                 && (dtFechadoIni == null || c.CHAMADO_DATA_SOLUCAO >= dtFechadoIni)
+                                 && (dtFechadoFim == null || c.CHAMADO_DATA_SOLUCAO <= dtFechadoFim)
+                                 select new REL_CHAMADOS
+                                 {
+                                     CHAMADO_DATA_CHAMADO = c.CHAMADO_DATA_ABERTURA,
+                                     CHAMADO_ID = c.CHAMADO_ID,
+                                     CHAMADO_STATUS_ID = c.CHAMADO_STATUS_ID,
+                                     CHAMADO_STATUS_DESCRICAO = c.CHAMADO_STATUS_DESCRICAO,
+                                     CHAMADO_ASSUNTO = c.CHAMADO_ASSUNTO,
+                                     GRUPO_ATENDIMENTO_DESCRICAO = c.GRUPO_ATENDIMENTO_DESCRICAO,
+                                     INVENTARIO_SERIAL = c.INVENTARIO_SERIAL,
+                                     TIPO_CHAMADO_DESCRICAO = c.TIPO_CHAMADO_DESCRICAO,
+                                     USUARIO_LOGIN = c.USUARIO_LOGIN,
+                                     SLA_ID = c.SLA_ID,
+                                     TEMPO_SLA = c.SLA_TEMPO,
+                                     TECNICO = c.USUARIO_NOME,
+                                     CHAMADO_DESCRICAO = c.CHAMADO_DESCRICAO,
+                                     CHAMADO_DATA_SOLUCAO = c.CHAMADO_DATA_SOLUCAO,
+                                     CHAMADO_SOLUCAO = c.CHAMADO_SOLUCAO,
+                                     EQUIPAMENTO_DESCRICAO = c.EQUIPAMENTO_DESCRICAO,
+                                     AGRUPAMENTO_DESCRICAO = c.AGRUPAMENTO_DESCRICAO,
+                                     LOCAL_NOME = c.LOCAL_TIPO + " - " + c.LOCAL_NOME,
+                                     PROJETO = c.PROJETO_NOME,
+                                     CIDADE_ID = c.CIDADE_ID
+                                 };
+
+                return objChamado.Distinct().OrderBy(p => p.CHAMADO_ID).ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public List<CHAMADO_SEM_ACAO> obterListaUltimoHistorico()
+        {
+            try
+            {
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                // Chamados em aberto (fora dos status 4, 6 e 8) com a última ação do histórico;
+                // sem histórico, a última ação fica vazia com a data de abertura.
+                var lista = (from c in db.CHAMADOes
+                             where c.CHAMADO_ATIVO == true
+                             && c.CHAMADO_STATUS_ID != 4 && c.CHAMADO_STATUS_ID != 6 && c.CHAMADO_STATUS_ID != 8
+                             select new CHAMADO_SEM_ACAO
+                             {
+                                 CHAMADO_ID = c.CHAMADO_ID,
+                                 CLIENTE = c.PROJETO.CLIENTE.CLIENTE_NOME,
+                                 LOCAL_NOME = (c.FILA_ID != null) ? c.FILA.LOCAL.LOCAL_NOME : c.LOCAL.LOCAL_NOME,
+                                 FILA_NOME = c.FILA.FILA_NOME,
+                                 INVENTARIO_SERIAL = c.INVENTARIO.INVENTARIO_SERIAL,
+                                 DATA_ABERTURA = c.CHAMADO_DATA_ABERTURA,
+                                 DATA_ULT_ACAO = c.CHAMADO_DATA_ABERTURA,
+                                 PROBLEMA = c.CHAMADO_DESCRICAO
+                             }).ToList();
+
+                var ultimos = (from h in db.CHAMADO_HISTORICO
+                               where h.CHAMADO.CHAMADO_ATIVO == true
+                               && h.CHAMADO.CHAMADO_STATUS_ID != 4 && h.CHAMADO.CHAMADO_STATUS_ID != 6 && h.CHAMADO.CHAMADO_STATUS_ID != 8
+                               && h.CHAMADO_HISTORICO_DATA == db.CHAMADO_HISTORICO.Where(x => x.CHAMADO_ID == h.CHAMADO_ID).Max(x => x.CHAMADO_HISTORICO_DATA)
+                               select new { h.CHAMADO_ID, h.CHAMADO_HISTORICO_DESCRICAO, h.CHAMADO_HISTORICO_DATA }).ToList();
+
+                foreach (var item in lista)
+                {
+                    var ult = ultimos.FirstOrDefault(h => h.CHAMADO_ID == item.CHAMADO_ID);
+                    if (ult != null)
+                    {
+                        item.CHAMADO_ULTIMA_ACAO = ult.CHAMADO_HISTORICO_DESCRICAO;
+                        item.DATA_ULT_ACAO = ult.CHAMADO_HISTORICO_DATA;
+                    }
+                }
+                return lista;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public List<CHAMADO_EQUIPAMENTO> obterListaEquipamentoChamado()
+        {
+            try
+            {
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                // Por modelo de equipamento: máquinas do inventário e chamados abertos para elas.
+                var chamado = db.EQUIPAMENTO.Select(e => new CHAMADO_EQUIPAMENTO
+                {
+                    EQUIPAMENTO = e.EQUIPAMENTO_DESCRICAO,
+                    QTDE_MAQUINAS = e.INVENTARIO.Count(),
+                    QTDE_CHAMADOS = db.CHAMADOes.Count(c => c.INVENTARIO.EQUIPAMENTO_ID == e.EQUIPAMENTO_ID)
+                }).ToList();
+
+                return chamado;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public List<CHAMADO_EQUIPAMENTO> obterListaChamadoLocalidade()
+        {
+            try
+            {
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                // Por local: filas do local e chamados do local (o da fila, ou o do chamado sem fila).
+                var chamado = db.LOCAL.Select(l => new CHAMADO_EQUIPAMENTO
+                {
+                    EQUIPAMENTO = l.LOCAL_NOME,
+                    QTDE_MAQUINAS = l.FILAs.Count(),
+                    QTDE_CHAMADOS = db.CHAMADOes.Count(c => (c.FILA_ID != null && c.FILA.LOCAL_ID == l.LOCAL_ID) || (c.FILA_ID == null && c.LOCAL_ID == l.LOCAL_ID))
+                }).ToList();
+
+                return chamado;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public List<V_GRAFICO> obterlista1Atendimento(DateTime dtInicio, DateTime dtFim, int? idprojeto)
+        {
+            try
+            {
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                // Conta as ações de primeiro atendimento dos chamados abertos no período.
+                var objChamado = from a in db.CHAMADO_1_ATENDIMENTO
+                                 where (idprojeto == null || idprojeto == a.CHAMADO.PROJETO_ID)
+                                    && a.CHAMADO.CHAMADO_DATA_ABERTURA > dtInicio
+                                    && a.CHAMADO.CHAMADO_DATA_ABERTURA < dtFim
+                                    && a.CHAMADO_1_ATENDIMENTO_ACAO_ID != null
+                                 group a by new { a.CHAMADO_1_ATENDIMENTO_ACAO.CHAMADO_1_ATENDIMENTO_ACAO_ID, a.CHAMADO_1_ATENDIMENTO_ACAO.CHAMADO_1_ATENDIMENTO_ACAO_DESCRICAO }
+                                 into g
+                                 select new V_GRAFICO
+                                 {
+                                     _ID = g.Key.CHAMADO_1_ATENDIMENTO_ACAO_ID,
+                                     _CAMPO = g.Key.CHAMADO_1_ATENDIMENTO_ACAO_DESCRICAO,
+                                     _QUANTIDADE = g.Count()
+                                 };
+
+                return objChamado.ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public List<CHAMADO_SOLICITACAO> RelChamadoSolicitacao(int? idProjeto, int? idAgrupamento, string serial, string partnumber,
+                                                               DateTime? dtInicio, DateTime? dtFim, bool Todos)
+        {
+            try
+            {
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                bool todosSeriais = String.IsNullOrEmpty(serial);
+                bool todosPartNumber = String.IsNullOrEmpty(partnumber);
+                // Solicitações de consumível feitas por chamado. Sem Todos, só as de chamados não
+                // finalizados.
+                var lista = from s in db.SOLICITACAO_CONSUMIVEL
+                            join u in db.USUARIOs on s.CHAMADO.USUARIO_ATENDENTE_ID equals (int?)u.USUARIO_ID into tecnicos
+                            from tec in tecnicos.DefaultIfEmpty()
+                            where s.CHAMADO_ID != null
+                            && (idProjeto == null || s.CHAMADO.PROJETO_ID == idProjeto)
+                            && (idAgrupamento == null || s.LOCAL.AGRUPAMENTO_ID == idAgrupamento)
+                            && (todosSeriais || s.CHAMADO.INVENTARIO.INVENTARIO_SERIAL == serial)
+                            && (todosPartNumber || s.CONSUMIVEL.CONSUMIVEL_PART_NUMBER == partnumber)
+                            && (dtInicio == null || s.SOLICITACAO_CONSUMIVEL_DATA_SOLICITACAO >= dtInicio)
+                            && (dtFim == null || s.SOLICITACAO_CONSUMIVEL_DATA_SOLICITACAO <= dtFim)
+                            && (Todos || s.CHAMADO.CHAMADO_FINALIZADO != true)
+                            select new CHAMADO_SOLICITACAO
+                            {
+                                PROJETO = s.CHAMADO.PROJETO.PROJETO_NOME,
+                                CHAMADO_ID = s.CHAMADO.CHAMADO_ID,
+                                EQUIPAMENTO_DESCRICAO = s.CHAMADO.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO,
+                                CONSUMIVEL_DESCRICAO = s.CONSUMIVEL.CONSUMIVEL_DESCRICAO,
+                                ERP = s.SOLICITACAO_CONSUMIVEL_NUMERO_ERP,
+                                SOLICITACAO_ID = s.SOLICITACAO_CONSUMIVEL_ID,
+                                DT_SOLICITACAO = s.SOLICITACAO_CONSUMIVEL_DATA_SOLICITACAO,
+                                LOCAL = s.LOCAL.LOCAL_NOME,
+                                TECNICO = tec.USUARIO_NOME,
+                                PART_NUMBER = s.CONSUMIVEL.CONSUMIVEL_PART_NUMBER,
+                                STATUS_CHAMADO = s.CHAMADO.CHAMADO_STATUS.CHAMADO_STATUS_DESCRICAO,
+                                STATUS_SOLICITACAO = s.SOLICITACAO_STATUS.SOLICITACAO_STATUS_DESCRICAO,
+                                SERIAL_CHAMADO = s.CHAMADO.INVENTARIO.INVENTARIO_SERIAL,
+                                ENDERECO = s.LOCAL.LOCAL_ENDERECO,
+                                NUMERO = s.LOCAL.LOCAL_NUMERO,
+                                COMPLEMENTO = s.LOCAL.LOCAL_COMPLEMENTO,
+                                BAIRRO = s.LOCAL.LOCAL_BAIRRO,
+                                CIDADE = s.LOCAL.CIDADE.CIDADE_NOME,
+                                CEP = s.LOCAL.LOCAL_CEP,
+                                RESPONSAVEL = s.LOCAL.LOCAL_RESPONSAVEL
+                            };
+
+                return lista.OrderBy(p => p.CHAMADO_ID).ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
     }
 
 }

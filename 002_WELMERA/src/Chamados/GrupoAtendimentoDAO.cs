@@ -208,5 +208,25 @@ namespace WELMERA.Chamados
                 return false;
             }
         }
+
+        /// <summary>
+        /// Users linked to the group through USUARIO_GRUPO, by name.
+        /// </summary>
+        public List<USUARIO> ObterTecnicosGrupo(int idGrupoAtendimento)
+        {
+            try
+            {
+                LORNEVIKEntities contexto = new LORNEVIKEntities();
+                List<USUARIO> lstTecnicos = (from u in contexto.USUARIOs
+                                             join ug in contexto.USUARIO_GRUPO on u.USUARIO_ID equals ug.USUARIO_ID
+                                             where ug.GRUPO_ATENDIMENTO_ID == idGrupoAtendimento
+                                             select u).Distinct().OrderBy(u => u.USUARIO_NOME).ToList();
+                return lstTecnicos;
+            }
+            catch
+            {
+                return null;
+            }
+        }
     }
 }

@@ -169,5 +169,43 @@ namespace WELMERA.Cliente
                 return false;
             }
         }
+
+        public List<CLIENTE> obterClientes(int idUsuario)
+        {
+            try
+            {
+                LORNEVIKEntities bdLORNEVIK = new LORNEVIKEntities();
+                // Clients of the projects the user is linked to in USUARIO_PROJETO.
+                List<CLIENTE> objCliente = (from c in bdLORNEVIK.CLIENTE
+                                            join p in bdLORNEVIK.PROJETO on c.CLIENTE_ID equals p.CLIENTE_ID
+                                            join up in bdLORNEVIK.USUARIO_PROJETO on p.PROJETO_ID equals up.PROJETO_ID
+                                            where up.USUARIO_ID == idUsuario
+                                            select c).Distinct().OrderBy(p => p.CLIENTE_NOME).ToList();
+                return objCliente;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public List<CLIENTE> obterClientesCombo(int idUsuario)
+        {
+            try
+            {
+                LORNEVIKEntities bdLORNEVIK = new LORNEVIKEntities();
+                // Active clients of the projects the user is linked to, sorted by name.
+                List<CLIENTE> objCliente = (from c in bdLORNEVIK.CLIENTE
+                                            join p in bdLORNEVIK.PROJETO on c.CLIENTE_ID equals p.CLIENTE_ID
+                                            join up in bdLORNEVIK.USUARIO_PROJETO on p.PROJETO_ID equals up.PROJETO_ID
+                                            where up.USUARIO_ID == idUsuario && c.CLIENTE_ATIVO == true
+                                            select c).Distinct().OrderBy(p => p.CLIENTE_NOME).ToList();
+                return objCliente;
+            }
+            catch
+            {
+                return null;
+            }
+        }
     }
 }

@@ -86,5 +86,42 @@ namespace WELMERA.Consumivel
 				return null;
 			}
         }
+
+        /// <summary>
+        /// Only consumable (maintenance) alerts: CONSUMIVEL_ID &gt; 0. The printer is found through
+        /// the consumable counter with the same consumable and serial; the serial filter is a
+        /// substring, as in obterAlertasToner.
+        /// </summary>
+        public List<TROCA_ANTECIPADA> obterAlertasManut(string serial, DateTime? dtInicio, DateTime? dtFim)
+        {
+            try
+            {
+                LORNEVIKEntities ent = new LORNEVIKEntities();
+                List<TROCA_ANTECIPADA> lstAlertas = (from c in ent.ALERTA_RETIRADA_CONSUMIVEL
+                                                     join cc in ent.CONTADOR_CONSUMIVEL on new { Id = c.CONSUMIVEL_ID, Serial = c.CONSUMIVEL_SERIAL } equals new { Id = (int?)cc.CONSUMIVEL_ID, Serial = cc.CONTADOR_CONSUMIVEL_SERIAL }
+                                                     join f in ent.FILA on cc.IMPRESSORA_ID equals f.IMPRESSORA_ID
+                                                     where c.CONSUMIVEL_ID > 0
+                                                        && (dtInicio == null || c.ALERTA_RETIRADA_CONSUMIVEL_DATA > dtInicio.Value)
+                                                        && (dtFim == null || c.ALERTA_RETIRADA_CONSUMIVEL_DATA < dtFim.Value)
+                                                        && cc.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL.Contains(serial)
+                                                     select new TROCA_ANTECIPADA
+                                                     {
+                                                         FILA_NOME = f.FILA_NOME,
+                                                         INVENTARIO_SERIAL = cc.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL,
+                                                         TIPO_CONSUMIVEL = c.CONSUMIVEL.TIPO_CONSUMIVEL.TIPO_CONSUMIVEL_DESCRICAO,
+                                                         EQUIPAMENTO_DESCRICAO = cc.IMPRESSORA.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO,
+                                                         CONSUMIVEL_SERIAL = c.CONSUMIVEL_SERIAL,
+                                                         CONSUMIVEL_ID = c.CONSUMIVEL_ID.Value,
+                                                         ALERTA_RETIRADA_CONSUMIVEL_QTDE = c.ALERTA_RETIRADA_CONSUMIVEL_QTDE,
+                                                         ALERTA_RETIRADA_CONSUMIVEL_DATA_ULT_BIL = c.ALERTA_RETIRADA_CONSUMIVEL_DATA_ULT_BIL,
+                                                         ALERTA_RETIRADA_CONSUMIVEL_DATA = c.ALERTA_RETIRADA_CONSUMIVEL_DATA,
+                                                     }).Distinct().ToList();
+                return lstAlertas;
+            }
+            catch
+            {
+                return null;
+            }
+        }
     }
 }

@@ -286,5 +286,86 @@ namespace WELMERA.Consumivel
         }
 
 
+
+        /// <summary>
+        /// Supplies of the device for a purchase request, with the last request of each for this
+        /// inventory item. Paper items (CONTRATO_PAPEL) are listed only when the contract has paper.
+        /// </summary>
+        public List<CONSUMIVEL_RELATORIO> ObterConsumiveisEquipamentoCompras(int idEquipamento, int idInventario, bool papel)
+        {
+            try
+            {
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                var sql = from c in db.CONSUMIVELs
+                          where (c.CONTRATO_PAPEL != true && db.CONSUMIVEL_EQUIPAMENTO.Any(ce => ce.CONSUMIVEL_ID == c.CONSUMIVEL_ID && ce.EQUIPAMENTO_ID == idEquipamento))
+                                || (papel && c.CONTRATO_PAPEL == true)
+                          select new CONSUMIVEL_RELATORIO
+                          {
+                              CONSUMIVEL_ID = c.CONSUMIVEL_ID,
+                              CONSUMIVEL_DESCRICAO = c.CONSUMIVEL_DESCRICAO,
+                              TIPO_CONSUMIVEL_ID = c.TIPO_CONSUMIVEL_ID,
+                              CONSUMIVEL_PARTNUMBER = c.CONSUMIVEL_PART_NUMBER,
+                              CONSUMIVEL_RENDIMENTO = c.CONSUMIVEL_RENDIMENTO,
+                              TIPO_TONER_ID = c.TIPO_TONER_ID,
+                              DATA_ULTIMO_PEDIDO = db.SOLICITACAO_CONSUMIVEL.Where(s => s.CONSUMIVEL_ID == c.CONSUMIVEL_ID && s.INVENTARIO_ID == idInventario)
+                                                                           .Max(s => (System.DateTime?)s.SOLICITACAO_CONSUMIVEL_DATA_SOLICITACAO),
+                              PROTOCOLO_ID = db.SOLICITACAO_CONSUMIVEL.Where(s => s.CONSUMIVEL_ID == c.CONSUMIVEL_ID && s.INVENTARIO_ID == idInventario)
+                                                                     .Max(s => (int?)s.SOLICITACAO_CONSUMIVEL_ID)
+                          };
+
+                return sql.OrderBy(p => p.CONSUMIVEL_DESCRICAO).ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Supplies linked to the contracts of the project.
+        /// </summary>
+        public List<CONSUMIVEL> obterConsumiveisProjeto(int idProjeto)
+        {
+            try
+            {
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                var sql = (from c in db.CONSUMIVELs
+                           join cc in db.CONTRATO_CONSUMIVEL on c.CONSUMIVEL_ID equals cc.CONSUMIVEL_ID
+                           join ct in db.CONTRATO on cc.CONTRATO_ID equals ct.CONTRATO_ID
+                           where ct.PROJETO_ID == idProjeto
+                           select c).Distinct();
+
+                return sql.ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Supplies of the devices in the active queues of the location. ItemManutencao picks the
+        /// maintenance parts (type 3); otherwise every other type.
+        /// </summary>
+        public List<CONSUMIVEL> obterListaConsumiveisLocal(int idLocal, bool ItemManutencao)
+        {
+            try
+            {
+                LORNEVIKEntities db = new LORNEVIKEntities();
+                var sql = (from f in db.FILA
+                           join i in db.IMPRESSORAs on f.IMPRESSORA_ID equals i.IMPRESSORA_ID
+                           join ce in db.CONSUMIVEL_EQUIPAMENTO on i.INVENTARIO.EQUIPAMENTO_ID equals ce.EQUIPAMENTO_ID
+                           join c in db.CONSUMIVELs on ce.CONSUMIVEL_ID equals c.CONSUMIVEL_ID
+                           where f.LOCAL_ID == idLocal && f.FILA_ATIVO == true
+                                 && ((ItemManutencao && c.TIPO_CONSUMIVEL_ID == 3) || (!ItemManutencao && c.TIPO_CONSUMIVEL_ID != 3))
+                           select c).Distinct();
+
+                return sql.ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
     }
 }

@@ -100,5 +100,22 @@ namespace WELMERA.Consumivel
             catch { return null; }
         }
 
+        public ESTOQUE_CLIENTE obterEstoqueConsumivel(int idLocal, int idImpressora, int idTipoToner)
+        {
+            try
+            {
+                LORNEVIKEntities bd = new LORNEVIKEntities();
+
+                // The stock of the location for the printer's supply of this toner type.
+                ESTOQUE_CLIENTE objEstoque = (from e in bd.ESTOQUE_CLIENTE
+                                              join ce in bd.CONSUMIVEL_EQUIPAMENTO on e.CONSUMIVEL_ID equals ce.CONSUMIVEL_ID
+                                              join i in bd.IMPRESSORAs on ce.EQUIPAMENTO_ID equals i.INVENTARIO.EQUIPAMENTO_ID
+                                              where e.LOCAL_ID == idLocal && i.IMPRESSORA_ID == idImpressora
+                                                    && e.CONSUMIVEL.TIPO_TONER_ID == idTipoToner
+                                              select e).FirstOrDefault();
+                return objEstoque;
+            }
+            catch { return null; }
+        }
     }
 }

@@ -1,5 +1,6 @@
 using BraraDor;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -261,6 +262,63 @@ namespace WELMERA.Equipamento
             catch (Exception) {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Active equipment of the contracts the user is linked to (USUARIO_PROJETO).
+        /// </summary>
+        public List<EQUIPAMENTO> ObterListaEquipamentoContratoUsuario(int idUsuario)
+        {
+            try
+            {
+                LORNEVIKEntities dbLornevik = new LORNEVIKEntities();
+                return (from p in dbLornevik.EQUIPAMENTO
+                        join te in dbLornevik.TIPO_EQUIPAMENTO on p.EQUIPAMENTO_ID equals te.EQUIPAMENTO_ID
+                        join up in dbLornevik.USUARIO_PROJETO on te.CONTRATO_ID equals up.CONTRATO_ID
+                        where p.EQUIPAMENTO_ATIVO == true &&
+                               up.USUARIO_ID == idUsuario
+                        select p).Distinct().ToList().OrderBy(p => p.EQUIPAMENTO_DESCRICAO).ToList();
+            }
+            catch (Exception) { return null; }
+        }
+
+        /// <summary>
+        /// The print type and paper size pairs of the equipment, each with the active price per
+        /// thousand and volume of the contract's equipment type (0 and null when it has none).
+        /// </summary>
+        public IList ObterListaEquipamentoTipoDescricao(int idEquipamento, int? idContrato, int idTipoEquipamento)
+        {
+            try
+            {
+                LORNEVIKEntities dbLornevik = new LORNEVIKEntities();
+                var linhas = (from e in dbLornevik.EQUIPAMENTO_TIPO_IMPRESSAO_TAMANHO_PAPEL
+                              join eq in dbLornevik.EQUIPAMENTO on e.EQUIPAMENTO_ID equals eq.EQUIPAMENTO_ID
+                              join ti in dbLornevik.TIPO_IMPRESSAO on e.TIPO_IMPRESSAO_ID equals ti.TIPO_IMPRESSAO_ID
+                              join tp in dbLornevik.TAMANHO_PAPEL on e.TAMANHO_PAPEL_ID equals tp.TAMANHO_PAPEL_ID
+                              where e.EQUIPAMENTO_ID == idEquipamento
+                              let valores = dbLornevik.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.Where(v => v.TIPO_EQUIPAMENTO_ID == idTipoEquipamento
+                                                  && (idContrato == null || v.TIPO_EQUIPAMENTO.CONTRATO_ID == idContrato)
+                                                  && v.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_ATIVO == true
+                                                  && v.TIPO_IMPRESSAO_ID == e.TIPO_IMPRESSAO_ID
+                                                  && v.TAMANHO_PAPEL_ID == e.TAMANHO_PAPEL_ID)
+                              select new
+                              {
+                                  eq.EQUIPAMENTO_DESCRICAO,
+                                  e.EQUIPAMENTO_ID,
+                                  ti.TIPO_IMPRESSAO_DESCRICAO,
+                                  e.TIPO_IMPRESSAO_ID,
+                                  tp.TAMANHO_PAPEL_DESCRICAO,
+                                  e.TAMANHO_PAPEL_ID,
+                                  Valor = valores.Max(v => (decimal?)v.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_VALOR_MILHEIRO),
+                                  Volume = valores.Max(v => v.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_VOLUME)
+                              }).ToList();
+
+                return linhas.OrderBy(l => l.TIPO_IMPRESSAO_ID).ThenBy(l => l.TAMANHO_PAPEL_ID)
+                    .Select(l => new EQUIPAMENTO_TIPO_IMPRESSAO_TAMANHO_PAPEL_DESCRICAO(l.EQUIPAMENTO_DESCRICAO, l.EQUIPAMENTO_ID,
+                        l.TIPO_IMPRESSAO_DESCRICAO, l.TIPO_IMPRESSAO_ID, l.TAMANHO_PAPEL_DESCRICAO, l.TAMANHO_PAPEL_ID, l.Valor ?? 0, l.Volume))
+                    .ToList();
+            }
+            catch (Exception) { return null; }
         }
     }
 }

@@ -819,6 +819,379 @@ namespace WELMERA.Faturamento
             }
         }
 
+        /// <summary>
+        /// Print rows of the period. idLocal keeps the rows whose rental row's queue is at that
+        /// site; idUsuario keeps the rows of the groups the user sees in USUARIO_PROJETO for the
+        /// period's contract (a row with no group there covers the whole contract). A null
+        /// argument filters nothing.
+        /// </summary>
+        public List<FATURAMENTO_IMPRESSAO> obterFaturamentoImpressao(int idFaturamento, int? idLocal = null, int? idUsuario = null)
+        {
+            try
+            {
+                LORNEVIKEntities objEntities = new LORNEVIKEntities();
+                return linhasFaturamento(objEntities, idFaturamento, idLocal, idUsuario).ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Printers with print rows selected as in obterFaturamentoImpressao, each once, ordered
+        /// by the site name and id of the queue they were billed under, so the printers of one
+        /// queue (including a swapped-out one whose FILA_ID is now null) come together.
+        /// </summary>
+        public List<IMPRESSORA> obterImpressoraFaturamento(int idFaturamento, int? idLocal = null, int? idUsuario = null)
+        {
+            try
+            {
+                LORNEVIKEntities objEntities = new LORNEVIKEntities();
+                var lista = (from p in linhasFaturamento(objEntities, idFaturamento, idLocal, idUsuario)
+                             orderby p.FATURAMENTO_LOCACAO.FILA.LOCAL.LOCAL_NOME, p.FATURAMENTO_LOCACAO.FILA_ID, p.IMPRESSORA_ID
+                             select p.IMPRESSORA).ToList();
+                // The context returns one instance per printer, so Distinct keeps the first place
+                // of each.
+                return lista.Distinct().ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        private IQueryable<FATURAMENTO_IMPRESSAO> linhasFaturamento(LORNEVIKEntities objEntities, int idFaturamento, int? idLocal, int? idUsuario)
+        {
+            return objEntities.FATURAMENTO_IMPRESSAO.Where(p => p.FATURAMENTO_ID == idFaturamento
+                && (idLocal == null || p.FATURAMENTO_LOCACAO.FILA.LOCAL_ID == idLocal)
+                && (idUsuario == null || objEntities.USUARIO_PROJETO.Any(up => up.USUARIO_ID == idUsuario && up.CONTRATO_ID == p.FATURAMENTO.CONTRATO_ID
+                    && (up.AGRUPAMENTO_ID == null || up.AGRUPAMENTO_ID == p.FATURAMENTO_LOCACAO.FILA.LOCAL.AGRUPAMENTO_ID))));
+        }
+
+        #endregion
+
+        #region RELATÓRIOS
+
+        /// <summary>
+        /// Forecast for the running period: one row per active printer on an active queue of the
+        /// contract in the project, for counter type tipo (1 general, 3 colour), priced with the A4
+        /// rate of the same print type id. The start is the position recorded in idFaturamento,
+        /// or the printer's first reading when there is none; the end is its latest reading.
+        /// Printers with no reading of that type are left out.
+        /// </summary>
+        public List<BraraDor.RELATORIO_FATURAMENTO> PrevisaoFaturamento(int idContrato, int? idFaturamento, int idProjeto, int tipo)
+        {
+            try
+            {
+                LORNEVIKEntities objEntities = new LORNEVIKEntities();
+                var impressoras = (from i in objEntities.IMPRESSORAs
+                                   where i.IMPRESSORA_ATIVA == true && i.FILA.FILA_ATIVO == true && i.FILA.TIPO_EQUIPAMENTO.CONTRATO_ID == idContrato && i.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID == idProjeto
+                                   orderby i.FILA.LOCAL.LOCAL_NOME, i.FILA_ID
+                                   select new
+                                   {
+                                       i.IMPRESSORA_ID,
+                                       i.IMPRESSORA_IP,
+                                       i.INVENTARIO.INVENTARIO_SERIAL,
+                                       i.INVENTARIO.EQUIPAMENTO_ID,
+                                       i.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO,
+                                       FILA_ID = i.FILA.FILA_ID,
+                                       i.FILA.FILA_NOME,
+                                       i.FILA.LOCAL_ID,
+                                       i.FILA.LOCAL.LOCAL_NOME,
+                                       i.FILA.LOCAL.AGRUPAMENTO_ID,
+                                       i.FILA.LOCAL.AGRUPAMENTO.AGRUPAMENTO_DESCRICAO,
+                                       i.FILA.TIPO_EQUIPAMENTO_ID,
+                                       i.FILA.TIPO_EQUIPAMENTO.TIPO_EQUIPAMENTO_NOME,
+                                       i.FILA.TIPO_EQUIPAMENTO.CONTRATO.CONTRATO_NUMERO
+                                   }).ToList();
+                List<int> tipos = impressoras.Select(i => i.TIPO_EQUIPAMENTO_ID).Distinct().ToList();
+                var valores = objEntities.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.Where(v => tipos.Contains(v.TIPO_EQUIPAMENTO_ID) && v.TAMANHO_PAPEL_ID == 1 && v.TIPO_IMPRESSAO_ID == tipo && v.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_ATIVO == true).ToList();
+                var locacoes = objEntities.TIPO_EQUIPAMENTO_LOCACAO.Where(l => tipos.Contains(l.TIPO_EQUIPAMENTO_ID) && l.TIPO_EQUIPAMENTO_LOCACAO_ATIVO == true).ToList();
+
+                List<BraraDor.RELATORIO_FATURAMENTO> lista = new List<BraraDor.RELATORIO_FATURAMENTO>();
+                foreach (var imp in impressoras)
+                {
+                    CONTADOR_FISICO ultimo = objEntities.CONTADOR_FISICO.Where(c => c.IMPRESSORA_ID == imp.IMPRESSORA_ID && c.TIPO_CONTADOR_ID == tipo && c.CONTADOR_FISICO_DATA != null && c.CONTADOR_FISICO_QUANTIDADE != null).OrderByDescending(c => c.CONTADOR_FISICO_DATA).FirstOrDefault();
+                    if (ultimo == null)
+                        continue;
+                    FATURAMENTO_COTADOR_FISICO_POSICAO posicao = null;
+                    if (idFaturamento != null)
+                        posicao = objEntities.FATURAMENTO_COTADOR_FISICO_POSICAO.Where(c => c.FATURAMENTO_ID == idFaturamento && c.IMPRESSORA_ID == imp.IMPRESSORA_ID && c.TIPO_CONTADOR_ID == tipo).FirstOrDefault();
+                    long inicial;
+                    if (posicao != null)
+                        inicial = posicao.FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE;
+                    else
+                        inicial = (long)objEntities.CONTADOR_FISICO.Where(c => c.IMPRESSORA_ID == imp.IMPRESSORA_ID && c.TIPO_CONTADOR_ID == tipo && c.CONTADOR_FISICO_DATA != null && c.CONTADOR_FISICO_QUANTIDADE != null).OrderBy(c => c.CONTADOR_FISICO_DATA).FirstOrDefault().CONTADOR_FISICO_QUANTIDADE;
+                    var valor = valores.Where(v => v.TIPO_EQUIPAMENTO_ID == imp.TIPO_EQUIPAMENTO_ID).FirstOrDefault();
+                    var locacao = locacoes.Where(l => l.TIPO_EQUIPAMENTO_ID == imp.TIPO_EQUIPAMENTO_ID).FirstOrDefault();
+                    decimal valorMI = valor != null ? valor.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_VALOR_MILHEIRO : 0;
+                    long paginas = (long)ultimo.CONTADOR_FISICO_QUANTIDADE - inicial;
+
+                    BraraDor.RELATORIO_FATURAMENTO rel = new BraraDor.RELATORIO_FATURAMENTO();
+                    rel.idContrato = idContrato;
+                    rel.Contrato = imp.CONTRATO_NUMERO;
+                    rel.idAgrupamento = imp.AGRUPAMENTO_ID;
+                    rel.Agrupamento = imp.AGRUPAMENTO_DESCRICAO;
+                    rel.idLocal = imp.LOCAL_ID;
+                    rel.Local = imp.LOCAL_NOME;
+                    rel.idFila = imp.FILA_ID;
+                    rel.Fila = imp.FILA_NOME;
+                    rel.valorFila = locacao != null ? locacao.TIPO_EQUIPAMENTO_LOCACAO_VALOR_MENSAL ?? 0 : 0;
+                    rel.idImpressora = imp.IMPRESSORA_ID;
+                    rel.Serial = imp.INVENTARIO_SERIAL;
+                    rel.IP = imp.IMPRESSORA_IP;
+                    rel.idEquipamento = imp.EQUIPAMENTO_ID;
+                    rel.Equipamento = imp.EQUIPAMENTO_DESCRICAO;
+                    rel.idTipoEquipamento = imp.TIPO_EQUIPAMENTO_ID;
+                    rel.TipoEquipamento = imp.TIPO_EQUIPAMENTO_NOME;
+                    rel.ContadorInicial = inicial;
+                    rel.ContadorFinal = (long)ultimo.CONTADOR_FISICO_QUANTIDADE;
+                    rel.dtContadorFinal = ultimo.CONTADOR_FISICO_DATA;
+                    rel.paginas = paginas;
+                    rel.valorMI = valorMI;
+                    rel.valorUnitario = valorMI / 1000;
+                    rel.valorTotal = valorMI / 1000 * paginas;
+                    lista.Add(rel);
+                }
+                return lista;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// One anonymous row per print row of the period, ordered by site and queue: group, site,
+        /// queue, serial, equipment, paper size, print type, counters, pages, unit price, value and
+        /// the rental days and value of its queue.
+        /// </summary>
+        public System.Collections.IList ObtemRelatorioFaturamento(int idFaturamento)
+        {
+            try
+            {
+                LORNEVIKEntities objEntities = new LORNEVIKEntities();
+                var lista = (from p in objEntities.FATURAMENTO_IMPRESSAO
+                             where p.FATURAMENTO_ID == idFaturamento
+                             orderby p.FATURAMENTO_LOCACAO.FILA.LOCAL.LOCAL_NOME, p.FATURAMENTO_LOCACAO.FILA_ID, p.IMPRESSORA_ID
+                             select new
+                             {
+                                 AGRUPAMENTO = p.FATURAMENTO_LOCACAO.FILA.LOCAL.AGRUPAMENTO.AGRUPAMENTO_DESCRICAO,
+                                 LOCAL = p.FATURAMENTO_LOCACAO.FILA.LOCAL.LOCAL_NOME,
+                                 FILA = p.FATURAMENTO_LOCACAO.FILA.FILA_NOME,
+                                 SERIAL = p.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL,
+                                 EQUIPAMENTO = p.IMPRESSORA.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO,
+                                 TAMANHO_PAPEL = p.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL.TAMANHO_PAPEL_DESCRICAO,
+                                 TIPO_IMPRESSAO = p.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO.TIPO_IMPRESSAO_DESCRICAO,
+                                 CONTADOR_INICIAL = p.FATURAMENTO_IMPRESSAO_CONTADOR_INICIAL,
+                                 CONTADOR_FINAL = p.FATURAMENTO_IMPRESSAO_CONTADOR_FINAL,
+                                 QUANTIDADE = p.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE,
+                                 VALOR_UNITARIO = p.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO,
+                                 VALOR = p.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE * p.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO,
+                                 DIAS_LOCACAO = p.FATURAMENTO_LOCACAO.FATURAMENTO_LOCACAO_DIAS,
+                                 VALOR_LOCACAO = p.FATURAMENTO_LOCACAO.FATURAMENTO_LOCACAO_VALOR
+                             }).ToList();
+                return lista;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// One row per printer and queue billed in the period (see montarRelatorio); idLocal keeps
+        /// one site, as in obterFaturamentoImpressao.
+        /// </summary>
+        public List<BraraDor.RELATORIO_FATURAMENTO> ObtemRelatorioFaturamentoFinal(int idFaturamento, int? idLocal)
+        {
+            try
+            {
+                LORNEVIKEntities objEntities = new LORNEVIKEntities();
+                return montarRelatorio(objEntities, linhasFaturamento(objEntities, idFaturamento, idLocal, null));
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Same rows as ObtemRelatorioFaturamentoFinal, limited to what idUsuario sees as in
+        /// obterFaturamentoImpressao; the rows of one queue are consecutive.
+        /// </summary>
+        public List<BraraDor.RELATORIO_FATURAMENTO> ObtemRelatorioFaturamentoDetalhado(int idFaturamento, int? idUsuario)
+        {
+            try
+            {
+                LORNEVIKEntities objEntities = new LORNEVIKEntities();
+                return montarRelatorio(objEntities, linhasFaturamento(objEntities, idFaturamento, null, idUsuario));
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The rows of one printer in every active period that billed it.
+        /// </summary>
+        public List<BraraDor.RELATORIO_FATURAMENTO> ObtemRelatorioFaturamentoDetalhadoImp(int idImpressora)
+        {
+            try
+            {
+                LORNEVIKEntities objEntities = new LORNEVIKEntities();
+                return montarRelatorio(objEntities, objEntities.FATURAMENTO_IMPRESSAO.Where(p => p.IMPRESSORA_ID == idImpressora && p.FATURAMENTO.FATURAMENTO_ATIVO == true));
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Totals of the period per equipment type of the billed queues: queues billed, rental
+        /// value, pages and print value.
+        /// </summary>
+        public List<BraraDor.RESUMO_FATURAMENTO> obterResumoFaturamento(int idFaturamento)
+        {
+            try
+            {
+                LORNEVIKEntities objEntities = new LORNEVIKEntities();
+                var locacoes = (from l in objEntities.FATURAMENTO_LOCACAO
+                                where l.FATURAMENTO_ID == idFaturamento
+                                select new { l.FILA.TIPO_EQUIPAMENTO_ID, l.FILA.TIPO_EQUIPAMENTO.TIPO_EQUIPAMENTO_NOME, l.FATURAMENTO_LOCACAO_VALOR }).ToList();
+                var impressoes = (from p in objEntities.FATURAMENTO_IMPRESSAO
+                                  where p.FATURAMENTO_ID == idFaturamento
+                                  select new { p.FATURAMENTO_LOCACAO.FILA.TIPO_EQUIPAMENTO_ID, p.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE, p.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO }).ToList();
+                return (from l in locacoes
+                        group l by new { l.TIPO_EQUIPAMENTO_ID, l.TIPO_EQUIPAMENTO_NOME } into g
+                        orderby g.Key.TIPO_EQUIPAMENTO_NOME
+                        select new BraraDor.RESUMO_FATURAMENTO(g.Key.TIPO_EQUIPAMENTO_NOME, g.Count(), g.Sum(l => l.FATURAMENTO_LOCACAO_VALOR),
+                            impressoes.Where(p => p.TIPO_EQUIPAMENTO_ID == g.Key.TIPO_EQUIPAMENTO_ID).Sum(p => p.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE),
+                            impressoes.Where(p => p.TIPO_EQUIPAMENTO_ID == g.Key.TIPO_EQUIPAMENTO_ID).Sum(p => p.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE * p.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO))).ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Builds one report row per period, queue and printer from the given print rows, ordered
+        /// by site, queue and printer. Counters come from the print rows (lowest start, highest
+        /// end); quantities, unit prices and values per paper size (1 A4, 2 A3) and print type
+        /// (1/2 mono, 3/4 colour); valorMI and valorTotal are the print value; ValorEquipamento is
+        /// the monthly rental of the queue's equipment type and valorFila, DiasLocacao the rental
+        /// row; valorOutros the accessories of the queue; the colour end counter and the end date
+        /// come from the period's positions (type 3 and type 1, the date falling back to the
+        /// period end), and the start date is the period start.
+        /// </summary>
+        private List<BraraDor.RELATORIO_FATURAMENTO> montarRelatorio(LORNEVIKEntities objEntities, IQueryable<FATURAMENTO_IMPRESSAO> linhas)
+        {
+            var dados = (from p in linhas
+                         select new
+                         {
+                             p.FATURAMENTO_ID,
+                             p.FATURAMENTO.FATURAMENTO_DATA_INICIAL,
+                             p.FATURAMENTO.FATURAMENTO_DATA_FINAL,
+                             p.FATURAMENTO.CONTRATO_ID,
+                             p.FATURAMENTO.CONTRATO.CONTRATO_NUMERO,
+                             p.FATURAMENTO_LOCACAO_ID,
+                             p.FATURAMENTO_LOCACAO.FATURAMENTO_LOCACAO_DIAS,
+                             p.FATURAMENTO_LOCACAO.FATURAMENTO_LOCACAO_VALOR,
+                             p.FATURAMENTO_LOCACAO.FILA_ID,
+                             p.FATURAMENTO_LOCACAO.FILA.FILA_NOME,
+                             p.FATURAMENTO_LOCACAO.FILA.LOCAL_ID,
+                             p.FATURAMENTO_LOCACAO.FILA.LOCAL.LOCAL_NOME,
+                             p.FATURAMENTO_LOCACAO.FILA.LOCAL.LOCAL_ENDERECO,
+                             p.FATURAMENTO_LOCACAO.FILA.LOCAL.AGRUPAMENTO_ID,
+                             p.FATURAMENTO_LOCACAO.FILA.LOCAL.AGRUPAMENTO.AGRUPAMENTO_DESCRICAO,
+                             p.FATURAMENTO_LOCACAO.FILA.TIPO_EQUIPAMENTO_ID,
+                             p.FATURAMENTO_LOCACAO.FILA.TIPO_EQUIPAMENTO.TIPO_EQUIPAMENTO_NOME,
+                             CENTRO_CUSTO = p.FATURAMENTO_LOCACAO.FILA.CENTRO_CUSTO_CLIENTE.CENTRO_CUSTO_CLIENTE_NOME,
+                             p.IMPRESSORA_ID,
+                             p.IMPRESSORA.IMPRESSORA_IP,
+                             p.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL,
+                             p.IMPRESSORA.INVENTARIO.EQUIPAMENTO_ID,
+                             p.IMPRESSORA.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO,
+                             p.IMPRESSORA.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_COLORIDO,
+                             p.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID,
+                             p.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID,
+                             p.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO,
+                             p.FATURAMENTO_IMPRESSAO_CONTADOR_INICIAL,
+                             p.FATURAMENTO_IMPRESSAO_CONTADOR_FINAL,
+                             p.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE
+                         }).ToList();
+
+            List<int> faturamentos = dados.Select(d => d.FATURAMENTO_ID).Distinct().ToList();
+            List<int> impressoras = dados.Select(d => d.IMPRESSORA_ID).Distinct().ToList();
+            List<int> tipos = dados.Select(d => d.TIPO_EQUIPAMENTO_ID).Distinct().ToList();
+            var posicoes = objEntities.FATURAMENTO_COTADOR_FISICO_POSICAO.Where(c => faturamentos.Contains(c.FATURAMENTO_ID) && impressoras.Contains(c.IMPRESSORA_ID) && (c.TIPO_CONTADOR_ID == 1 || c.TIPO_CONTADOR_ID == 3)).ToList();
+            var acessorios = objEntities.FATURAMENTO_ACESSORIO.Where(a => faturamentos.Contains(a.FATURAMENTO_ID)).ToList();
+            var locacoes = objEntities.TIPO_EQUIPAMENTO_LOCACAO.Where(l => tipos.Contains(l.TIPO_EQUIPAMENTO_ID) && l.TIPO_EQUIPAMENTO_LOCACAO_ATIVO == true).ToList();
+
+            List<BraraDor.RELATORIO_FATURAMENTO> lista = new List<BraraDor.RELATORIO_FATURAMENTO>();
+            foreach (var g in dados.GroupBy(d => new { d.FATURAMENTO_ID, d.FATURAMENTO_LOCACAO_ID, d.IMPRESSORA_ID }).OrderBy(g => g.First().LOCAL_NOME).ThenBy(g => g.First().FILA_ID).ThenBy(g => g.Key.IMPRESSORA_ID).ThenBy(g => g.First().FATURAMENTO_DATA_INICIAL))
+            {
+                var d = g.First();
+                var monoA4 = g.Where(l => l.TAMANHO_PAPEL_ID == 1 && (l.TIPO_IMPRESSAO_ID == 1 || l.TIPO_IMPRESSAO_ID == 2)).ToList();
+                var colorA4 = g.Where(l => l.TAMANHO_PAPEL_ID == 1 && (l.TIPO_IMPRESSAO_ID == 3 || l.TIPO_IMPRESSAO_ID == 4)).ToList();
+                var monoA3 = g.Where(l => l.TAMANHO_PAPEL_ID == 2 && (l.TIPO_IMPRESSAO_ID == 1 || l.TIPO_IMPRESSAO_ID == 2)).ToList();
+                var colorA3 = g.Where(l => l.TAMANHO_PAPEL_ID == 2 && (l.TIPO_IMPRESSAO_ID == 3 || l.TIPO_IMPRESSAO_ID == 4)).ToList();
+                var posGeral = posicoes.Where(c => c.FATURAMENTO_ID == d.FATURAMENTO_ID && c.IMPRESSORA_ID == d.IMPRESSORA_ID && c.TIPO_CONTADOR_ID == 1).FirstOrDefault();
+                var posColor = posicoes.Where(c => c.FATURAMENTO_ID == d.FATURAMENTO_ID && c.IMPRESSORA_ID == d.IMPRESSORA_ID && c.TIPO_CONTADOR_ID == 3).FirstOrDefault();
+                var locacao = locacoes.Where(l => l.TIPO_EQUIPAMENTO_ID == d.TIPO_EQUIPAMENTO_ID).FirstOrDefault();
+
+                BraraDor.RELATORIO_FATURAMENTO rel = new BraraDor.RELATORIO_FATURAMENTO();
+                rel.idContrato = d.CONTRATO_ID ?? 0;
+                rel.Contrato = d.CONTRATO_NUMERO;
+                rel.idAgrupamento = d.AGRUPAMENTO_ID;
+                rel.Agrupamento = d.AGRUPAMENTO_DESCRICAO;
+                rel.idLocal = d.LOCAL_ID;
+                rel.Local = d.LOCAL_NOME;
+                rel.Local_endereco = d.LOCAL_ENDERECO;
+                rel.idFila = d.FILA_ID;
+                rel.Fila = d.FILA_NOME;
+                rel.CentroCusto = d.CENTRO_CUSTO;
+                rel.idTipoEquipamento = d.TIPO_EQUIPAMENTO_ID;
+                rel.TipoEquipamento = d.TIPO_EQUIPAMENTO_NOME;
+                rel.idImpressora = d.IMPRESSORA_ID;
+                rel.Serial = d.INVENTARIO_SERIAL;
+                rel.IP = d.IMPRESSORA_IP;
+                rel.idEquipamento = d.EQUIPAMENTO_ID;
+                rel.Equipamento = d.EQUIPAMENTO_DESCRICAO;
+                rel.EquipamentoColorido = d.EQUIPAMENTO_COLORIDO;
+                rel.ContadorInicial = g.Min(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_INICIAL);
+                rel.ContadorFinal = g.Max(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_FINAL);
+                rel.paginas = g.Sum(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE);
+                rel.QtdeMono = monoA4.Sum(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE);
+                rel.QtdeColor = colorA4.Sum(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE);
+                rel.QtdeMonoA3 = monoA3.Sum(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE);
+                rel.QtdeColorA3 = colorA3.Sum(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE);
+                rel.valorUnitario = monoA4.Select(l => l.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO).FirstOrDefault();
+                rel.valorUnitarioColor = colorA4.Select(l => l.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO).FirstOrDefault();
+                rel.valorUnitarioA3 = monoA3.Select(l => l.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO).FirstOrDefault();
+                rel.valorUnitarioColorA3 = colorA3.Select(l => l.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO).FirstOrDefault();
+                rel.valorMIMono = monoA4.Sum(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE * l.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO);
+                rel.valorMIColor = colorA4.Sum(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE * l.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO);
+                rel.valorMIMonoA3 = monoA3.Sum(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE * l.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO);
+                rel.valorMIColorA3 = colorA3.Sum(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE * l.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO);
+                rel.valorMI = g.Sum(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE * l.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO);
+                rel.valorTotal = rel.valorMI;
+                rel.ValorEquipamento = locacao != null ? locacao.TIPO_EQUIPAMENTO_LOCACAO_VALOR_MENSAL ?? 0 : 0;
+                rel.valorFila = d.FATURAMENTO_LOCACAO_VALOR;
+                rel.DiasLocacao = d.FATURAMENTO_LOCACAO_DIAS;
+                rel.valorOutros = acessorios.Where(a => a.FATURAMENTO_ID == d.FATURAMENTO_ID && a.FILA_ID == d.FILA_ID).Sum(a => a.FATURAMENTO_ACESSORIO_VALOR);
+                rel.ContadorColorFinal = posColor != null ? (long?)posColor.FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE : null;
+                rel.dtContadorInicial = d.FATURAMENTO_DATA_INICIAL;
+                rel.dtContadorFinal = posGeral != null && posGeral.FATURAMENTO_COTADOR_FISICO_POSICAO_DATA_BILHETAGEM != null ? posGeral.FATURAMENTO_COTADOR_FISICO_POSICAO_DATA_BILHETAGEM : d.FATURAMENTO_DATA_FINAL;
+                lista.Add(rel);
+            }
+            return lista;
+        }
+
         #endregion
 
         /// <summary>

@@ -97,6 +97,18 @@ namespace WELMERA.Faturamento
         }
 
 
+        public System.Collections.IList ObtemImpressoesCobradas(int idFaturamentoLoc)
+        {
+            try
+            {
+                LORNEVIKEntities lornevik = new LORNEVIKEntities();
+                // The print rows charged under one rental row of a run.
+                List<FATURAMENTO_IMPRESSAO> lista = lornevik.FATURAMENTO_IMPRESSAO.Where(fatimp => fatimp.FATURAMENTO_LOCACAO_ID == idFaturamentoLoc).ToList();
+                return lista;
+            }
+            catch { return null; }
+        }
+
         public List<INVENTARIO> obterInventarioFaturamento(int idFaturamento)
         {
             try

@@ -73,6 +73,36 @@ namespace WELMERA.Faturamento
             }
         }
 
+        public FATURAMENTO_LOCACAO ObterFaturamentoLocacao(string serial, int idFaturamento)
+        {
+            try
+            {
+                LORNEVIKEntities lornevik = new LORNEVIKEntities();
+                // The queue is found by its printer's inventory serial, as in
+                // FaturamentoAprovacaoDAO.ObterFaturamentoFilaAprovacao.
+                return lornevik.FATURAMENTO_LOCACAO.Where(fatloc => fatloc.FILA.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL == serial && fatloc.FATURAMENTO_ID == idFaturamento).FirstOrDefault();
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public List<FILA> ObtemFilaSemAprovador(int idFaturamento)
+        {
+            try
+            {
+                LORNEVIKEntities lornevik = new LORNEVIKEntities();
+                // Queues billed in the run with no user linked in FILA_APROVACAO.
+                List<FILA> lista = lornevik.FATURAMENTO_LOCACAO.Where(fatLoc => fatLoc.FATURAMENTO_ID == idFaturamento && !fatLoc.FILA.FILA_APROVACAO.Any()).Select(fatLoc => fatLoc.FILA).Distinct().ToList();
+                return lista;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
         public List<FATURAMENTO_LOCACAO> ObtemListaFatLocacao(int idFaturamento, int? idAgrupamento)
         {
             try

@@ -322,6 +322,232 @@ namespace WELMERA.Fila
                 return null;
             }
         }
+        /// <summary>
+        /// The active queue whose active printer has this serial; null when none.
+        /// </summary>
+        public FILA obterFila(string serial)
+        {
+            try
+            {
+                LORNEVIKEntities DB = new LORNEVIKEntities();
+                var busca = DB.FILA.Where(p => p.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL == serial && p.FILA_ATIVO == true && p.IMPRESSORA.IMPRESSORA_ATIVA == true).FirstOrDefault();
+                return busca;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The queue of the printer with this serial that was billed in idFaturamento; when several
+        /// printers match, the highest printer id wins.
+        /// </summary>
+        public FILA obterFila(string serial, int idFaturamento)
+        {
+            try
+            {
+                LORNEVIKEntities DB = new LORNEVIKEntities();
+                var busca = (from fi in DB.FATURAMENTO_IMPRESSAO
+                             where fi.FATURAMENTO_ID == idFaturamento
+                                   && fi.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL == serial
+                                   && fi.IMPRESSORA.FILA_ID != null
+                             orderby fi.IMPRESSORA_ID descending
+                             select fi.IMPRESSORA.FILA).FirstOrDefault();
+                return busca;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        // Filtros comuns de obterFilas e obterFilasComAprovacao; um argumento null não filtra.
+        private IQueryable<FILA> filtrarFilas(LORNEVIKEntities DB, int? idContrato, int? idTipoEquipamento, int? idCliente, int? idProjeto, int? idAgrupamento, int? idEquipamento, int? idLocal, bool? bRede)
+        {
+            return DB.FILA.Where(p => p.FILA_ATIVO == true
+                && (idContrato == null || p.TIPO_EQUIPAMENTO.CONTRATO_ID == idContrato)
+                && (idTipoEquipamento == null || p.TIPO_EQUIPAMENTO_ID == idTipoEquipamento)
+                && (idCliente == null || p.LOCAL.AGRUPAMENTO.PROJETO.CLIENTE_ID == idCliente)
+                && (idProjeto == null || p.LOCAL.AGRUPAMENTO.PROJETO_ID == idProjeto)
+                && (idAgrupamento == null || p.LOCAL.AGRUPAMENTO_ID == idAgrupamento)
+                && (idEquipamento == null || p.TIPO_EQUIPAMENTO.EQUIPAMENTO_ID == idEquipamento)
+                && (idLocal == null || p.LOCAL_ID == idLocal)
+                && (bRede == null || p.IMPRESSORA.IMPRESSORA_REDE == bRede));
+        }
+
+        public List<FILA> obterFilas(int? idContrato, int? idTipoEquipamento, int? idCliente, int? idProjeto, int? idAgrupamento, int? idEquipamento, int? idLocal, bool? bRede)
+        {
+            try
+            {
+                LORNEVIKEntities DB = new LORNEVIKEntities();
+                var filas = filtrarFilas(DB, idContrato, idTipoEquipamento, idCliente, idProjeto, idAgrupamento, idEquipamento, idLocal, bRede).ToList();
+                return filas;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// As obterFilas, limited to the queues the user approves (FILA_APROVACAO).
+        /// </summary>
+        public List<FILA> obterFilasComAprovacao(int? idContrato, int? idTipoEquipamento, int? idCliente, int? idProjeto, int? idAgrupamento, int? idEquipamento, int? idLocal, bool? bRede, int idUsuario)
+        {
+            try
+            {
+                LORNEVIKEntities DB = new LORNEVIKEntities();
+                var filas = filtrarFilas(DB, idContrato, idTipoEquipamento, idCliente, idProjeto, idAgrupamento, idEquipamento, idLocal, bRede)
+                    .Where(p => DB.FILA_APROVACAO.Any(a => a.FILA_ID == p.FILA_ID && a.USUARIO_ID == idUsuario)).ToList();
+                return filas;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// One row per active queue and active toner of its printer (a queue whose printer has no
+        /// active toner gives one row with no toner), with the last general counter.
+        /// </summary>
+        public List<STATUS_EQUIPAMENTO> statusFila(int? idProjeto, int? idAgrupamento, int? idLocal, int? idContrato)
+        {
+            try
+            {
+                LORNEVIKEntities DB = new LORNEVIKEntities();
+                var status = from f in DB.FILA
+                             join t in DB.TONERs.Where(t => t.TONER_ATIVO == true) on f.IMPRESSORA_ID equals t.IMPRESSORA_ID into toners
+                             from t in toners.DefaultIfEmpty()
+                             where f.FILA_ATIVO == true
+                                   && (idProjeto == null || f.LOCAL.AGRUPAMENTO.PROJETO_ID == idProjeto)
+                                   && (idAgrupamento == null || f.LOCAL.AGRUPAMENTO_ID == idAgrupamento)
+                                   && (idLocal == null || f.LOCAL_ID == idLocal)
+                                   && (idContrato == null || f.TIPO_EQUIPAMENTO.CONTRATO_ID == idContrato)
+                             select new STATUS_EQUIPAMENTO
+                             {
+                                 _AGRUPAMENTO = f.LOCAL.AGRUPAMENTO.AGRUPAMENTO_DESCRICAO,
+                                 _FILA_ID = f.FILA_ID,
+                                 _FILA_NOME = f.FILA_NOME,
+                                 _IMPRESSORA_ID = f.IMPRESSORA_ID,
+                                 _IP = f.IMPRESSORA.IMPRESSORA_IP,
+                                 _EQUIPAMENTO = f.IMPRESSORA.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO,
+                                 _INVENTARIO_SERIAL = f.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL,
+                                 _TONER_ID = (int?)t.TONER_ID,
+                                 _COLOR_ID = (int?)t.TIPO_TONER_ID,
+                                 _COLOR = t.TIPO_TONER.TIPO_TONER_DESCRICAO,
+                                 _RENDIMENTO = t.TONER_RENDIMENTO_FABRICANTE,
+                                 _LOCAL_NOME = f.LOCAL.LOCAL_NOME,
+                                 _LOCAL_CODIGO = f.LOCAL.LOCAL_CODIGO,
+                                 _LOCAL_TELEFONE = f.LOCAL.LOCAL_TELEFONE,
+                                 _LOCAL_RESPONSAVEL = f.LOCAL.LOCAL_RESPONSAVEL,
+                                 _ULTIMO_CONTADOR = DB.CONTADOR_FISICO.Where(c => c.IMPRESSORA_ID == f.IMPRESSORA_ID && c.TIPO_CONTADOR_ID == 1).Max(c => (long?)c.CONTADOR_FISICO_QUANTIDADE)
+                             };
+
+                return status.OrderBy(s => s._FILA_NOME).ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Queues in place on data whose printer is active, with the last general counter read up
+        /// to data and its date. _COLOR_ID is 1 for colour devices and 0 otherwise.
+        /// </summary>
+        public List<STATUS_EQUIPAMENTO> FilasBilhetagemManual(int? idCliente, int? idProjeto, int? idAgrupamento, int? idLocal, int? idContrato, DateTime data)
+        {
+            try
+            {
+                LORNEVIKEntities DB = new LORNEVIKEntities();
+                var status = from f in DB.FILA
+                             where f.FILA_DATA_INSTALACAO <= data
+                                   && (f.FILA_DATA_RETIRADA == null || f.FILA_DATA_RETIRADA > data)
+                                   && f.IMPRESSORA.IMPRESSORA_ATIVA == true
+                                   && (idCliente == null || f.LOCAL.AGRUPAMENTO.PROJETO.CLIENTE_ID == idCliente)
+                                   && (idProjeto == null || f.LOCAL.AGRUPAMENTO.PROJETO_ID == idProjeto)
+                                   && (idAgrupamento == null || f.LOCAL.AGRUPAMENTO_ID == idAgrupamento)
+                                   && (idLocal == null || f.LOCAL_ID == idLocal)
+                                   && (idContrato == null || f.TIPO_EQUIPAMENTO.CONTRATO_ID == idContrato)
+                             select new STATUS_EQUIPAMENTO
+                             {
+                                 _AGRUPAMENTO = f.LOCAL.AGRUPAMENTO.AGRUPAMENTO_DESCRICAO,
+                                 _FILA_ID = f.FILA_ID,
+                                 _FILA_NOME = f.FILA_NOME,
+                                 _IMPRESSORA_ID = f.IMPRESSORA_ID,
+                                 _IP = f.IMPRESSORA.IMPRESSORA_IP,
+                                 _EQUIPAMENTO = f.IMPRESSORA.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO,
+                                 _INVENTARIO_SERIAL = f.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL,
+                                 _COLOR_ID = f.IMPRESSORA.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_COLORIDO ? 1 : 0,
+                                 _LOCAL_NOME = f.LOCAL.LOCAL_NOME,
+                                 _LOCAL_CODIGO = f.LOCAL.LOCAL_CODIGO,
+                                 _LOCAL_TELEFONE = f.LOCAL.LOCAL_TELEFONE,
+                                 _LOCAL_RESPONSAVEL = f.LOCAL.LOCAL_RESPONSAVEL,
+                                 _ULTIMO_CONTADOR = DB.CONTADOR_FISICO.Where(c => c.IMPRESSORA_ID == f.IMPRESSORA_ID && c.TIPO_CONTADOR_ID == 1 && c.CONTADOR_FISICO_DATA <= data).Max(c => (long?)c.CONTADOR_FISICO_QUANTIDADE),
+                                 _TONER_DATA_ULTIMA_BILHETAGEM = DB.CONTADOR_FISICO.Where(c => c.IMPRESSORA_ID == f.IMPRESSORA_ID && c.TIPO_CONTADOR_ID == 1 && c.CONTADOR_FISICO_DATA <= data).Max(c => c.CONTADOR_FISICO_DATA)
+                             };
+
+                return status.OrderBy(s => s._FILA_NOME).ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Pages of each printer in the period from its physical counters: the rise of the general
+        /// counter (type 1) and of the colour counter (type 3) between the first and last reading
+        /// in the period. Largest total first.
+        /// </summary>
+        public List<RANKING_IMPRESSAO> obterRankingImpressora(int idProjeto, int? idContrato, int? idAgrupamento, DateTime dtInicio, DateTime dtFim)
+        {
+            try
+            {
+                LORNEVIKEntities DB = new LORNEVIKEntities();
+                var ranking = from c in DB.CONTADOR_FISICO
+                              where c.IMPRESSORA.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID == idProjeto
+                                    && (idContrato == null || c.IMPRESSORA.FILA.TIPO_EQUIPAMENTO.CONTRATO_ID == idContrato)
+                                    && (idAgrupamento == null || c.IMPRESSORA.FILA.LOCAL.AGRUPAMENTO_ID == idAgrupamento)
+                                    && c.CONTADOR_FISICO_DATA >= dtInicio && c.CONTADOR_FISICO_DATA <= dtFim
+                                    && (c.TIPO_CONTADOR_ID == 1 || c.TIPO_CONTADOR_ID == 3)
+                              group c by new
+                              {
+                                  c.IMPRESSORA_ID,
+                                  c.IMPRESSORA.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO,
+                                  c.IMPRESSORA.FILA.FILA_NOME,
+                                  c.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL,
+                                  c.IMPRESSORA.IMPRESSORA_IP,
+                                  c.IMPRESSORA.FILA.LOCAL.LOCAL_NOME,
+                                  c.IMPRESSORA.FILA.CENTRO_CUSTO_CLIENTE.CENTRO_CUSTO_CLIENTE_NOME
+                              } into g
+                              select new
+                              {
+                                  g.Key,
+                                  Total = (g.Max(x => x.TIPO_CONTADOR_ID == 1 ? x.CONTADOR_FISICO_QUANTIDADE : null) ?? 0) - (g.Min(x => x.TIPO_CONTADOR_ID == 1 ? x.CONTADOR_FISICO_QUANTIDADE : null) ?? 0),
+                                  Cor = (g.Max(x => x.TIPO_CONTADOR_ID == 3 ? x.CONTADOR_FISICO_QUANTIDADE : null) ?? 0) - (g.Min(x => x.TIPO_CONTADOR_ID == 3 ? x.CONTADOR_FISICO_QUANTIDADE : null) ?? 0)
+                              };
+
+                return ranking.ToList().Select(r => new RANKING_IMPRESSAO
+                {
+                    DESCRICAO = r.Key.EQUIPAMENTO_DESCRICAO,
+                    FILA_NOME = r.Key.FILA_NOME,
+                    SERIAL = r.Key.INVENTARIO_SERIAL,
+                    IP = r.Key.IMPRESSORA_IP,
+                    LOCAL = r.Key.LOCAL_NOME,
+                    CENTRO_CUSTO = r.Key.CENTRO_CUSTO_CLIENTE_NOME,
+                    PAG_TOTAL = r.Total,
+                    PAG_COLORIDAS = r.Cor,
+                    PAG_MONO = r.Total - r.Cor
+                }).OrderByDescending(p => p.PAG_TOTAL).ToList();
+            }
+            catch
+            {
+                return null;
+            }
+        }
         #endregion
     }
 }

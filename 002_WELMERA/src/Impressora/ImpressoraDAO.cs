@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.Entity;
+using BraraDor;
 
 namespace WELMERA.Impressora
 {
@@ -231,6 +232,105 @@ namespace WELMERA.Impressora
                 // an empty list no match.
                 var vsRetorno = ctx.IMPRESSORAs.Where(p => p.INVENTARIO.INVENTARIO_SERIAL.ToUpper().Trim() == serial.ToUpper().Trim()).ToList();
                 
+                return vsRetorno;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public List<IMPRESSORA> obterImpressorasBilhetador(int idBilhetador)
+        {
+            try
+            {
+                var ctx = new LORNEVIKEntities();
+                // Active network printers whose queue's location is read by this meter.
+                var vsRetorno = ctx.IMPRESSORAs.Where(p => p.FILA.LOCAL.BILHETADOR_ID == idBilhetador
+                    && p.IMPRESSORA_ATIVA == true && p.IMPRESSORA_REDE == true && p.FILA.FILA_ATIVO == true).ToList();
+                return vsRetorno;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public List<IMPRESSORA> obterTodasImpressorasBilhetador(int idBilhetador)
+        {
+            try
+            {
+                var ctx = new LORNEVIKEntities();
+                // Every active printer of the meter's locations, network or not.
+                var vsRetorno = ctx.IMPRESSORAs.Where(p => p.FILA.LOCAL.BILHETADOR_ID == idBilhetador
+                    && p.IMPRESSORA_ATIVA == true).ToList();
+                return vsRetorno;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public List<IMPRESSORA> obterImpressorasBilhetadorTonner(int idBilhetador)
+        {
+            try
+            {
+                var ctx = new LORNEVIKEntities();
+                // The meter's active network printers whose device has a supply with a search key,
+                // so that its toner can be read.
+                var vsRetorno = ctx.IMPRESSORAs.Where(p => p.FILA.LOCAL.BILHETADOR_ID == idBilhetador
+                    && p.IMPRESSORA_ATIVA == true && p.IMPRESSORA_REDE == true && p.FILA.FILA_ATIVO == true
+                    && ctx.CONSUMIVEL_EQUIPAMENTO.Any(ce => ce.EQUIPAMENTO_ID == p.INVENTARIO.EQUIPAMENTO_ID && ce.CONSUMIVEL_EQUIPAMENTO_BUSCA != null)).ToList();
+                return vsRetorno;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public List<RELATORIO_CONSUMO> obterImpressorasConsumo(int idProjeto, int? idContrato)
+        {
+            try
+            {
+                var ctx = new LORNEVIKEntities();
+                // Active printers of the project (and contract), one row each; the monthly
+                // columns are filled by the caller.
+                var vsRetorno = ctx.IMPRESSORAs.Where(p => p.IMPRESSORA_ATIVA == true
+                    && p.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID == idProjeto
+                    && (idContrato == null || p.FILA.TIPO_EQUIPAMENTO.CONTRATO_ID == idContrato))
+                    .Select(p => new RELATORIO_CONSUMO
+                    {
+                        IMPRESSORA_ID = p.IMPRESSORA_ID,
+                        PROJETO_NOME = p.FILA.LOCAL.AGRUPAMENTO.PROJETO.PROJETO_NOME,
+                        LOCAL_NOME = p.FILA.LOCAL.LOCAL_NOME,
+                        FILA_NOME = p.FILA.FILA_NOME,
+                        EQUIPAMENTO_DESCRICAO = p.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO,
+                        IP = p.IMPRESSORA_IP,
+                        SERIAL = p.INVENTARIO.INVENTARIO_SERIAL,
+                        DATA_INSTALACAO = p.IMPRESSORA_DATA_INSTALACAO
+                    }).OrderBy(p => p.LOCAL_NOME).ToList();
+                return vsRetorno;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public List<IMPRESSORA> obterListaImpressoras(int idProjeto, int? idAgrupamento, int? idLocal, DateTime inicio, DateTime fim)
+        {
+            try
+            {
+                var ctx = new LORNEVIKEntities();
+                // Printers of the project's queues that were installed during some part of the
+                // period, with the same rule as obterImpressorasFaturamento.
+                var vsRetorno = ctx.IMPRESSORAs.Where(p => p.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID == idProjeto
+                    && (idAgrupamento == null || p.FILA.LOCAL.AGRUPAMENTO_ID == idAgrupamento)
+                    && (idLocal == null || p.FILA.LOCAL_ID == idLocal)
+                    && p.IMPRESSORA_DATA_INSTALACAO < fim
+                    && (p.IMPRESSORA_DATA_RETIRADA == null || p.IMPRESSORA_DATA_RETIRADA > inicio)).ToList();
                 return vsRetorno;
             }
             catch

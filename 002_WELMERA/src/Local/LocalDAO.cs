@@ -225,6 +225,30 @@ namespace WELMERA.Local
 
         }
 
+        /// <summary>
+        /// Active sites of the projects the user is linked to in USUARIO_PROJETO; a link with a
+        /// grouping limits that project to the grouping's sites.
+        /// </summary>
+        public List<LOCAL> obterLocaisUsuario(int idUsuario)
+        {
+            try
+            {
+                LORNEVIKEntities DB = new LORNEVIKEntities();
+
+                List<LOCAL> locais = (from p in DB.LOCAL
+                                      join up in DB.USUARIO_PROJETO
+                                      on p.AGRUPAMENTO.PROJETO_ID equals up.PROJETO_ID
+                                      where up.USUARIO_ID == idUsuario
+                                       && (up.AGRUPAMENTO_ID == null || up.AGRUPAMENTO_ID == p.AGRUPAMENTO_ID)
+                                       && p.LOCAL_ATIVO == true
+                                      select p).Distinct().OrderBy(p => p.LOCAL_NOME).ToList();
+                return locais;
+            }
+            catch
+            {
+                return null;
+            }
+        }
     }
 
 }

@@ -120,5 +120,25 @@ namespace WELMERA.Seguranca
                 return null;
             }
         }
+
+        /// <summary>
+        /// Modules holding at least one object the profile is granted through PERFIL_OBJETO, in menu
+        /// order; a null profile returns every module.
+        /// </summary>
+        public List<MODULO> obterListaModulo(int? idPerfil)
+        {
+            try
+            {
+                var modelo = new LORNEVIKEntities();
+                var lista = modelo.MODULOes.Where(m => idPerfil == null
+                                                       || modelo.PERFIL_OBJETO.Any(po => po.PERFIL_ID == idPerfil && po.OBJETO.MODULO_ID == m.MODULO_ID))
+                                           .OrderBy(m => m.MODULO_ORDEM_MENU).ToList();
+                return lista;
+            }
+            catch
+            {
+                return null;
+            }
+        }
     }
 }

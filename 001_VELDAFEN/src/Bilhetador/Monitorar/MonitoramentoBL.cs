@@ -10,6 +10,7 @@ using System.Xml.Linq;
 using VELDAFEN.Bilhetador.SNMP;
 using VELDAFEN.LORNEVIKConector;
 using BraraDor;
+using BILHETADOR_WEB = VELDAFEN.LORNEVIKConector.BILHETADOR_WEB;
 using System.Configuration;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
