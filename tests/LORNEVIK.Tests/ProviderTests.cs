@@ -48,11 +48,7 @@ namespace LORNEVIK.Tests
                 Inventario = new INVENTARIO
                 {
                     INVENTARIO_SERIAL = "S" + tag, INVENTARIO_DATA_CADASTRO = agora, INVENTARIO_EM_USO = true,
-                    EQUIPAMENTO = new EQUIPAMENTO
-                    {
-                        EQUIPAMENTO_DESCRICAO = "Equip " + tag, EQUIPAMENTO_ATIVO = true, EQUIPAMENTO_DATA_CADASTRO = agora,
-                        FABRICANTE = new FABRICANTE { FABRICANTE_DESCRICAO = "Fab " + tag, FABRICANTE_ATIVO = true, FABRICANTE_DATA_CADASTRO = agora }
-                    }
+                    EQUIPAMENTO = new EQUIPAMENTO { EQUIPAMENTO_DESCRICAO = "Equip " + tag, EQUIPAMENTO_ATIVO = true, EQUIPAMENTO_DATA_CADASTRO = agora }
                 },
                 Tipo = new TIPO_CHAMADO { TIPO_CHAMADO_DESCRICAO = "Tipo " + tag },
                 Solicitante = new USUARIO { USUARIO_NOME = "Solicitante " + tag, USUARIO_LOGIN = "s" + tag }
