@@ -1,0 +1,244 @@
+using System;
+using System.Linq;
+using VELDAFEN.Consumivel;
+using VELDAFEN.Faturamento;
+using WELMERA;
+using WELMERA.Faturamento;
+using Xunit;
+
+namespace LORNEVIK.Tests
+{
+    /// <summary>
+    /// The billing, approval and supply request queries (FaturamentoDAO, FaturamentoAprovacaoDAO,
+    /// FaturamentoLocacaoDAO, FaturamentoImpressaoDAO, SolicitacaoDAO) through their BLs, on the
+    /// local PostgreSQL (scripts/db.sh). Each test builds its own project, told apart by a fresh tag.
+    /// </summary>
+    public class DaoFaturamentoTests
+    {
+        /// <summary>
+        /// One contract with two groups (A, B), one site, queue and printer in each, and one billing
+        /// period: printer A 2000 mono pages, printer B 1000 mono and 200 colour pages, at 0.05 and
+        /// 0.20 a page; rental rows of 100 (A) and 50 (B); general counter positions 3000 (A) and
+        /// 1500 (B), colour 400 (B).
+        /// </summary>
+        class Cenario
+        {
+            public string Tag;
+            public PROJETO Projeto;
+            public CONTRATO Contrato;
+            public USUARIO Usuario;
+            public LOCAL LocalA, LocalB;
+            public FILA FilaA, FilaB;
+            public FATURAMENTO Faturamento;
+            public CONSUMIVEL Papel;
+        }
+
+        static Cenario NovoCenario()
+        {
+            var tag = Guid.NewGuid().ToString("N").Substring(0, 10);
+            var agora = DateTime.Now;
+            var db = new LORNEVIKEntities();
+            var c = new Cenario { Tag = tag };
+            var cidade = new CIDADE { CIDADE_NOME = "Cidade " + tag, ESTADO = new ESTADO { ESTADO_NOME = "Estado " + tag, PAIS = new PAIS { PAIS_DESCRICACAO = "Pais " + tag } } };
+            c.Projeto = new PROJETO
+            {
+                PROJETO_NOME = "Projeto " + tag, PROJETO_ATIVO = true, PROJETO_DATA_CADASTRO = agora,
+                CLIENTE = new CLIENTE { CLIENTE_NOME = "Cliente " + tag, CLIENTE_ATIVO = true, CLIENTE_DATA_CADASTRO = agora, CIDADE = cidade }
+            };
+            c.Usuario = new USUARIO { USUARIO_LOGIN = "u" + tag, USUARIO_NOME = "Usuario " + tag, USUARIO_ATIVO = true };
+            c.Contrato = new CONTRATO
+            {
+                CONTRATO_NUMERO = tag, CONTRATO_ATIVO = true, CONTRATO_DATA_CADASTRO = agora, CONTRATO_INICIO = agora.AddYears(-1), CONTRATO_FIM = agora.AddYears(1),
+                TIPO_CONTRATO_ID = 1, PROJETO = c.Projeto, USUARIO = c.Usuario
+            };
+            var fabricante = new FABRICANTE { FABRICANTE_DESCRICAO = "Fabricante " + tag, FABRICANTE_ATIVO = true, FABRICANTE_DATA_CADASTRO = agora };
+            db.FABRICANTE.Add(fabricante);
+            db.SaveChanges();
+            var equipamento = new EQUIPAMENTO { EQUIPAMENTO_DESCRICAO = "Equip " + tag, EQUIPAMENTO_ATIVO = true, EQUIPAMENTO_COLORIDO = true, EQUIPAMENTO_DATA_CADASTRO = agora, FABRICANTE_ID = fabricante.FABRICANTE_ID };
+            var tipo = new TIPO_EQUIPAMENTO { TIPO_EQUIPAMENTO_NOME = "Tipo " + tag, TIPO_EQUIPAMENTO_DATA_CADASTRO = agora, TIPO_EQUIPAMENTO_QTDE_CONTRATADA = 2, EQUIPAMENTO = equipamento, CONTRATO = c.Contrato };
+            var mono = new TIPO_EQUIPAMENTO_VALOR_IMPRESSAO { TIPO_EQUIPAMENTO = tipo, TAMANHO_PAPEL_ID = 1, TIPO_IMPRESSAO_ID = 1, TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_VALOR_MILHEIRO = 50, TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_ATIVO = true, TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_DATA_CADASTRO = agora };
+            var color = new TIPO_EQUIPAMENTO_VALOR_IMPRESSAO { TIPO_EQUIPAMENTO = tipo, TAMANHO_PAPEL_ID = 1, TIPO_IMPRESSAO_ID = 3, TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_VALOR_MILHEIRO = 200, TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_ATIVO = true, TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_DATA_CADASTRO = agora };
+            db.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.Add(mono);
+            db.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.Add(color);
+            db.TIPO_EQUIPAMENTO_LOCACAO.Add(new TIPO_EQUIPAMENTO_LOCACAO { TIPO_EQUIPAMENTO = tipo, TIPO_EQUIPAMENTO_LOCACAO_VALOR_MENSAL = 100, TIPO_EQUIPAMENTO_LOCACAO_ATIVO = true, TIPO_EQUIPAMENTO_LOCACAO_DATA_CADASTRO = agora });
+
+            Func<string, LOCAL> novoLocal = nome => new LOCAL
+            {
+                LOCAL_NOME = nome + " " + tag, LOCAL_ATIVO = true, LOCAL_DATA_CADASTRO = agora, CIDADE = cidade,
+                AGRUPAMENTO = new AGRUPAMENTO { AGRUPAMENTO_DESCRICAO = "Agrup " + nome + " " + tag, AGRUPAMENTO_ATIVO = true, AGRUPAMENTO_DATA_CADASTRO = agora, PROJETO = c.Projeto }
+            };
+            Func<string, LOCAL, string, FILA> novaFila = (nome, local, ip) => new FILA
+            {
+                FILA_NOME = "Fila " + nome + " " + tag, FILA_ATIVO = true, FILA_DATA_CADASTRO = agora, FILA_DATA_INSTALACAO = agora.AddMonths(-2), LOCAL = local, TIPO_EQUIPAMENTO = tipo,
+                IMPRESSORA = new IMPRESSORA
+                {
+                    IMPRESSORA_IP = ip, IMPRESSORA_REDE = true, IMPRESSORA_ATIVA = true, IMPRESSORA_DATA_CADASTRO = agora, IMPRESSORA_DATA_INSTALACAO = agora.AddMonths(-2),
+                    INVENTARIO = new INVENTARIO { INVENTARIO_SERIAL = "S" + nome + tag, INVENTARIO_DATA_CADASTRO = agora, INVENTARIO_EM_USO = true, EQUIPAMENTO = equipamento }
+                }
+            };
+            c.LocalA = novoLocal("A");
+            c.LocalB = novoLocal("B");
+            c.FilaA = novaFila("A", c.LocalA, "127.0.0.21");
+            c.FilaB = novaFila("B", c.LocalB, "127.0.0.22");
+            db.FILA.Add(c.FilaA);
+            db.FILA.Add(c.FilaB);
+            db.SaveChanges();
+            c.FilaA.IMPRESSORA.FILA_ID = c.FilaA.FILA_ID;
+            c.FilaB.IMPRESSORA.FILA_ID = c.FilaB.FILA_ID;
+
+            c.Faturamento = new FATURAMENTO
+            {
+                PROJETO = c.Projeto, CONTRATO = c.Contrato, FATURAMENTO_STATUS_ID = 4, FATURAMENTO_ATIVO = true, FATURAMENTO_LIBERADO_APROVACAO = true,
+                FATURAMENTO_DATA_CADASTRO = agora, FATURAMENTO_DATA_INICIAL = agora.Date.AddMonths(-1), FATURAMENTO_DATA_FINAL = agora.Date, FATURAMENTO_DATA_LIBERADO_APROVACAO = agora
+            };
+            var locA = new FATURAMENTO_LOCACAO { FATURAMENTO = c.Faturamento, FILA = c.FilaA, FATURAMENTO_LOCACAO_DIAS = 30, FATURAMENTO_LOCACAO_VALOR = 100, FATURAMENTO_LOCACAO_DATA_CADASTRO = agora };
+            var locB = new FATURAMENTO_LOCACAO { FATURAMENTO = c.Faturamento, FILA = c.FilaB, FATURAMENTO_LOCACAO_DIAS = 15, FATURAMENTO_LOCACAO_VALOR = 50, FATURAMENTO_LOCACAO_DATA_CADASTRO = agora };
+            Action<FATURAMENTO_LOCACAO, TIPO_EQUIPAMENTO_VALOR_IMPRESSAO, long, long, long, decimal> linha = (loc, valor, ini, fim, qtde, unit) =>
+                db.FATURAMENTO_IMPRESSAO.Add(new FATURAMENTO_IMPRESSAO
+                {
+                    FATURAMENTO = c.Faturamento, FATURAMENTO_LOCACAO = loc, IMPRESSORA = loc.FILA.IMPRESSORA, TIPO_EQUIPAMENTO_VALOR_IMPRESSAO = valor,
+                    FATURAMENTO_IMPRESSAO_CONTADOR_INICIAL = ini, FATURAMENTO_IMPRESSAO_CONTADOR_FINAL = fim, FATURAMENTO_IMPRESSAO_CONTADOR_QTDE = qtde,
+                    FATURAMENTO_IMPRESSAO_VALOR_UNITARIO = unit, FATURAMENTO_IMPRESSAO_DATA_CADASTRO = agora
+                });
+            linha(locA, mono, 1000, 3000, 2000, 0.05m);
+            linha(locB, mono, 300, 1500, 1000, 0.05m);
+            linha(locB, color, 300, 1500, 200, 0.20m);
+            Action<FILA, int, int> posicao = (fila, tipoContador, qtde) =>
+                db.FATURAMENTO_COTADOR_FISICO_POSICAO.Add(new FATURAMENTO_COTADOR_FISICO_POSICAO
+                {
+                    FATURAMENTO = c.Faturamento, IMPRESSORA = fila.IMPRESSORA, TIPO_CONTADOR_ID = tipoContador, FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE = qtde,
+                    FATURAMENTO_COTADOR_FISICO_POSICAO_DATA_BILHETAGEM = agora.Date.AddHours(-2), FATURAMENTO_COTADOR_FISICO_POSICAO_DATA_CADASTRO = agora
+                });
+            posicao(c.FilaA, 1, 3000);
+            posicao(c.FilaB, 1, 1500);
+            posicao(c.FilaB, 3, 400);
+            c.Papel = new CONSUMIVEL { CONSUMIVEL_DESCRICAO = "Papel " + tag, CONSUMIVEL_PART_NUMBER = "P" + tag, TIPO_CONSUMIVEL_ID = 2, TIPO_TONER_ID = 1 };
+            db.CONSUMIVELs.Add(c.Papel);
+            db.SaveChanges();
+            return c;
+        }
+
+        [Fact]
+        public void LinhasDoFaturamento_SeguemLocalEUsuario()
+        {
+            var c = NovoCenario();
+            var db = new LORNEVIKEntities();
+            // The user sees only group A of the contract.
+            db.USUARIO_PROJETO.Add(new USUARIO_PROJETO { USUARIO_ID = c.Usuario.USUARIO_ID, PROJETO_ID = c.Projeto.PROJETO_ID, CONTRATO_ID = c.Contrato.CONTRATO_ID, AGRUPAMENTO_ID = c.LocalA.AGRUPAMENTO_ID });
+            db.SaveChanges();
+            var bl = new FaturamentoBL();
+            int idFat = c.Faturamento.FATURAMENTO_ID;
+
+            Assert.Equal(3, bl.obterFaturamentoImpressao(idFat).Count);
+            Assert.Equal(c.FilaA.IMPRESSORA_ID, Assert.Single(bl.obterFaturamentoImpressao(idFat, c.Usuario.USUARIO_ID)).IMPRESSORA_ID);
+            Assert.Equal("SB" + c.Tag, Assert.Single(bl.RelFaturamentoLocal(null, idFat, c.LocalB.LOCAL_ID)).Serial);
+            Assert.Equal(2, bl.RelFaturamentoLocal(null, idFat, null).Count);
+            Assert.Equal("SA" + c.Tag, Assert.Single(bl.ObtemRelatorioFaturamentoDetalhado(idFat, c.Usuario.USUARIO_ID)).Serial);
+        }
+
+        [Fact]
+        public void RelatorioFinalEResumo_SomamAsLinhasDoFaturamento()
+        {
+            var c = NovoCenario();
+            var bl = new FaturamentoBL();
+            int idFat = c.Faturamento.FATURAMENTO_ID;
+
+            var b = Assert.Single(bl.ObtemRelatorioFaturamentoFinal(idFat, c.LocalB.LOCAL_ID));
+            Assert.Equal(1000, b.QtdeMono);
+            Assert.Equal(200, b.QtdeColor);
+            Assert.Equal(90m, b.valorTotal);
+            Assert.Equal(400, b.ContadorColorFinal);
+            Assert.Equal(50m, b.valorFila);
+            Assert.Equal(100m, b.ValorEquipamento);
+
+            var resumo = Assert.Single(bl.obterResumoFaturamento(idFat));
+            Assert.Equal(2, resumo.QTDE_EQUIPAMENTO);
+            Assert.Equal(150m, resumo.VALOR_LOCACAO);
+            Assert.Equal(3200, resumo.QTDE_IMPRESSAO);
+            Assert.Equal(190m, resumo.VALOR_IMPRESSAO);
+        }
+
+        [Fact]
+        public void Previsao_ContaDaPosicaoDoUltimoFaturamentoAteALeituraMaisRecente()
+        {
+            var c = NovoCenario();
+            var db = new LORNEVIKEntities();
+            // Printer A: readings of the general counter before and after the period's position of
+            // 3000; printer B has no reading and is left out.
+            db.CONTADOR_FISICO.Add(new CONTADOR_FISICO { IMPRESSORA_ID = c.FilaA.IMPRESSORA_ID, TIPO_CONTADOR_ID = 1, CONTADOR_FISICO_QUANTIDADE = 900, CONTADOR_FISICO_DATA = DateTime.Now.AddMonths(-2), CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now });
+            db.CONTADOR_FISICO.Add(new CONTADOR_FISICO { IMPRESSORA_ID = c.FilaA.IMPRESSORA_ID, TIPO_CONTADOR_ID = 1, CONTADOR_FISICO_QUANTIDADE = 3500, CONTADOR_FISICO_DATA = DateTime.Now.AddMinutes(-5), CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now });
+            db.SaveChanges();
+            long qtdeMono, qtdeMonoColor, qtdeColor;
+            decimal? valorMono, valorMonoColor, valorColor, valorPI;
+
+            var lista = new FaturamentoBL().PrevisaoFaturamento(c.Contrato.CONTRATO_ID, out qtdeMono, out qtdeMonoColor, out qtdeColor, out valorMono, out valorMonoColor, out valorColor, out valorPI);
+
+            Assert.Equal(c.FilaA.IMPRESSORA_ID, Assert.Single(lista).idImpressora);
+            Assert.Equal(500, qtdeMono);
+            Assert.Equal(25m, valorMono);
+            Assert.Equal(100m, valorPI);
+        }
+
+        [Fact]
+        public void Aprovacao_ListasSeguemAprovadoresEAprovacoes()
+        {
+            var c = NovoCenario();
+            int idFat = c.Faturamento.FATURAMENTO_ID;
+            var db = new LORNEVIKEntities();
+            // The user approves queue A only, and has approved it.
+            db.FILA_APROVACAO.Add(new FILA_APROVACAO { FILA_ID = c.FilaA.FILA_ID, USUARIO_ID = c.Usuario.USUARIO_ID });
+            db.SaveChanges();
+            var bl = new FaturamentoAprovacaoBL();
+            bool aprovado = true;
+
+            var paraAprovar = Assert.Single(bl.ObterListaParaAprovar(c.Usuario.USUARIO_ID, idFat, ref aprovado));
+            Assert.Equal(c.FilaA.FILA_ID, paraAprovar.idFila);
+            Assert.False(aprovado);
+            Assert.Equal(c.FilaB.FILA_ID, Assert.Single(new FaturamentoLocacaoBL().ObtemFilaSemAprovador(idFat)).FILA_ID);
+            Assert.Equal(c.Usuario.USUARIO_ID, Assert.Single(bl.ObterListaUsuariosParaAprovarEmail(idFat)).USUARIO_ID);
+
+            Assert.True(new FaturamentoAprovacaoDAO().AprovarFaturamento(new FATURAMENTO_FILA_APROVACAO
+            {
+                FATURAMENTO_ID = idFat, FILA_ID = c.FilaA.FILA_ID, USUARIO_ID = c.Usuario.USUARIO_ID, FATURAMENTO_FILA_APROVACAO_DATA = DateTime.Now, FATURAMENTO_FILA_APROVACAO_APROVADOR = "Aprovador " + c.Tag
+            }, c.Usuario.USUARIO_ID));
+
+            Assert.True(bl.TodasFilasAprovadas(c.LocalA.AGRUPAMENTO_ID, idFat));
+            Assert.False(bl.TodasFilasAprovadas(null, idFat));
+            var relatorio = bl.ObterListaParaAprovarRelatorio(idFat);
+            Assert.Equal(2, relatorio.Count);
+            Assert.Equal("Aprovador " + c.Tag, relatorio.Single(r => r.idFila == c.FilaA.FILA_ID).Aprovador);
+            Assert.Null(relatorio.Single(r => r.idFila == c.FilaB.FILA_ID).DataAprovacao);
+            Assert.True(bl.VerificaSePendenteAprovacao("SB" + c.Tag, c.Projeto.PROJETO_ID));
+            Assert.False(bl.VerificaSePendenteAprovacao("SA" + c.Tag, c.Projeto.PROJETO_ID));
+        }
+
+        [Fact]
+        public void Solicitacao_RegistroEntregaERelatorios()
+        {
+            var c = NovoCenario();
+            var bl = new SolicitacaoBL();
+            string erro;
+            int idInventario = c.FilaA.IMPRESSORA.INVENTARIO_ID;
+            int id = bl.inserirSolicitacaoConsumivel(c.Papel.CONSUMIVEL_ID, c.LocalA.LOCAL_ID, idInventario, 3, "obs", 1000, null, null, null, out erro, c.Usuario.USUARIO_ID);
+            int idOutra = bl.inserirSolicitacaoConsumivel(c.Papel.CONSUMIVEL_ID, c.LocalB.LOCAL_ID, c.FilaB.IMPRESSORA.INVENTARIO_ID, 1, "obs", 500, null, null, null, out erro, c.Usuario.USUARIO_ID);
+            Assert.True(id > 0 && idOutra > 0, erro);
+            Assert.True(bl.existePedido(c.Papel.CONSUMIVEL_ID, "SA" + c.Tag));
+            Assert.Contains(bl.obterSolicitacaoPendente(), s => s.SOLICITACAO_CONSUMIVEL_ID == id);
+
+            // Delivery with a receiver moves the request to status 4 and closes the order.
+            Assert.True(bl.AtualizaSolicitacao(id, "entregue", "Recebedor", "123", DateTime.Now, 30m, c.Usuario.USUARIO_ID));
+            Assert.Equal(4, bl.ObterSolicitacao(id).SOLICITACAO_STATUS_ID);
+            Assert.False(bl.existePedido(c.Papel.CONSUMIVEL_ID, "SA" + c.Tag));
+
+            var faturar = Assert.Single(bl.ObterSolicitacaoFaturamento(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1), c.Projeto.PROJETO_ID, null));
+            Assert.Equal(id, faturar.SOLICITACAO_CONSUMIVEL_ID);
+            Assert.Equal(30m, faturar.SOLICITACAO_CONSUMIVEL_VALOR);
+            Assert.Equal(2, bl.ObterSolicitacaoSuprimentos(null, null, null, null, null, c.Projeto.PROJETO_ID, null, null, null, null, 2, null, null).Count);
+            var pendente = Assert.Single(bl.ObterSolicitacaoSuprimentos(null, null, null, null, 1, c.Projeto.PROJETO_ID, null, null, null, null, null, null, false));
+            Assert.Equal(idOutra, pendente.SOLICITACAO_CONSUMIVEL_ID);
+            Assert.Equal("SB" + c.Tag, pendente.INVENTARIO_SERIAL);
+            Assert.Equal("Usuario " + c.Tag, pendente.USUARIO_SOLICITANTE);
+            Assert.Empty(bl.ObterSolicitacaoSuprimentos(null, null, null, null, null, c.Projeto.PROJETO_ID, null, null, null, null, null, null, true));
+        }
+    }
+}
