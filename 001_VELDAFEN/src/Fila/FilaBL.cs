@@ -66,7 +66,7 @@ namespace VELDAFEN.Fila
                     // Installed count is per contract but filtered to this idLocal, while the
                     // contracted quantity below is not filtered by site, so a site is compared
                     // against the project-wide contracted total.
-                    List<FILA> filas = fb.obterFilas(c.CONTRATO_ID, te.EQUIPAMENTO_ID, default(int?), default(int?), default(int?), default(int?), idLocal, default(bool?), idUsuario);
+                    List<FILA> filas = fb.obterFilas(c.CONTRATO_ID, default(int?), default(int?), default(int?), default(int?), te.EQUIPAMENTO_ID, idLocal, default(bool?), idUsuario);
                     qtdeContratadaEquipamentoJaInstalado += filas.Count;
                     //Verificando se o equipamento esta dentro do contrato
                     var tes = new VELDAFEN.Contrato.TipoEquipamentoBL().obterTipoEquipamentos(c.CONTRATO_ID, te.EQUIPAMENTO_ID);
