@@ -397,7 +397,7 @@ CREATE TABLE "CONSUMIVEL" (
     "CONSUMIVEL_VALOR" numeric(18,4),
     "CONTRATO_PAPEL" boolean,
     "TIPO_CONSUMIVEL_ID" integer NOT NULL,
-    "TIPO_TONER_ID" integer NOT NULL,
+    "TIPO_TONER_ID" integer,
     CONSTRAINT "PK_CONSUMIVEL" PRIMARY KEY ("CONSUMIVEL_ID")
 );
 
@@ -448,7 +448,7 @@ CREATE TABLE "CONTRATO" (
     "CONTRATO_PAPEL" boolean,
     "PROJETO_ID" integer NOT NULL,
     "TIPO_CONTRATO_ID" integer NOT NULL,
-    "USUARIO_ID" integer NOT NULL,
+    "USUARIO_ID" integer,
     CONSTRAINT "PK_CONTRATO" PRIMARY KEY ("CONTRATO_ID")
 );
 
@@ -1414,6 +1414,11 @@ INSERT INTO "TIPO_IMPRESSAO" ("TIPO_IMPRESSAO_ID", "TIPO_IMPRESSAO_DESCRICAO") V
     (1, 'Mono'), (2, 'Mono Ampliado'), (3, 'Color'), (4, 'Color Ampliado');
 INSERT INTO "TAMANHO_PAPEL" ("TAMANHO_PAPEL_ID", "TAMANHO_PAPEL_DESCRICAO") VALUES
     (1, 'A4'), (2, 'A3');
+-- Pause types ChamadoBL and ChamadoPausaBL fix: 1 keeps the equipment in stock, 2 ends when attendance resumes.
+INSERT INTO "TIPO_CHAMADO_PAUSA" ("TIPO_CHAMADO_PAUSA_ID", "TIPO_CHAMADO_PAUSA_DESCRICAO") VALUES
+    (1, 'Equipamento em estoque'), (2, 'Realizar atendimento');
+-- Page 22 is the one UsuarioBL.AlterarSenhaPortal logs password changes against.
+INSERT INTO "OBJETO" ("OBJETO_ID", "OBJETO_NOME") VALUES (22, 'Alterar senha');
 -- Application 6 is the one BilhetagemLogicaBL records when a document's application is unknown.
 INSERT INTO "APLICATIVO" ("APLICATIVO_ID", "APLICATIVO_NOME") VALUES
     (6, 'Outros');
@@ -1430,3 +1435,5 @@ SELECT setval(pg_get_serial_sequence('"TIPO_TONER"', 'TIPO_TONER_ID'), 4);
 SELECT setval(pg_get_serial_sequence('"TIPO_IMPRESSAO"', 'TIPO_IMPRESSAO_ID'), 4);
 SELECT setval(pg_get_serial_sequence('"TAMANHO_PAPEL"', 'TAMANHO_PAPEL_ID'), 2);
 SELECT setval(pg_get_serial_sequence('"APLICATIVO"', 'APLICATIVO_ID'), 6);
+SELECT setval(pg_get_serial_sequence('"TIPO_CHAMADO_PAUSA"', 'TIPO_CHAMADO_PAUSA_ID'), 2);
+SELECT setval(pg_get_serial_sequence('"OBJETO"', 'OBJETO_ID'), 22);

@@ -19,7 +19,7 @@ namespace WELMERA
         public Nullable<decimal> CONSUMIVEL_VALOR { get; set; }
         public Nullable<bool> CONTRATO_PAPEL { get; set; }
         public int TIPO_CONSUMIVEL_ID { get; set; }
-        public int TIPO_TONER_ID { get; set; }
+        public Nullable<int> TIPO_TONER_ID { get; set; }
     
         public virtual ICollection<ALERTA_RETIRADA_CONSUMIVEL> ALERTA_RETIRADA_CONSUMIVEL { get; set; }
         public virtual ICollection<SOLICITACAO_CONSUMIVEL> SOLICITACAO_CONSUMIVEL { get; set; }

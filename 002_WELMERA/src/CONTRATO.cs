@@ -25,7 +25,7 @@ namespace WELMERA
         public Nullable<bool> CONTRATO_PAPEL { get; set; }
         public int PROJETO_ID { get; set; }
         public int TIPO_CONTRATO_ID { get; set; }
-        public int USUARIO_ID { get; set; }
+        public Nullable<int> USUARIO_ID { get; set; }
     
         public virtual ICollection<FINANCIAMENTO> FINANCIAMENTO { get; set; }
         public virtual ICollection<MAPEAMENTO> MAPEAMENTO { get; set; }

@@ -39,7 +39,7 @@ namespace VELDAFEN.Impressora
                 // below, so the time of day given by the caller is always lost.
                 // CONTADOR_FISICO_DATA must not be null here or .Value throws, and the catch turns
                 // that into the generic failure message.
-                var dataLimite = (objContador.CONTADOR_FISICO_DATA.Value.AddDays(1)).AddMinutes(-1);
+                var dataLimite = (objContador.CONTADOR_FISICO_DATA.Value.Date.AddDays(1)).AddMinutes(-1);
 
                 var ultimoContador = obterUltimoContador(Convert.ToInt32(objContador.IMPRESSORA_ID), dataLimite, Convert.ToInt32(objContador.TIPO_CONTADOR_ID));
 
@@ -649,7 +649,7 @@ namespace VELDAFEN.Impressora
                                     if (Status < 15)
                                     {
                                         //Enviando alerta de email!
-                                        mail.sendMailAlertaToner(impressora.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID,impressora.INVENTARIO.INVENTARIO_SERIAL, TonerSerial, objToner.TIPO_TONER.TIPO_TONER_DESCRICAO, impressora.FILA.LOCAL.AGRUPAMENTO.PROJETO.PROJETO_NOME, Status.ToString());
+                                        mail.sendMailAlertaToner(impressora.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID,impressora.INVENTARIO.INVENTARIO_SERIAL, TonerSerial, bl.ObterToner(objToner.TONER_ID).TIPO_TONER.TIPO_TONER_DESCRICAO, impressora.FILA.LOCAL.AGRUPAMENTO.PROJETO.PROJETO_NOME, Status.ToString());
                                     }
                                 }
                                 catch { }
@@ -707,11 +707,8 @@ namespace VELDAFEN.Impressora
 
                                         // A non-genuine part triggers an alert only when first
                                         // registered, not on later updates of the same part.
-                                        // objContador.CONSUMIVEL is read right after insert, so it
-                                        // must be loaded by then or the alert throws and is
-                                        // logged.
                                         if (objContador.CONTADOR_CONSUMIVEL_GENUINO == false)
-                                            new AlertaBL().EnviarAlerta((int)WELMERA.Enum.EnumTipoAlerta.Consumiveis_nao_originais, impressora.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID, impressora.FILA.LOCAL_ID, impressora.INVENTARIO.INVENTARIO_SERIAL, impressora.IMPRESSORA_IP, objContador.CONSUMIVEL.CONSUMIVEL_DESCRICAO, objContador.CONTADOR_CONSUMIVEL_DATA_ATUAL);
+                                            new AlertaBL().EnviarAlerta((int)WELMERA.Enum.EnumTipoAlerta.Consumiveis_nao_originais, impressora.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID, impressora.FILA.LOCAL_ID, impressora.INVENTARIO.INVENTARIO_SERIAL, impressora.IMPRESSORA_IP, new ConsumivelBL().obterConsumivel(ConsumivelId).CONSUMIVEL_DESCRICAO, objContador.CONTADOR_CONSUMIVEL_DATA_ATUAL);
                                     }
                                     else
                                     {

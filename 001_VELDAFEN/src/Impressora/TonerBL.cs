@@ -47,9 +47,12 @@ namespace VELDAFEN.Impressora
                     // A failed non-genuine alert is swallowed so it never blocks returning the
                     // inserted cartridge.
                     if (_Toner.TONER_GENUINO == false)
-                        new AlertaBL().EnviarAlerta(1, toner.IMPRESSORA.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID,
-                        _Toner.IMPRESSORA.FILA.LOCAL_ID, _Toner.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL, _Toner.IMPRESSORA.IMPRESSORA_IP,
+                    {
+                        var imprToner = new ImpressoraBL().obterImpressora(idImpressora);
+                        new AlertaBL().EnviarAlerta(1, imprToner.FILA.LOCAL.AGRUPAMENTO.PROJETO_ID,
+                        imprToner.FILA.LOCAL_ID, imprToner.INVENTARIO.INVENTARIO_SERIAL, imprToner.IMPRESSORA_IP,
                         "Toner", DateTime.Now);
+                    }
 
                 }
                 catch { }

@@ -64,8 +64,8 @@ namespace VELDAFEN.PC
                         IList<LOCAL> locais = new Local.LocalBL().obterLocais(null, bilhetador.PROJETO_ID, null, null, null, string.Empty, string.Empty);
                         string strStatusReturn = "";
                         new Fila.FilaBL().inserirFila(
-                                idContrato,
                                 idTipoEquipamento,
+                                idContrato,
                                 locais.ElementAt(0).LOCAL_ID,
                                 NomePC,
                                 "",
@@ -419,7 +419,7 @@ namespace VELDAFEN.PC
                             // When the move fails, for example because a file with the same name
                             // is already in the target folder, the file is deleted so it is not
                             // imported again.
-                            file.MoveTo(strBkp + "\\" + file.Name);
+                            file.MoveTo(Path.Combine(strBkp, file.Name));
                         }
                         catch
                         {

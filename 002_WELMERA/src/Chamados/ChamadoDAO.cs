@@ -730,9 +730,9 @@ namespace WELMERA.Chamados
             {
                 LORNEVIKEntities db = new LORNEVIKEntities();
 
-                // Any value of bSoFechados, true or false, limits the list to statuses 4 and 6.
-                // Only null returns every status except 8.
-                if (bSoFechados.HasValue)
+                // true limits the list to statuses 4 and 6; false or null returns every status
+                // except 8.
+                if (bSoFechados == true)
                 {
                     var ch = db.CHAMADOes.Where(c => c.CHAMADO_STATUS_ID != 8
                     && (c.CHAMADO_STATUS_ID == 4 || c.CHAMADO_STATUS_ID == 6)
