@@ -98,7 +98,7 @@ namespace LORNEVIK.Tests
                 new XElement("TotalPages", paginas), new XElement("printName", "HP " + id), new XElement("Document", documento),
                 new XElement("PaperSize", "A4 210 x 297 mm"), new XElement("PrintPort", porta), new XElement("TimeSubmitted", data),
                 new XElement("PrintQuality", "600"), new XElement("Duplex", duplex), new XElement("idBilhetador", idBilhetador),
-                new XElement("IP", "10.0.0.5"), new XElement("MachineName", "PC-" + user), new XElement("PrintHostName", "SERVIDOR"),
+                new XElement("IP", "127.0.0.5"), new XElement("MachineName", "PC-" + user), new XElement("PrintHostName", "SERVIDOR"),
                 new XElement("Contador", ""), new XElement("ContadorCopia", ""));
         }
 
@@ -129,8 +129,9 @@ namespace LORNEVIK.Tests
                 Job(3, "ana" + tag, false, 3, "semimpressora.txt", "IP_127.0.0.99", hoje.AddMinutes(9), false, bilhetador.BILHETADOR_ID))));
 
             var lista = new BilhetagemLogicaBL().obterBilhetagemLogica(projeto.PROJETO_ID, null, null, null, null, null, hoje.AddDays(-1), hoje.AddDays(1), "", null, null, null, null, 1, 0);
-            Assert.Equal(new[] { "foto:bia" + tag + ":4:0.8000:Color Ampliado:Outros", "relatorio.x" + tag + ":ana" + tag + ":10:0.5000:Mono:App " + tag },
-                         lista.Select(r => r.BILHETAGEM_LOGICA_DOCUMENTO + ":" + r.USUARIO_BILHEATEGM_LOGIN + ":" + r.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA + ":" + r.BILHETAGEM_LOGICA_CUSTO + ":" + r.TIPO_IMPRESSAO_DESCRICAO + ":" + r.APLICATIVO));
+            Assert.Equal(new[] { "foto:bia" + tag + ":4:0.80:Color Ampliado:Outros", "relatorio.x" + tag + ":ana" + tag + ":10:0.50:Mono:App " + tag },
+                         lista.Select(r => r.BILHETAGEM_LOGICA_DOCUMENTO + ":" + r.USUARIO_BILHEATEGM_LOGIN + ":" + r.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA + ":"
+                                           + r.BILHETAGEM_LOGICA_CUSTO.Value.ToString("0.00", CultureInfo.InvariantCulture) + ":" + r.TIPO_IMPRESSAO_DESCRICAO + ":" + r.APLICATIVO));
             Assert.All(lista, r => Assert.Equal("Fila " + tag, r.FILA_NOME));
 
             // The job sent to an unknown printer is kept apart, with both addresses as its printer.
@@ -170,7 +171,7 @@ namespace LORNEVIK.Tests
             var t0 = DateTime.Today.AddDays(-3);
             var bl = new BilhetagemLogicaBL();
             Action<string, string, short, bool, int> job = (ip, user, paginas, color, hora) =>
-                Assert.True(bl.inserirBilhetagemLogica("doc" + hora, user, paginas, paginas, t0.AddHours(hora), "600", bilhetador.BILHETADOR_ID, ip, "A4", false, color, "", "10.0.0.5", "PC-" + user, null, null));
+                Assert.True(bl.inserirBilhetagemLogica("doc" + hora, user, paginas, paginas, t0.AddHours(hora), "600", bilhetador.BILHETADOR_ID, ip, "A4", false, color, "", "127.0.0.5", "PC-" + user, null, null));
             job("127.0.0.22", "ana" + tag, 10, false, 2);
             job("127.0.0.22", "bia" + tag, 5, true, 3);
             job("127.0.0.23", "ana" + tag, 7, false, 4);

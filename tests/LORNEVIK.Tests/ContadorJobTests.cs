@@ -338,6 +338,15 @@ namespace LORNEVIK.Tests
             Assert.False(bl.inserirContador(p.Serial(0), DateTime.Now, "4500", "", true, out tipoErro, out resultado, 1, null));
             Assert.Equal("Contador inferior a um já cadastrado!", resultado);
             Assert.Equal(new int?[] { 4000, 5000 }, p.Contadores(0).Select(c => c.CONTADOR_FISICO_QUANTIDADE));
+
+            // Before a manual set is typed in: colour within general, and the mono part (general - colour) never shrinking.
+            p.Contador(0, 3, 1000, ontem.AddHours(9), false);
+            string erro;
+            Assert.True(bl.ValidaContadores(p.Impressoras[0].IMPRESSORA_ID, 5200, 1100, null, null, DateTime.Now, out erro), erro);
+            Assert.False(bl.ValidaContadores(p.Impressoras[0].IMPRESSORA_ID, 5200, 1300, null, null, DateTime.Now, out erro));
+            Assert.Equal("Contadores estão registrando faturamentos negativos!", erro);
+            Assert.False(bl.ValidaContadores(p.Impressoras[0].IMPRESSORA_ID, 5200, 5300, null, null, DateTime.Now, out erro));
+            Assert.Equal("Contador color não pode ser maior que o contador geral!", erro);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using VELDAFEN.Faturamento;
 using WELMERA;
@@ -21,7 +22,7 @@ namespace LORNEVIK.Tests
 
         /// <summary>
         /// Opens a run for the chain's contract and closes it as the closing service does: one
-        /// rental row per queue at the type's monthly rent, one print row per price of the
+        /// rental row per queue at its type's monthly rent, one print row per price of the
         /// printer's type (nothing printed yet), and the general and colour positions.
         /// </summary>
         internal static FATURAMENTO AbrirEFechar(Cadeia c, DateTime inicio, DateTime fim)
@@ -29,9 +30,9 @@ namespace LORNEVIK.Tests
             string result;
             Assert.True(new FaturamentoBL().inserirFaturamento(c.idProjeto, inicio.ToString(), fim.ToString(), c.idContrato, out result), result);
             var fat = new FaturamentoBL().ObtemFaturamentoAberto(c.idProjeto, c.idContrato);
-            var aluguel = new TipoEquipamentoLocacaoBL().obterTipoEquipamentoLocacaoPorEquipamento(c.idTipoEquipamento);
             foreach (var fila in c.Filas)
             {
+                var aluguel = new TipoEquipamentoLocacaoBL().obterTipoEquipamentoLocacaoPorEquipamento(fila.TIPO_EQUIPAMENTO_ID);
                 var anterior = new FaturamentoDAO().obterContadorAnterior(fila.IMPRESSORA_ID, 1);
                 long inicial = anterior != null ? anterior.FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE : new VELDAFEN.Impressora.ContadorBL().obterPrimeiroContador(fila.IMPRESSORA_ID, 1).CONTADOR_FISICO_QUANTIDADE.Value;
                 int idLocacao = new FaturamentoLocacaoBL().inserirFaturamentoLocacao(new FATURAMENTO_LOCACAO
@@ -218,6 +219,63 @@ namespace LORNEVIK.Tests
             Assert.True(bl.AjustarFaturamentoImpressora(idFat, c.Filas[2].IMPRESSORA_ID, 8000, null, null, null, ref result), result);
             Assert.True(bl.atualizaFaturamento(idFat, null, null, null, null, null, null, 4, c.idUsuario));
             return c;
+        }
+
+        [Fact]
+        public void Exportacoes_AbremComAsLinhasDosDados()
+        {
+            int idFat;
+            var c = FrotaMistaLiberada(out idFat);
+            var bl = new FaturamentoBL();
+            var aprovacao = new FaturamentoAprovacaoBL();
+            Func<MemoryStream, int, int, int, int> linhas = ConsumivelJobTests.LinhasPlanilha;
+
+            // While the run waits for approval: what the approver sees.
+            Assert.Equal(3, linhas(bl.ExportarRelatorioAprovador(c.idUsuario), 4, 1, 2));
+            Assert.Equal(3, linhas(aprovacao.ExportarRelAprovacoesJallazaCP(c.idUsuario, idFat, true), 3, 1, 2));
+            foreach (var fila in c.Filas)
+                Assert.True(aprovacao.AprovarFaturamento(idFat, fila.FILA_ID, "Aprovador", c.idUsuario, "RF1"));
+            Assert.Empty(new FaturamentoAprovacaoBL().ObterListaParaAprovarRelatorio(idFat, c.idProjeto, true));
+
+            // One row per printer (three), then the totals: printing 82.00 (40 + 18 + 24) and rent
+            // 260.00 (100 + 100 + 60).
+            var geral = bl.ExportarFaturamento("LORNEVIK", idFat, null, true, null);
+            Assert.Equal(3, linhas(geral, 6, 1, 1));
+            var totais = Celulas(geral, 9, null);
+            Assert.Equal(new object[] { 82d, 342d }, totais.Skip(totais.Length - 2).ToArray());
+            Assert.Equal(3, linhas(bl.ExportarFaturamento("LORNEVIK", idFat, c.idLocal, false, c.idUsuario), 6, 1, 1));
+            Assert.Equal(3, linhas(bl.ExportarFaturamentoDOC1("LORNEVIK", idFat, null), 2, 1, 1));
+            Assert.Equal(4, bl.ExportarFaturamentoDOC("LORNEVIK", idFat, null).Split('\n').Count(l => l != ""));
+            Assert.Equal(3, linhas(bl.ExportarFaturamentoSerpro(idFat), 5, 1, 1));
+            Assert.Equal(3, linhas(bl.ExportarFaturamentoJallaza(idFat, "LORNEVIK", null), 6, 1, 1));
+            Assert.Equal(3, linhas(bl.ExportarFaturamentoJallazaCP(idFat), 6, 1, 5));
+            Assert.Equal(3, linhas(bl.ExportarFaturamentoLanlavio(idFat), 7, 1, 3));
+            // Per cost centre (A: the two colour queues, B: the mono one), per group, per district.
+            var centroCusto = bl.ExportarFaturamentoCentroCusto(idFat, null);
+            Assert.Equal(2, linhas(centroCusto, 4, 1, 2));
+            Assert.Equal(2, linhas(centroCusto, 4, 2, 2));
+            Assert.Equal(1, linhas(bl.ExportarFaturamentoRALLATRO(idFat), 6, 1, 1));
+            var sme = bl.ExportarFaturamentoSME(idFat);
+            Assert.Equal(1, linhas(sme, 2, 2, 1));
+            Assert.Equal(5, linhas(sme, 2, 3, 1));
+            // Items: the two equipment types' rent, then the three print lines.
+            Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Celulas(bl.ExportarFaturamentoMEC(idFat), null, 1).Select(v => v.ToString()).Where(v => v.All(char.IsDigit)));
+            Assert.Equal(new object[] { "Agrup " + c.Tag, "TOTAL" }, Celulas(bl.ExportarRelatoriopoAgrupamento(c.idContrato), null, 1).Skip(2).ToArray());
+            // The approval report of project 6 only.
+            Assert.Equal(0, linhas(aprovacao.ExportarRelAprovacoes(idFat), 3, 1, 1));
+        }
+
+        /// <summary>The values of one row or one column of the first sheet, blank cells left out.</summary>
+        static object[] Celulas(MemoryStream planilha, int? linha, int? coluna)
+        {
+            using (var pacote = new OfficeOpenXml.ExcelPackage(new MemoryStream(planilha.ToArray())))
+            {
+                var ws = pacote.Workbook.Worksheets[1];
+                var valores = linha != null
+                    ? Enumerable.Range(1, ws.Dimension.End.Column).Select(k => ws.Cells[linha.Value, k].Value)
+                    : Enumerable.Range(1, ws.Dimension.End.Row).Select(r => ws.Cells[r, coluna.Value].Value);
+                return valores.Where(v => v != null && v.ToString() != "").ToArray();
+            }
         }
     }
 }
