@@ -33,6 +33,7 @@ namespace MailServer
         {
             Directory.CreateDirectory(pasta);
             listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
             new Thread(Aceitar) { IsBackground = true }.Start();
         }

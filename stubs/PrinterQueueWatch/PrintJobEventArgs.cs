@@ -5,7 +5,7 @@ namespace PrinterQueueWatch
 {
     public class PrintJobEventArgs : EventArgs
     {
-        public PrintJobEventArgs(PrintJob printJob)
+        internal PrintJobEventArgs(PrintJob printJob)
         {
             PrintJob = printJob;
         }

@@ -46,7 +46,7 @@ namespace LORNEVIK.Tests
 
                 // Other tests may mail meanwhile: only the messages to this test's addresses count.
                 var mensagens = Directory.GetFiles(pasta, "*.eml").Select(File.ReadAllText).Where(m => m.Contains(c.Tag + "@cliente.example")).ToList();
-                Assert.Equal(new[] { email("a"), email("f") }, mensagens.Select(m => m.Split('\n').First(l => l.StartsWith("To: ")).Substring(4).Trim()).OrderBy(a => a));
+                Assert.Equal(new[] { email("a"), email("d"), email("f") }, mensagens.Select(m => m.Split('\n').First(l => l.StartsWith("To: ")).Substring(4).Trim()).OrderBy(a => a));
                 Assert.Contains("Subject: Alerta de impressora off-line - " + c.Seriais[0], mensagens.Single(m => m.Contains("To: " + email("a"))));
                 string estoque = mensagens.Single(m => m.Contains("To: " + email("f"))).Replace("=\r\n", string.Empty);
                 Assert.Contains("Local " + c.Tag, estoque);

@@ -148,6 +148,37 @@ namespace LORNEVIK.Tests
         }
 
         [Fact]
+        public void AprovacaoVencida_AprovaAsFilasEOFaturamento()
+        {
+            var c = Cadeia.Criar(2); // the contract approves by itself 5 days after the release
+            var bl = new FaturamentoBL();
+            string result = null;
+            int idFat = AbrirEFechar(c, Inicio, Fim).FATURAMENTO_ID;
+            foreach (var fila in c.Filas)
+                Assert.True(bl.AjustarFaturamentoImpressora(idFat, fila.IMPRESSORA_ID, 1500, 200, null, null, ref result), result);
+            Assert.True(bl.atualizaFaturamento(idFat, null, null, null, null, null, null, 4, c.idUsuario));
+
+            // Released 4 days ago: not yet; 6 days ago: approved.
+            Action<int> liberadoHa = dias =>
+            {
+                using (var db = new LORNEVIKEntities())
+                {
+                    db.FATURAMENTO.Single(f => f.FATURAMENTO_ID == idFat).FATURAMENTO_DATA_LIBERADO_APROVACAO = DateTime.Now.AddDays(-dias);
+                    db.SaveChanges();
+                }
+            };
+            liberadoHa(4);
+            Assert.True(bl.finalizarFaturamentoAprovacaoVencida(out result, false), result);
+            Assert.Equal(4, bl.obterFaturamento(idFat).FATURAMENTO_STATUS_ID);
+            liberadoHa(6);
+            Assert.True(bl.finalizarFaturamentoAprovacaoVencida(out result, false), result);
+            Assert.True(new FaturamentoAprovacaoBL().TodasFilasAprovadas(null, idFat));
+            var fat = bl.obterFaturamento(idFat);
+            Assert.Equal(5, fat.FATURAMENTO_STATUS_ID);
+            Assert.True(fat.FATURAMENTO_FINALIZADO);
+        }
+
+        [Fact]
         public void TiposDeEquipamento_AluguelEPrecosDoContrato()
         {
             var c = Cadeia.Criar(0);

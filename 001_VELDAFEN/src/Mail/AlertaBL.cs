@@ -24,8 +24,8 @@ namespace VELDAFEN.Mail
         }
 
         /// <summary>
-        /// Loads the existing subscription, changes its fields and saves it through inserirAlerta
-        /// on a new DAO instance.
+        /// Loads the existing subscription, changes its fields and saves them through the DAO's
+        /// atualizarAlerta.
         /// </summary>
         public bool atualizarAlerta(string email, int idTipoAlerta, int? idProjeto, int idAlerta)
         {
@@ -34,7 +34,7 @@ namespace VELDAFEN.Mail
             alerta.TIPO_ALERTA_ID = idTipoAlerta;
             alerta.PROJETO_ID = idProjeto;
             alerta.ALERTA_EMAIL = email;
-            return new AlertaDAO().inserirAlerta(alerta);
+            return alertaDAO.atualizarAlerta(alerta, 0);
         }
 
         public bool deletarAlerta(int idAlerta, int idUsuario)

@@ -25,7 +25,7 @@ namespace WELMERA.Alerta
         }
 
         /// <summary>
-        /// Only email and project are copied; other fields of the passed alert are ignored. An
+        /// Email, type and project are copied; other fields of the passed alert are ignored. An
         /// unknown id throws and yields false.
         /// </summary>
         public bool atualizarAlerta(ALERTA objAlerta, int idUsuario)
@@ -35,6 +35,7 @@ namespace WELMERA.Alerta
                 LORNEVIKEntities db = new LORNEVIKEntities();
                 var alerta = db.ALERTAs.Where(c => c.ALERTA_ID == objAlerta.ALERTA_ID).FirstOrDefault();
                 alerta.ALERTA_EMAIL = objAlerta.ALERTA_EMAIL;
+                alerta.TIPO_ALERTA_ID = objAlerta.TIPO_ALERTA_ID;
                 alerta.PROJETO_ID = objAlerta.PROJETO_ID;
                 db.SaveChanges();
                 return true;
@@ -65,16 +66,12 @@ namespace WELMERA.Alerta
                 return false;
             }
         }
-        /// <summary>
-        /// The parameter is compared with the alert type id, not the alert id, and the first alert
-        /// of that type is returned.
-        /// </summary>
         public ALERTA obterlerta(int idAlerta)
         {
             try
             {
                 LORNEVIKEntities db = new LORNEVIKEntities();
-                var alerta = db.ALERTAs.Where(c => c.TIPO_ALERTA_ID == idAlerta).FirstOrDefault();
+                var alerta = db.ALERTAs.Where(c => c.ALERTA_ID == idAlerta).FirstOrDefault();
                 return alerta;
             }
             catch
