@@ -82,11 +82,13 @@ namespace LORNEVIK.Tests
             var linhas = bl.obterFaturamentoImpressao(idFat);
             Assert.Equal(new long[] { 200, 500, 800, 1500 }, linhas.Select(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE).OrderBy(q => q));
 
-            // An accessory of the first queue, other values and a discount.
+            // An accessory of the first queue (billed by the closing service), other values and a
+            // discount.
+            Assert.True(new VELDAFEN.Fila.AcessorioBL().inserirAcessorio("Acessorio " + c.Tag));
+            int idAcessorio = new VELDAFEN.Fila.AcessorioBL().obterAcessorio("Acessorio " + c.Tag).Single().ACESSORIO_ID;
             Assert.True(new FaturamentoAcessorioDAO().inserirFaturamentoLocacao(new FATURAMENTO_ACESSORIO
             {
-                FATURAMENTO_ID = idFat, FILA_ID = c.Filas[0].FILA_ID, FATURAMENTO_ACESSORIO_VALOR = 15m,
-                ACESSORIO_ID = new VELDAFEN.Fila.AcessorioBL().inserirAcessorio("Acessorio " + c.Tag) ? new VELDAFEN.Fila.AcessorioBL().obterAcessorio("Acessorio " + c.Tag).Single().ACESSORIO_ID : 0
+                FATURAMENTO_ID = idFat, FILA_ID = c.Filas[0].FILA_ID, ACESSORIO_ID = idAcessorio, FATURAMENTO_ACESSORIO_VALOR = 15m
             }) > 0);
             Assert.False(bl.SalvarDesconto(c.Filas[0].FILA_ID, idFat, "Erro", "dez", out result));
             Assert.Equal("Digite um valor valido!", result);
@@ -120,6 +122,7 @@ namespace LORNEVIK.Tests
             Assert.Equal(new[] { 40m, 18m }, final.Select(r => r.valorTotal));
             Assert.Equal(2, bl.ObtemRelatorioFaturamentoDetalhado(idFat, c.idUsuario).Count);
             var resumo = bl.obterResumoFaturamento(idFat).Single();
+            Assert.Equal(new object[] { 2, 200m, 3000L, 58m }, new object[] { resumo.QTDE_EQUIPAMENTO, resumo.VALOR_LOCACAO, resumo.QTDE_IMPRESSAO, resumo.VALOR_IMPRESSAO });
             Assert.Equal(58m, bl.obterListaFaturamentoFinalizado(c.idContrato, true, c.idUsuario).Single().FATURAMENTO_VALOR_IMPRESSAO);
         }
 

@@ -51,12 +51,12 @@ namespace LORNEVIK.Tests
 
             public void Iniciar(params string[] ajustes)
             {
-                Configurar(null, ajustes);
+                Configurar(ajustes);
                 Executar("mono-service", "--no-daemon -l:" + Path.Combine(Trabalho, "svc.lock") + " -d:" + Trabalho + " " + Path.Combine(App, "LORNEVIKLogico.exe"));
             }
 
-            // The shipped settings, the tests' database (by TCP, or by the server's socket folder) and the given settings.
-            public void Configurar(string hostBanco, params string[] ajustes)
+            // The shipped settings, the tests' database and the given settings.
+            public void Configurar(params string[] ajustes)
             {
                 string arquivo = Path.Combine(App, "LORNEVIKLogico.exe.config");
                 var config = XDocument.Load(arquivo);
@@ -67,8 +67,6 @@ namespace LORNEVIK.Tests
                     config.Root.Element("appSettings").Elements("add").Single(e => (string)e.Attribute("key") == kv[0]).SetAttributeValue("value", kv[1]);
                 }
                 string conexao = ConfigurationManager.ConnectionStrings["LORNEVIKEntities"].ConnectionString;
-                if (hostBanco != null)
-                    conexao = conexao.Replace("Host=127.0.0.1", "Host=" + hostBanco);
                 config.Root.Element("connectionStrings").Element("add").SetAttributeValue("connectionString", conexao);
                 config.Save(arquivo);
             }
@@ -180,9 +178,7 @@ namespace LORNEVIK.Tests
         }
 
         // G1 with quotas: the user over quota is refused and not registered, the one within quota is.
-        // Run in a network namespace of its own: the over-quota branch calls OkidataBL.apagarLogin,
-        // which posts to an address outside loopback. The printer (SNMP agent with the queue's serial)
-        // runs there too, and the database is reached through the server's socket folder.
+        // The printer (SNMP agent) answers with the queue's serial.
         [Fact]
         public void Job_CotaDoUsuarioDecide()
         {
@@ -192,26 +188,26 @@ namespace LORNEVIK.Tests
             var bilhetador = Bilhetador(projeto);
             Assert.True(new CotaBL().inserirCotaUsuario(projeto.PROJETO_ID, "ana" + tag, 2, null));
             Assert.True(new CotaBL().inserirCotaUsuario(projeto.PROJETO_ID, "bia" + tag, 100, null));
-            string socketBanco = Environment.GetEnvironmentVariable("LORNEVIK_PGDIR") ?? "/var/tmp/lornevik-pg";
             using (var servico = new Servico(tag))
             {
                 servico.Impressora("HP", "127.0.0.75");
-                File.WriteAllText(Path.Combine(servico.Pasta, "agente.txt"), "1.3.6.1.2.1.1.1.0 string Lexmark MS610dn\n1.3.6.1.2.1.43.5.1.1.17.1 string S" + tag + "\n1.3.6.1.2.1.43.10.2.1.4.1.1 counter 1000\n");
-                servico.Configurar(socketBanco, "idBilhetador=" + bilhetador.BILHETADOR_ID, "BDLocal=true", "cotaUser=true");
-                File.WriteAllText(Path.Combine(servico.Pasta, "netns.sh"),
-                    "ip link set lo up\n" +
-                    "mono " + Path.Combine(servico.App, "PrinterAgent.exe") + " 127.0.0.75 " + Path.Combine(servico.Pasta, "agente.txt") + " & A=$!\n" +
-                    "mono /usr/lib/mono/4.5/mono-service.exe -l:" + Path.Combine(servico.Trabalho, "svc.lock") + " -d:" + servico.Trabalho + " " + Path.Combine(servico.App, "LORNEVIKLogico.exe") + " & S=$!\n" +
-                    "trap 'kill -TERM $S; wait $S; kill $A' TERM\nwait $S\n");
-                servico.Executar("unshare", "-n sh " + Path.Combine(servico.Pasta, "netns.sh"));
-                Servico.Esperar(() => servico.Log().Contains("Iniciando monitoramento"), 20);
-                servico.Job("HP", "1", "ana" + tag, "contrato.pdf", 3, 1, false);
-                Servico.Esperar(() => servico.Log().Contains("Cota do usuário ultrapassada"), 40);
-                servico.Job("HP", "2", "bia" + tag, "memorando.doc", 5, 1, false);
-                Servico.Esperar(() => Registros(projeto.PROJETO_ID).Length > 0, 40);
+                string dados = Path.Combine(servico.Pasta, "agente.txt");
+                File.WriteAllText(dados, "1.3.6.1.2.1.1.1.0 string Lexmark MS610dn\n1.3.6.1.2.1.43.5.1.1.17.1 string S" + tag + "\n1.3.6.1.2.1.43.10.2.1.4.1.1 counter 1000\n");
+                var agente = new PrinterAgent.Agent("127.0.0.75", 161, dados);
+                agente.Start();
+                try
+                {
+                    servico.Iniciar("idBilhetador=" + bilhetador.BILHETADOR_ID, "BDLocal=true", "cotaUser=true", "EnderecoOkidata=http://127.0.0.1:9");
+                    Servico.Esperar(() => servico.Log().Contains("Iniciando monitoramento"), 20);
+                    servico.Job("HP", "1", "ana" + tag, "contrato.pdf", 3, 1, false);
+                    Servico.Esperar(() => servico.Log().Contains("Cota do usuário ultrapassada"), 40);
+                    servico.Job("HP", "2", "bia" + tag, "memorando.doc", 5, 1, false);
+                    Servico.Esperar(() => Registros(projeto.PROJETO_ID).Length > 0, 40);
 
-                Assert.Contains("Ultrapassou a cota!Cota do usuário ultrapassada", servico.Log());
-                Assert.Equal(new[] { "bia" + tag + ":memorando.doc:5:5:1" }, Registros(projeto.PROJETO_ID));
+                    Assert.Contains("Ultrapassou a cota!Cota do usuário ultrapassada", servico.Log());
+                    Assert.Equal(new[] { "bia" + tag + ":memorando.doc:5:5:1" }, Registros(projeto.PROJETO_ID));
+                }
+                finally { agente.Stop(); }
             }
         }
 

@@ -18,7 +18,7 @@ namespace VELDAFEN.Impressora
             try
             {
 
-                string url = "http://192.168.15.10:8080/users";
+                string url = System.Configuration.ConfigurationManager.AppSettings["EnderecoOkidata"] + "/users";
                 string urlImpressora = "PRINTER_ADMIN_PASSWORD";
                 string json = "{ \"username\": \"" + EscaparJson(login) + "\",";
 
@@ -80,7 +80,7 @@ namespace VELDAFEN.Impressora
             try
             {
 
-                string url = "http://192.168.15.10:8080/users/delete-user";
+                string url = System.Configuration.ConfigurationManager.AppSettings["EnderecoOkidata"] + "/users/delete-user";
                 string urlImpressora = "PRINTER_ADMIN_PASSWORD";
                 string json = "{ \"username\": \"" + EscaparJson(login) + "\",";
 
