@@ -31,6 +31,10 @@ namespace LORNEVIK.Tests
 
         public static string NovaTag() { return Guid.NewGuid().ToString("N").Substring(0, 10); }
 
+        // Ids the library treats apart (client rules in FaturamentoBL and FaturamentoAprovacaoBL); a
+        // chain skips them so that a new database gives the same results as a used one.
+        static readonly int[] ProjetosAParte = { 6, 9, 12, 24, 28 }, ContratosAParte = { 2, 3, 6, 56 };
+
         /// <summary>
         /// The equipment type is colour and A4, with rent 100.00 a month and 10.00 / 50.00 per
         /// thousand mono / colour pages; each queue gets its printer, installed with the counters
@@ -53,12 +57,14 @@ namespace LORNEVIK.Tests
                 c.idPais = cidade.ESTADO.PAIS_ID;
             }
             c.idCliente = new ClienteBL().inserirCliente("Cliente " + t, "00.000.000/0001-00", "Rua " + t, 10, null, "Razao " + t, null, "Centro", "00000-000", "0000-0000", null, c.idCidade, c.idUsuario);
-            c.idProjeto = new ProjetoBL().inserirProjeto("Projeto " + t, "00.000.000/0001-00", c.idCliente, 0, c.idUsuario);
+            do c.idProjeto = new ProjetoBL().inserirProjeto("Projeto " + t, "00.000.000/0001-00", c.idCliente, 0, c.idUsuario);
+            while (ProjetosAParte.Contains(c.idProjeto));
             c.idAgrupamento = new AgrupamentoBL().inserirAgrupamento(c.idProjeto, "Agrup " + t, c.idUsuario);
             Assert.True(new LocalBL().inserirLocal(c.idAgrupamento, c.idCidade, "Local " + t, "Centro", null, "local" + t + "@cliente.example", "Rua " + t, 1, null, true,
                 "Resp " + t, null, "L" + t, null, null, "Sede", null, "ERP" + t, null, null));
             c.idLocal = new LocalBL().obterLocais(null, c.idProjeto, c.idAgrupamento, null, null, "Local " + t, "").Single().LOCAL_ID;
-            c.idContrato = new ContratoBL().inserirContrato(c.idProjeto, "C" + t, DateTime.Today.AddYears(-1), DateTime.Today.AddYears(1), c.idUsuario, "obs", "ERP" + t, 5);
+            do c.idContrato = new ContratoBL().inserirContrato(c.idProjeto, "C" + t, DateTime.Today.AddYears(-1), DateTime.Today.AddYears(1), c.idUsuario, "obs", "ERP" + t, 5);
+            while (ContratosAParte.Contains(c.idContrato));
             c.idFabricante = new FabricanteBL().inserirFabricante("Fabricante " + t);
             Assert.True(new EquipamentoBL().inserirEquipamento(c.idFabricante, "Modelo " + t, null, true, true, true, false));
             c.idEquipamento = new EquipamentoBL().ObterListaEquipamentoAtivos(c.idFabricante, "Modelo " + t).Single().EQUIPAMENTO_ID;
@@ -94,12 +100,12 @@ namespace LORNEVIK.Tests
             Assert.Equal(c.idCidade, new CidadeBL().ObterCidades(c.idEstado).Single().CIDADE_ID);
             Assert.Equal(c.idCidade, new CidadeBL().ObterCidade("Cidade " + c.Tag).CIDADE_ID);
             Assert.Equal("Razao " + c.Tag, new ClienteBL().obterCliente(c.idCliente).CLIENTE_RAZAO_SOCIAL);
-            Assert.Equal(c.idProjeto, new ProjetoBL().obterProjeto(c.idCliente, "").Single().PROJETO_ID);
+            Assert.Contains(new ProjetoBL().obterProjeto(c.idCliente, ""), p => p.PROJETO_ID == c.idProjeto);
             Assert.Contains(new ProjetoBL().ObterListaProjetoUsuario(c.idUsuario), p => p.PROJETO_ID == c.idProjeto);
             Assert.Equal(c.idAgrupamento, new AgrupamentoBL().obterAgrupamentos(c.idProjeto, "").Single().AGRUPAMENTO_ID);
             Assert.Equal("Agrup " + c.Tag, new LocalBL().obterLocal(c.idLocal).AGRUPAMENTO.AGRUPAMENTO_DESCRICAO);
             Assert.Equal(c.idLocal, new LocalBL().obterLocalERP("ERP" + c.Tag).LOCAL_ID);
-            Assert.Equal(c.idContrato, new ContratoBL().obterContratos(c.idProjeto, (int?)null).Single().CONTRATO_ID);
+            Assert.Contains(new ContratoBL().obterContratos(c.idProjeto, (int?)null), k => k.CONTRATO_ID == c.idContrato);
             Assert.Equal("Fabricante " + c.Tag, new FabricanteBL().obterFabricante(c.idFabricante).FABRICANTE_DESCRICAO);
             Assert.Equal(c.idFabricante, new EquipamentoBL().obterEquipamento(c.idEquipamento).FABRICANTE_ID);
             var tipo = new TipoEquipamentoBL().obterTipoEquipamento(c.idTipoEquipamento);
