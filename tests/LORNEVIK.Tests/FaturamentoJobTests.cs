@@ -81,6 +81,9 @@ namespace LORNEVIK.Tests
             Assert.Equal("Contadores estão gerando uma produção negativa!", result);
             var linhas = bl.obterFaturamentoImpressao(idFat);
             Assert.Equal(new long[] { 200, 500, 800, 1500 }, linhas.Select(l => l.FATURAMENTO_IMPRESSAO_CONTADOR_QTDE).OrderBy(q => q));
+            var locacoes = new FaturamentoLocacaoBL().ObtemListaFatLocacao(idFat, c.idAgrupamento);
+            Assert.Equal(2, locacoes.Count);
+            Assert.Equal(2, new FaturamentoLocacaoBL().ObtemImpressoesCobradas(locacoes[0].FATURAMENTO_LOCACAO_ID).Count);
 
             // An accessory of the first queue (billed by the closing service), other values and a
             // discount.
