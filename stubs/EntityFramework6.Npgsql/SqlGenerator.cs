@@ -1009,22 +1009,8 @@ namespace Npgsql
                 if (!float.IsNaN(f) && !float.IsInfinity(f))
                     return "CAST(" + f.ToString("R", inv) + " AS float4)";
             }
-            var str = value as string;
-            if (str != null)
-                return StringLiteral(str);
-            // Dates, times, guids, binaries and the rest go as parameters.
+            // Strings, dates, times, guids, binaries and the rest go as parameters.
             return AddParameter(value, type);
-        }
-
-        /// <summary>A string literal, quotes doubled; with backslashes an E'' literal with them doubled too.</summary>
-        internal static string StringLiteral(string s)
-        {
-            if (s.IndexOf('\0') >= 0)
-                throw new ArgumentException("Npgsql provider: strings cannot contain NUL characters.");
-            var escaped = s.Replace("'", "''");
-            if (s.IndexOf('\\') >= 0)
-                return "E'" + escaped.Replace("\\", "\\\\") + "'";
-            return "'" + escaped + "'";
         }
 
         // ================= functions =================
