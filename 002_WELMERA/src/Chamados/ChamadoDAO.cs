@@ -1218,11 +1218,35 @@ namespace WELMERA.Chamados
                                                      DateTime? fechadosFim, int idUsuario, List<int> lstProjetos, bool isAdmin,
                                                      int idPerfil, List<int> gruposAtendimento, out String erro)
         {
+            // idPerfil já chega traduzido em isAdmin e gruposAtendimento pelo chamador.
+            return listarRelChamados(false, idProjeto, idAgrupamento, idLocal, idTipoChamado, idGrupoAtendimento, dtinicio, fim,
+                                     serial, idstatus, idAtendente, idChamado, fechadosIni, fechadosFim, idUsuario, lstProjetos,
+                                     isAdmin, gruposAtendimento, out erro);
+        }
+
+        public List<REL_CHAMADOS> obterListaChamadosView(int? idProjeto, int? idAgrupamento, int? idLocal, int? idTipoChamado,
+                                                         int? idGrupoAtendimento, DateTime? dtinicio, DateTime? fim, string serial,
+                                                         List<int> idstatus, int? idAtendente, int? idChamado, DateTime? fechadosIni,
+                                                         DateTime? fechadosFim, int idUsuario, List<int> lstProjetos, bool permVisualizaCliente,
+                                                         int idPerfil, List<int> gruposAtendimentoUsuario, out String erro)
+        {
+            // Mesmos filtros da lista acima; esta traz também contrato e pausa.
+            return listarRelChamados(true, idProjeto, idAgrupamento, idLocal, idTipoChamado, idGrupoAtendimento, dtinicio, fim,
+                                     serial, idstatus, idAtendente, idChamado, fechadosIni, fechadosFim, idUsuario, lstProjetos,
+                                     permVisualizaCliente, gruposAtendimentoUsuario, out erro);
+        }
+
+        // As duas listas acima; com contratoEPausa preenche também CONTRATO_NUMERO e CHAMADO_COM_PAUSA.
+        private List<REL_CHAMADOS> listarRelChamados(bool contratoEPausa, int? idProjeto, int? idAgrupamento, int? idLocal,
+                                                     int? idTipoChamado, int? idGrupoAtendimento, DateTime? dtinicio, DateTime? fim,
+                                                     string serial, List<int> idstatus, int? idAtendente, int? idChamado,
+                                                     DateTime? fechadosIni, DateTime? fechadosFim, int idUsuario, List<int> lstProjetos,
+                                                     bool isAdmin, List<int> gruposAtendimento, out String erro)
+        {
             try
             {
                 erro = "";
                 LORNEVIKEntities db = new LORNEVIKEntities();
-                // idPerfil já chega traduzido em isAdmin e gruposAtendimento pelo chamador.
                 var objChamado = from c in filtrarListaChamados(db, idProjeto, idAgrupamento, idLocal, idTipoChamado,
                                                                 idGrupoAtendimento, dtinicio, fim, serial, idstatus, idAtendente,
                                                                 idChamado, fechadosIni, fechadosFim, idUsuario, lstProjetos,
@@ -1249,62 +1273,7 @@ namespace WELMERA.Chamados
                                      TEMPO_SLA_1_ATEND = c.SLA_TEMPO_1_ATENDIMENTO,
                                      CHAMADO_DATA_1_ATENDIMENTO = c.CHAMADO_PRIMEIRO_ATENDIMENTO,
                                      AGRUPAMENTO_DESCRICAO = c.AGRUPAMENTO_DESCRICAO,
-                                     LOCAL_NOME = c.LOCAL_TIPO + " - " + c.LOCAL_NOME,
-                                     PROJETO = c.PROJETO_NOME,
-                                     CHAMADO_DATA_ULT_ATENDIMENTO = (c.ULT_ATENDIMENTO == null) ? c.CHAMADO_DATA_ABERTURA : c.ULT_ATENDIMENTO,
-                                     CIDADE_ID = c.CIDADE_ID,
-                                     CHAMADO_DATA_SLA_CALCULADO = c.CHAMADO_DATA_SLA_CALCULADO,
-                                     CHAMADO_SLA_CALCULADO = c.CHAMADO_SLA_CALCULADO,
-                                     CHAMADO_SLA_CALCULADO_DIAS = c.CHAMADO_SLA_CALCULADO_DIAS
-                                 };
-
-                return objChamado.Distinct().OrderBy(p => p.CHAMADO_ID).ToList();
-            }
-            catch (Exception ex)
-            {
-                erro = ex.Message;
-                return null;
-            }
-        }
-
-        public List<REL_CHAMADOS> obterListaChamadosView(int? idProjeto, int? idAgrupamento, int? idLocal, int? idTipoChamado,
-                                                         int? idGrupoAtendimento, DateTime? dtinicio, DateTime? fim, string serial,
-                                                         List<int> idstatus, int? idAtendente, int? idChamado, DateTime? fechadosIni,
-                                                         DateTime? fechadosFim, int idUsuario, List<int> lstProjetos, bool permVisualizaCliente,
-                                                         int idPerfil, List<int> gruposAtendimentoUsuario, out String erro)
-        {
-            try
-            {
-                erro = "";
-                LORNEVIKEntities db = new LORNEVIKEntities();
-                // Mesmos filtros da lista acima; esta traz também contrato, contato e pausa.
-                var objChamado = from c in filtrarListaChamados(db, idProjeto, idAgrupamento, idLocal, idTipoChamado,
-                                                                idGrupoAtendimento, dtinicio, fim, serial, idstatus, idAtendente,
-                                                                idChamado, fechadosIni, fechadosFim, idUsuario, lstProjetos,
-                                                                permVisualizaCliente, gruposAtendimentoUsuario)
-                                 select new REL_CHAMADOS
-                                 {
-                                     CHAMADO_DATA_CHAMADO = c.CHAMADO_DATA_ABERTURA,
-                                     CHAMADO_ID = c.CHAMADO_ID,
-                                     CHAMADO_STATUS_ID = c.CHAMADO_STATUS_ID,
-                                     CHAMADO_STATUS_DESCRICAO = c.CHAMADO_STATUS_DESCRICAO,
-                                     CHAMADO_ASSUNTO = c.CHAMADO_ASSUNTO,
-                                     GRUPO_ATENDIMENTO_DESCRICAO = c.GRUPO_ATENDIMENTO_DESCRICAO,
-                                     INVENTARIO_SERIAL = c.INVENTARIO_SERIAL,
-                                     TIPO_CHAMADO_DESCRICAO = c.TIPO_CHAMADO_DESCRICAO,
-                                     USUARIO_LOGIN = c.USUARIO_LOGIN,
-                                     SLA_ID = c.SLA_ID,
-                                     TEMPO_SLA = c.SLA_TEMPO,
-                                     TECNICO = c.USUARIO_NOME,
-                                     SLA_TEMPO = c.SLA_TEMPO,
-                                     CHAMADO_DESCRICAO = c.CHAMADO_DESCRICAO,
-                                     CHAMADO_DATA_SOLUCAO = c.CHAMADO_DATA_SOLUCAO,
-                                     CHAMADO_SOLUCAO = c.CHAMADO_SOLUCAO,
-                                     EQUIPAMENTO_DESCRICAO = c.EQUIPAMENTO_DESCRICAO,
-                                     TEMPO_SLA_1_ATEND = c.SLA_TEMPO_1_ATENDIMENTO,
-                                     CHAMADO_DATA_1_ATENDIMENTO = c.CHAMADO_PRIMEIRO_ATENDIMENTO,
-                                     AGRUPAMENTO_DESCRICAO = c.AGRUPAMENTO_DESCRICAO,
-                                     CONTRATO_NUMERO = c.CONTRATO_NUMERO,
+                                     CONTRATO_NUMERO = contratoEPausa ? c.CONTRATO_NUMERO : null,
                                      LOCAL_NOME = c.LOCAL_TIPO + " - " + c.LOCAL_NOME,
                                      PROJETO = c.PROJETO_NOME,
                                      CHAMADO_DATA_ULT_ATENDIMENTO = (c.ULT_ATENDIMENTO == null) ? c.CHAMADO_DATA_ABERTURA : c.ULT_ATENDIMENTO,
@@ -1312,7 +1281,7 @@ namespace WELMERA.Chamados
                                      CHAMADO_DATA_SLA_CALCULADO = c.CHAMADO_DATA_SLA_CALCULADO,
                                      CHAMADO_SLA_CALCULADO = c.CHAMADO_SLA_CALCULADO,
                                      CHAMADO_SLA_CALCULADO_DIAS = c.CHAMADO_SLA_CALCULADO_DIAS,
-                                     CHAMADO_COM_PAUSA = c.CHAMADO_COM_PAUSA
+                                     CHAMADO_COM_PAUSA = contratoEPausa ? (int?)c.CHAMADO_COM_PAUSA : null
                                  };
 
                 return objChamado.Distinct().OrderBy(p => p.CHAMADO_ID).ToList();
