@@ -50,7 +50,7 @@ using System;using System.Collections.Generic;using System.Linq;using System.Tex
                 Fila.FilaBL bl = new Fila.FilaBL();
                 // Queue entries for this equipment at this site are summed across every contract
                 // of the project.
-                qtdeFiladeEspera += bl.obterFilas(item.CONTRATO_ID, idEquipamento, null, null, null, null, idLocal, null, null).Count;
+                qtdeFiladeEspera += bl.obterFilas(item.CONTRATO_ID, null, null, null, null, idEquipamento, idLocal, null, null).Count;
 
                 List<TIPO_EQUIPAMENTO> lstTipos = new TipoEquipamentoBL().obterTipoEquipamentos(item.CONTRATO_ID, idEquipamento);
                 foreach (TIPO_EQUIPAMENTO tipo in lstTipos)

@@ -1423,6 +1423,15 @@ INSERT INTO "OBJETO" ("OBJETO_ID", "OBJETO_NOME") VALUES (22, 'Alterar senha');
 INSERT INTO "APLICATIVO" ("APLICATIVO_ID", "APLICATIVO_NOME") VALUES
     (6, 'Outros');
 
+-- The country and its states: CidadeBL.inserirCidade files every city under state 1.
+INSERT INTO "PAIS" ("PAIS_ID", "PAIS_DESCRICACAO") VALUES (1, 'Brasil');
+INSERT INTO "ESTADO" ("ESTADO_ID", "ESTADO_NOME", "PAIS_ID") VALUES
+    (1, 'Acre', 1), (2, 'Alagoas', 1), (3, 'Amapá', 1), (4, 'Amazonas', 1), (5, 'Bahia', 1), (6, 'Ceará', 1),
+    (7, 'Distrito Federal', 1), (8, 'Espírito Santo', 1), (9, 'Goiás', 1), (10, 'Maranhão', 1), (11, 'Mato Grosso', 1), (12, 'Mato Grosso do Sul', 1),
+    (13, 'Minas Gerais', 1), (14, 'Pará', 1), (15, 'Paraíba', 1), (16, 'Paraná', 1), (17, 'Pernambuco', 1), (18, 'Piauí', 1),
+    (19, 'Rio de Janeiro', 1), (20, 'Rio Grande do Norte', 1), (21, 'Rio Grande do Sul', 1), (22, 'Rondônia', 1), (23, 'Roraima', 1), (24, 'Santa Catarina', 1),
+    (25, 'São Paulo', 1), (26, 'Sergipe', 1), (27, 'Tocantins', 1);
+
 -- Move the generated keys past the ids inserted above.
 SELECT setval(pg_get_serial_sequence('"CHAMADO_STATUS"', 'CHAMADO_STATUS_ID'), 12);
 SELECT setval(pg_get_serial_sequence('"SOLICITACAO_STATUS"', 'SOLICITACAO_STATUS_ID'), 5);
@@ -1437,3 +1446,5 @@ SELECT setval(pg_get_serial_sequence('"TAMANHO_PAPEL"', 'TAMANHO_PAPEL_ID'), 2);
 SELECT setval(pg_get_serial_sequence('"APLICATIVO"', 'APLICATIVO_ID'), 6);
 SELECT setval(pg_get_serial_sequence('"TIPO_CHAMADO_PAUSA"', 'TIPO_CHAMADO_PAUSA_ID'), 2);
 SELECT setval(pg_get_serial_sequence('"OBJETO"', 'OBJETO_ID'), 22);
+SELECT setval(pg_get_serial_sequence('"PAIS"', 'PAIS_ID'), 1);
+SELECT setval(pg_get_serial_sequence('"ESTADO"', 'ESTADO_ID'), 27);

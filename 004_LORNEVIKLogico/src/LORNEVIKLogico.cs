@@ -672,7 +672,7 @@ namespace LORNEVIKLogico
 
                     try
                     {
-                        jb.TotalPages = qtdePaginas;
+                        jb.TotalPages = Job.TotalPages;
                     }
                     catch
                     {
@@ -1219,7 +1219,7 @@ namespace LORNEVIKLogico
 
 
                             debugMsg += "Verificando cota do usuario: " + pje.PrintJob.UserName;
-                            retornoRegra = VerificaUser(pje.PrintJob.UserName, pje.PrintJob.Document, pje.PrintJob.PrinterName, printPort, paginaTotal, pje.PrintJob.JobId, color, idBilhetador);
+                            retornoRegra = VerificaUser(pje.PrintJob.UserName, pje.PrintJob.Document, pje.PrintJob.PrinterName, printPort, qtdecopias, pje.PrintJob.JobId, color, idBilhetador);
 
                             //cria login do usuario na okidata
                             if (fabricante == (int)VELDAFEN.Util.EnumeradoresGerais.Fabricante.OkiData & retornoRegra) criarloginOkidata(printPort, pje.PrintJob.UserName, "1234");

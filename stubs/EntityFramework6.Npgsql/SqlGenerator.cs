@@ -582,7 +582,6 @@ namespace Npgsql
                 switch (fn.Name)
                 {
                     case "Count":
-                    case "BigCount":
                         name = "COUNT";
                         break;
                     case "Sum":
@@ -593,21 +592,6 @@ namespace Npgsql
                         break;
                     case "Min":
                         name = "MIN";
-                        break;
-                    case "Avg":
-                        name = "AVG";
-                        break;
-                    case "StDev":
-                        name = "stddev_samp";
-                        break;
-                    case "StDevP":
-                        name = "stddev_pop";
-                        break;
-                    case "Var":
-                        name = "var_samp";
-                        break;
-                    case "VarP":
-                        name = "var_pop";
                         break;
                     default:
                         throw new NotSupportedException("Npgsql provider: aggregate Edm." + fn.Name + " is not supported.");
@@ -1020,7 +1004,7 @@ namespace Npgsql
             var fn = e.Function;
             var args = e.Arguments.Select(Scalar).ToList();
             if (fn.NamespaceName == "Edm")
-                return Canonical(fn.Name, args, e);
+                return Canonical(fn.Name, args);
 
             var name = string.IsNullOrEmpty(fn.StoreFunctionNameAttribute) ? fn.Name : fn.StoreFunctionNameAttribute;
             if (fn.BuiltInAttribute)
@@ -1033,160 +1017,32 @@ namespace Npgsql
             return qualified + "(" + string.Join(", ", args) + ")";
         }
 
-        private static string Int(string sql)
-        {
-            return "CAST(" + sql + " AS int4)";
-        }
-
         private static string DatePart(string part, string arg)
         {
             return "CAST(floor(date_part('" + part + "', " + arg + ")) AS int4)";
         }
 
-        private static string AddInterval(string date, string amount, string unit)
-        {
-            return "(" + date + " + (" + amount + ") * INTERVAL '1 " + unit + "')";
-        }
-
-        private static string DiffTrunc(string unit, string seconds, List<string> a)
-        {
-            // Boundaries crossed, as DATEDIFF counts them: both ends truncated to the unit first.
-            return "CAST(floor(date_part('epoch', date_trunc('" + unit + "', " + a[1] + ") - date_trunc('" + unit + "', " + a[0] + ")) / " + seconds + ") AS int4)";
-        }
-
-        private string Canonical(string name, List<string> a, DbFunctionExpression e)
+        private string Canonical(string name, List<string> a)
         {
             switch (name)
             {
                 // strings
                 case "Concat":
                     return "(" + a[0] + " || " + a[1] + ")";
-                case "Contains":
-                    return "(strpos(" + a[0] + ", " + a[1] + ") > 0)";
-                case "StartsWith":
-                    return "(left(" + a[0] + ", char_length(" + a[1] + ")) = " + a[1] + ")";
-                case "EndsWith":
-                    return "(right(" + a[0] + ", char_length(" + a[1] + ")) = " + a[1] + ")";
                 case "IndexOf":
                     return "strpos(" + a[1] + ", " + a[0] + ")";
                 case "Length":
                     return "char_length(" + a[0] + ")";
-                case "Left":
-                    return "left(" + a[0] + ", " + Int(a[1]) + ")";
-                case "Right":
-                    return "right(" + a[0] + ", " + Int(a[1]) + ")";
-                case "Substring":
-                    return "substr(" + a[0] + ", " + Int(a[1]) + ", " + Int(a[2]) + ")";
-                case "LTrim":
-                    return "ltrim(" + a[0] + ")";
-                case "RTrim":
-                    return "rtrim(" + a[0] + ")";
                 case "Trim":
                     return "btrim(" + a[0] + ")";
-                case "Replace":
-                    return "replace(" + a[0] + ", " + a[1] + ", " + a[2] + ")";
-                case "Reverse":
-                    return "reverse(" + a[0] + ")";
-                case "ToLower":
-                    return "lower(" + a[0] + ")";
                 case "ToUpper":
                     return "upper(" + a[0] + ")";
 
-                // math
-                case "Abs":
-                    return "abs(" + a[0] + ")";
-                case "Ceiling":
-                    return "ceil(" + a[0] + ")";
-                case "Floor":
-                    return "floor(" + a[0] + ")";
-                case "Power":
-                    return "power(" + a[0] + ", " + a[1] + ")";
-                case "Round":
-                case "Truncate":
-                    {
-                        var fn = name == "Round" ? "round" : "trunc";
-                        if (a.Count == 1)
-                            return fn + "(" + a[0] + ")";
-                        if (StoreTypeMapping.Kind(e.Arguments[0].ResultType) == PrimitiveTypeKind.Decimal)
-                            return fn + "(" + a[0] + ", " + Int(a[1]) + ")";
-                        return "CAST(" + fn + "(CAST(" + a[0] + " AS numeric), " + Int(a[1]) + ") AS " + StoreTypeMapping.GetCastTypeName(e.ResultType) + ")";
-                    }
-                case "BitwiseAnd":
-                    return "(" + a[0] + " & " + a[1] + ")";
-                case "BitwiseOr":
-                    return "(" + a[0] + " | " + a[1] + ")";
-                case "BitwiseXor":
-                    return "(" + a[0] + " # " + a[1] + ")";
-                case "BitwiseNot":
-                    return "(~" + a[0] + ")";
-
                 // dates
-                case "Year":
-                    return DatePart("year", a[0]);
                 case "Month":
                     return DatePart("month", a[0]);
                 case "Day":
                     return DatePart("day", a[0]);
-                case "Hour":
-                    return DatePart("hour", a[0]);
-                case "Minute":
-                    return DatePart("minute", a[0]);
-                case "Second":
-                    return DatePart("second", a[0]);
-                case "Millisecond":
-                    return "(" + DatePart("milliseconds", a[0]) + " % 1000)";
-                case "DayOfYear":
-                    return DatePart("doy", a[0]);
-                case "CurrentDateTime":
-                    return "LOCALTIMESTAMP";
-                case "CurrentUtcDateTime":
-                    return "(now() AT TIME ZONE 'UTC')";
-                case "CurrentDateTimeOffset":
-                    return "now()";
-                case "TruncateTime":
-                    return "date_trunc('day', " + a[0] + ")";
-                case "CreateDateTime":
-                    return "make_timestamp(" + a[0] + ", " + a[1] + ", " + a[2] + ", " + a[3] + ", " + a[4] + ", CAST(" + a[5] + " AS float8))";
-                case "CreateTime":
-                    return "make_time(" + a[0] + ", " + a[1] + ", CAST(" + a[2] + " AS float8))";
-                case "AddYears":
-                    return AddInterval(a[0], a[1], "year");
-                case "AddMonths":
-                    return AddInterval(a[0], a[1], "month");
-                case "AddDays":
-                    return AddInterval(a[0], a[1], "day");
-                case "AddHours":
-                    return AddInterval(a[0], a[1], "hour");
-                case "AddMinutes":
-                    return AddInterval(a[0], a[1], "minute");
-                case "AddSeconds":
-                    return AddInterval(a[0], a[1], "second");
-                case "AddMilliseconds":
-                    return AddInterval(a[0], a[1], "millisecond");
-                case "AddMicroseconds":
-                    return AddInterval(a[0], a[1], "microsecond");
-                case "AddNanoseconds":
-                    return AddInterval(a[0], "(" + a[1] + ") / 1000.0", "microsecond");
-                case "DiffYears":
-                    return Int("date_part('year', " + a[1] + ") - date_part('year', " + a[0] + ")");
-                case "DiffMonths":
-                    return Int("(date_part('year', " + a[1] + ") - date_part('year', " + a[0] + ")) * 12 + date_part('month', " + a[1] + ") - date_part('month', " + a[0] + ")");
-                case "DiffDays":
-                    return "(CAST(" + a[1] + " AS date) - CAST(" + a[0] + " AS date))";
-                case "DiffHours":
-                    return DiffTrunc("hour", "3600", a);
-                case "DiffMinutes":
-                    return DiffTrunc("minute", "60", a);
-                case "DiffSeconds":
-                    return DiffTrunc("second", "1", a);
-                case "DiffMilliseconds":
-                    return "CAST(floor(date_part('epoch', date_trunc('milliseconds', " + a[1] + ") - date_trunc('milliseconds', " + a[0] + ")) * 1000) AS int4)";
-                case "DiffMicroseconds":
-                    return "CAST(floor(date_part('epoch', " + a[1] + " - " + a[0] + ") * 1000000) AS int4)";
-
-                // others
-                case "NewGuid":
-                    return "gen_random_uuid()";
 
                 default:
                     throw new NotSupportedException("Npgsql provider: canonical function Edm." + name + " is not supported.");

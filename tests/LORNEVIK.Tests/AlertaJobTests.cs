@@ -36,6 +36,9 @@ namespace LORNEVIK.Tests
             Assert.True(bl.deletarAlerta(doProjeto.Single(a => a.ALERTA_EMAIL == email("b")).ALERTA_ID, c.idUsuario));
             Assert.False(bl.deletarAlerta(e.ALERTA_ID + 1000000, c.idUsuario));
 
+            // A subscription with no project gets the alerts of every project.
+            Assert.True(bl.inserirAlerta(email("g"), 9, null));
+
             var servidor = new SmtpStandIn(25, pasta);
             servidor.Start();
             try
@@ -43,14 +46,16 @@ namespace LORNEVIK.Tests
                 Assert.True(bl.EnviarAlerta(4, c.idProjeto, null, c.Seriais[0], "127.0.0.20"));
                 Assert.True(bl.EnviarAlerta(13, c.idProjeto, c.idLocal, string.Empty, string.Empty, "Toner " + c.Tag));
                 Assert.True(bl.EnviarAlerta(7, c.idProjeto, null, c.Seriais[0], "127.0.0.20")); // no mail for this type
+                Assert.True(bl.EnviarAlerta(9, c.idProjeto, null, c.Seriais[0], "127.0.0.20", "Toner " + c.Tag));
 
                 // Other tests may mail meanwhile: only the messages to this test's addresses count.
                 var mensagens = Directory.GetFiles(pasta, "*.eml").Select(File.ReadAllText).Where(m => m.Contains(c.Tag + "@cliente.example")).ToList();
-                Assert.Equal(new[] { email("a"), email("d"), email("f") }, mensagens.Select(m => m.Split('\n').First(l => l.StartsWith("To: ")).Substring(4).Trim()).OrderBy(a => a));
+                Assert.Equal(new[] { email("a"), email("d"), email("f"), email("g") }, mensagens.Select(m => m.Split('\n').First(l => l.StartsWith("To: ")).Substring(4).Trim()).OrderBy(a => a));
                 Assert.Contains("Subject: Alerta de impressora off-line - " + c.Seriais[0], mensagens.Single(m => m.Contains("To: " + email("a"))));
                 string estoque = mensagens.Single(m => m.Contains("To: " + email("f"))).Replace("=\r\n", string.Empty);
                 Assert.Contains("Local " + c.Tag, estoque);
                 Assert.Contains("Projeto " + c.Tag, estoque);
+                Assert.Contains("Projeto: Projeto " + c.Tag, mensagens.Single(m => m.Contains("To: " + email("g"))).Replace("=\r\n", string.Empty));
             }
             finally
             {

@@ -122,15 +122,18 @@ namespace LORNEVIK.Tests
             db.APLICATIVOes.Add(aplicativo);
             db.SaveChanges();
             var hoje = DateTime.Today.AddHours(9);
+            // A job with no printed pages is billed by its document pages.
+            var semPaginas = Job(4, "bia" + tag, false, 4, "zerado", "IP_127.0.0.21", hoje.AddMinutes(7), false, bilhetador.BILHETADOR_ID);
+            semPaginas.Element("PagesPrinted").Value = "0";
 
-            Assert.True(new BilhetagemLogicaBL().importarArquivo(Arquivo(
+            Assert.True(new BilhetagemLogicaBL().importarArquivo(Arquivo(semPaginas,
                 Job(1, "ana" + tag, false, 10, "relatorio.x" + tag, "IP_127.0.0.21", hoje, null, bilhetador.BILHETADOR_ID),
                 Job(2, "bia" + tag, true, 4, "foto", "IP_127.0.0.21", hoje.AddMinutes(5), true, bilhetador.BILHETADOR_ID),
                 Job(3, "ana" + tag, false, 3, "semimpressora.txt", "IP_127.0.0.99", hoje.AddMinutes(9), false, bilhetador.BILHETADOR_ID))));
 
             var lista = new BilhetagemLogicaBL().obterBilhetagemLogica(projeto.PROJETO_ID, null, null, null, null, null, hoje.AddDays(-1), hoje.AddDays(1), "", null, null, null, null, 1, 0);
-            Assert.Equal(new[] { "foto:bia" + tag + ":4:0.80:Color Ampliado:Outros", "relatorio.x" + tag + ":ana" + tag + ":10:0.50:Mono:App " + tag },
-                         lista.Select(r => r.BILHETAGEM_LOGICA_DOCUMENTO + ":" + r.USUARIO_BILHEATEGM_LOGIN + ":" + r.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA + ":"
+            Assert.Equal(new[] { "foto:bia" + tag + ":4:0.80:Color Ampliado:Outros", "relatorio.x" + tag + ":ana" + tag + ":10:0.50:Mono:App " + tag, "zerado:bia" + tag + ":4:0.20:Mono:Outros" },
+                         lista.OrderBy(r => r.BILHETAGEM_LOGICA_DOCUMENTO).Select(r => r.BILHETAGEM_LOGICA_DOCUMENTO + ":" + r.USUARIO_BILHEATEGM_LOGIN + ":" + r.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA + ":"
                                            + r.BILHETAGEM_LOGICA_CUSTO.Value.ToString("0.00", CultureInfo.InvariantCulture) + ":" + r.TIPO_IMPRESSAO_DESCRICAO + ":" + r.APLICATIVO));
             Assert.All(lista, r => Assert.Equal("Fila " + tag, r.FILA_NOME));
 
@@ -278,13 +281,13 @@ namespace LORNEVIK.Tests
             var aplicativo = new APLICATIVO { APLICATIVO_NOME = "App " + tag, APLICATIVO_EXTENSAO = "x" + tag };
             db.APLICATIVOes.Add(aplicativo);
             db.SaveChanges();
-            Assert.True(new AplicativoBL().AtualizarAplicativos(50, null, aplicativo.APLICATIVO_ID));
+            Assert.True(new AplicativoBL().AtualizarAplicativos(50, 25, aplicativo.APLICATIVO_ID));
             Assert.True(cota.inserirCotaUsuario(projeto.PROJETO_ID, "ana" + tag, 20, 5));
             Assert.True(cota.inserirCotaUsuario(projeto.PROJETO_ID, "bia" + tag, 100, null));
             var bl = new BilhetagemLogicaBL();
             var agora = DateTime.Now;
             Assert.True(bl.inserirBilhetagemLogica("a.x" + tag, "ana" + tag, 12, 12, agora, "", bilhetador.BILHETADOR_ID, "127.0.0.24", "A4", false, false, "", "", "PC", null, null));
-            Assert.True(bl.inserirBilhetagemLogica("b.x" + tag, "ana" + tag, 2, 2, agora.AddSeconds(1), "", bilhetador.BILHETADOR_ID, "127.0.0.24", "A4", false, true, "", "", "PC", null, null));
+            Assert.True(bl.inserirBilhetagemLogica("b.txt", "ana" + tag, 2, 2, agora.AddSeconds(1), "", bilhetador.BILHETADOR_ID, "127.0.0.24", "A4", false, true, "", "", "PC", null, null));
 
             Assert.Equal(new[] { "ana" + tag, "bia" + tag }, cota.ObterListaCotaUsuario(projeto.PROJETO_ID).Select(c => c.USUARIO_BILHETAGEM_COTA_LOGIN).OrderBy(l => l));
             var restante = EmPtBr(() => cota.ObterCotaUsuarioQtde(bilhetador.BILHETADOR_ID, "ana" + tag));
@@ -294,7 +297,8 @@ namespace LORNEVIK.Tests
             Assert.True(EmPtBr(() => cota.UltrapassouCotaUser(bilhetador.BILHETADOR_ID, "ana" + tag, 5, 2)));
             Assert.False(EmPtBr(() => cota.UltrapassouCotaUser(bilhetador.BILHETADOR_ID, "ana" + tag)));
             var app = EmPtBr(() => cota.ObterCotaAplicativoQtde(aplicativo.APLICATIVO_ID));
-            Assert.Equal(new[] { 38, 1000 }, new[] { app.qtdeMono, app.qtdeColor });
+            // The application printed no colour page: its whole colour quota is left.
+            Assert.Equal(new[] { 38, 25 }, new[] { app.qtdeMono, app.qtdeColor });
             var centro = EmPtBr(() => cota.ObterCotaCentroCusto(cc.CENTRO_CUSTO_CLIENTE_ID));
             Assert.Equal(new[] { 18, 1000 }, new[] { centro.qtdeMono, centro.qtdeColor });
 

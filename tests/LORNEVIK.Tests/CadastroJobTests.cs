@@ -99,12 +99,20 @@ namespace LORNEVIK.Tests
             Assert.Equal(c.idEstado, new EstadoBL().ObterEstadoCidade(c.idCidade).ESTADO_ID);
             Assert.Equal(c.idCidade, new CidadeBL().ObterCidades(c.idEstado).Single().CIDADE_ID);
             Assert.Equal(c.idCidade, new CidadeBL().ObterCidade("Cidade " + c.Tag).CIDADE_ID);
+            // The schema ships the country and its 27 states: a new city is filed under state 1.
+            Assert.Equal(1, new EstadoBL().ObterEstadoCidade(new CidadeBL().inserirCidade("Nova " + c.Tag, "AC")).ESTADO_ID);
+            Assert.Equal(27, new EstadoBL().ObterEstado(1).Count);
             Assert.Equal("Razao " + c.Tag, new ClienteBL().obterCliente(c.idCliente).CLIENTE_RAZAO_SOCIAL);
+            Assert.True(new ClienteBL().atualizarCliente(c.idCliente, "Cliente " + c.Tag, "00.000.000/0001-00", "Rua " + c.Tag, 11, "Sala 2", "Razao " + c.Tag, null, "Centro", "00000-000", "0000-0000", null, c.idCidade, c.idUsuario));
+            Assert.Equal("11 Sala 2", new ClienteBL().obterCliente(c.idCliente).CLIENTE_NUMERO + " " + new ClienteBL().obterCliente(c.idCliente).CLIENTE_COMPLEMENTO);
             Assert.Contains(new ProjetoBL().obterProjeto(c.idCliente, ""), p => p.PROJETO_ID == c.idProjeto);
             Assert.Contains(new ProjetoBL().ObterListaProjetoUsuario(c.idUsuario), p => p.PROJETO_ID == c.idProjeto);
             Assert.Equal(c.idAgrupamento, new AgrupamentoBL().obterAgrupamentos(c.idProjeto, "").Single().AGRUPAMENTO_ID);
             Assert.Equal("Agrup " + c.Tag, new LocalBL().obterLocal(c.idLocal).AGRUPAMENTO.AGRUPAMENTO_DESCRICAO);
             Assert.Equal(c.idLocal, new LocalBL().obterLocalERP("ERP" + c.Tag).LOCAL_ID);
+            Assert.True(new LocalBL().AtualizaLocal(c.idLocal, c.idAgrupamento, c.idCidade, "Local " + c.Tag, "Centro", null, "local" + c.Tag + "@cliente.example", "Rua " + c.Tag, 1, null, false,
+                "Resp " + c.Tag, null, "L" + c.Tag, null, null, "Filial", null, "ERP" + c.Tag, null, c.idUsuario));
+            Assert.Equal("False|Filial", new LocalBL().obterLocal(c.idLocal).LOCAL_ESTOQUE + "|" + new LocalBL().obterLocal(c.idLocal).LOCAL_TIPO);
             Assert.Contains(new ContratoBL().obterContratos(c.idProjeto, (int?)null), k => k.CONTRATO_ID == c.idContrato);
             Assert.Equal("Fabricante " + c.Tag, new FabricanteBL().obterFabricante(c.idFabricante).FABRICANTE_DESCRICAO);
             Assert.Equal(c.idFabricante, new EquipamentoBL().obterEquipamento(c.idEquipamento).FABRICANTE_ID);
@@ -132,6 +140,9 @@ namespace LORNEVIK.Tests
             Assert.True(new InventarioBL().inserirInventario(c.idEquipamento, serialRat, "NF", out result), result);
             Assert.True(new RatBL().inserirRAT(mapeamento.MAPEAMENTO_ID, c.idLocal, c.idEquipamento, serialRat, "127.0.0.30", "127.0.0.1", "255.0.0.0", "Tecnico", "M1", "Fila R", "P1", null, 500, DateTime.Today, out result), result);
             Assert.Equal(serialRat, new RatBL().obterRat(mapeamento.MAPEAMENTO_ID, null, null).Single().RAT_SERIAL);
+            int idRat = new RatBL().obterRat(mapeamento.MAPEAMENTO_ID, null, null).Single().RAT_ID;
+            Assert.True(new RatBL().AtualizarRAT(idRat, mapeamento.MAPEAMENTO_ID, c.idLocal, c.idEquipamento, serialRat, "127.0.0.30", "127.0.0.1", "255.0.0.0", "Tecnico", "M1", "Fila R", "P1", null, 510, DateTime.Today, out result), result);
+            Assert.Equal(510, new RatBL().obterRat(idRat).RAT_CONTADOR_INICIAL);
 
             // An accessory priced for the equipment type and fitted to the first queue.
             Assert.True(new AcessorioBL().inserirAcessorio("Acessorio " + c.Tag));
@@ -179,6 +190,9 @@ namespace LORNEVIK.Tests
             Assert.False(instalar(outro));
             Assert.Equal("Excedeu o numero de equipamentos contratados!", result);
             Assert.Equal(2, new FilaBL().obterFilas(c.idContrato, null, null, null, null, null, c.idLocal, null, null).Count);
+            // Both contracted units are in queues: no installation report is taken for a third.
+            Assert.False(new RatBL().inserirRAT(null, c.idLocal, c.idEquipamento, outro, "127.0.0.42", null, null, "Tecnico", "M1", "Fila", null, null, 0, DateTime.Today, out result));
+            Assert.Equal("Excedeu o numero de equipamentos contratados!", result);
         }
 
         [Fact]
@@ -203,18 +217,27 @@ namespace LORNEVIK.Tests
             int idOutroContrato = new ContratoBL().inserirContrato(c.idProjeto, "D" + c.Tag, DateTime.Today, DateTime.Today.AddYears(1), c.idUsuario, null, null, null);
             Assert.False(new MapeamentoBL().AtualizarMapeamento(idMapeamento, idOutroContrato, c.idEquipamento, c.idLocal, 1, null, null, out result));
             Assert.Equal(c.idContrato, new MapeamentoBL().obterMapeamento(idMapeamento).CONTRATO_ID);
+            Assert.True(new MapeamentoBL().AtualizarMapeamento(idMapeamento, c.idContrato, c.idEquipamento, c.idLocal, 3, null, null, out result), result);
+            Assert.Equal(3, new MapeamentoBL().obterMapeamento(idMapeamento).MAPEAMENTO_QUANTIDADE);
         }
 
         [Fact]
         public void DesativarContrato_RetiraAsFilasESuasImpressoras()
         {
             var c = Cadeia.Criar(2);
+            // A queue of another contract at the same site stays.
+            string result, serialOutro = "O" + c.Tag.ToUpper();
+            int idOutroContrato = new ContratoBL().inserirContrato(c.idProjeto, "D" + c.Tag, DateTime.Today, DateTime.Today.AddYears(1), c.idUsuario, null, null, null);
+            int idOutroTipo = new TipoEquipamentoBL().inserirTipoEquipamentoCompleto(idOutroContrato, "Outro " + c.Tag, 1, 0m, c.idEquipamento, new List<EQUIPAMENTO_TIPO_IMPRESSAO_TAMANHO_PAPEL_DESCRICAO>());
+            Assert.True(new InventarioBL().inserirInventario(c.idEquipamento, serialOutro, "NF", out result), result);
+            Assert.True(new FilaBL().inserirFila(idOutroTipo, idOutroContrato, c.idLocal, "Fila " + serialOutro, null, DateTime.Today, serialOutro, "127.0.0.43", 10, null, null, null, null, c.idUsuario, out result), result);
             Assert.True(new ContratoBL().desativarContrato(c.idContrato, DateTime.Today));
 
             Assert.False(new ContratoBL().obterContrato(c.idContrato).CONTRATO_ATIVO);
             Assert.Empty(new FilaBL().obterFilas(c.idContrato, null, null, null, null, null, null, null, null));
             foreach (var serial in c.Seriais)
                 Assert.Null(new FilaBL().obterFila(serial));
+            Assert.NotNull(new FilaBL().obterFila(serialOutro));
         }
     }
 }

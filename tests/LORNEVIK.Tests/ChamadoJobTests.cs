@@ -78,7 +78,13 @@ namespace LORNEVIK.Tests
             Assert.Null(new ChamadoPausaBL().ObterPausaChamado(id));
             Assert.NotNull(new ChamadoPausaBL().ObterListPausaChamado(id).Single().CHAMADO_PAUSA_FIM);
 
-            Assert.True(bl.FinalizarChamado(id, "Trocado o fusor", 12345, c.Tecnico.USUARIO_ID));
+            using (var correio = new CaixaDeCorreio())
+            {
+                Assert.True(bl.FinalizarChamado(id, "Trocado o fusor", 12345, c.Tecnico.USUARIO_ID));
+                // One closing mail to the requester, sent once the ticket is saved, so it shows the solution.
+                var fechamento = Assert.Single(correio.Para(c.Solicitante.USUARIO_EMAIL).Select(m => m.Replace("=\r\n", string.Empty)), m => m.Contains("Seu chamado foi finalizado"));
+                Assert.Contains("Trocado o fusor", fechamento);
+            }
             var fechado = bl.obterChamado(id);
             Assert.Equal(4, fechado.CHAMADO_STATUS_ID);
             Assert.Equal("Trocado o fusor", fechado.CHAMADO_SOLUCAO);
@@ -144,6 +150,8 @@ namespace LORNEVIK.Tests
             Assert.True(visao != null, erro);
             Assert.Equal(new[] { primeiro, segundo }, visao.Select(r => r.CHAMADO_ID).OrderBy(i => i));
             Assert.Equal(2, bl.obterListaChamadosPendentes(c.Tecnico.USUARIO_ID).Count);
+            // Open tickets with their last action, as the daily alert lists them.
+            Assert.Equal(bl.obterUltimoHistorico(primeiro).CHAMADO_HISTORICO_DESCRICAO, bl.obterListaChamadosSemAcao().Single(a => a.CHAMADO_ID == primeiro).CHAMADO_ULTIMA_ACAO);
         }
 
         // Working time of a ticket solved two days after opening, over an 08-18 shift with a lunch hour.
@@ -155,7 +163,8 @@ namespace LORNEVIK.Tests
             var sla = new SLABL();
             var feriados = new FeriadoBL();
             var segunda = new DateTime(2025, 6, 2);
-            Assert.Equal(TimeSpan.FromHours(21), sla.calculaSLA(segunda.AddHours(9), segunda.AddDays(2).AddHours(11), c.Sla, cidade.CIDADE_ID));
+            // 8-18 with the lunch hour off: 8h on Monday, 9h on Tuesday and 3h on Wednesday.
+            Assert.Equal(TimeSpan.FromHours(20), sla.calculaSLA(segunda.AddHours(9), segunda.AddDays(2).AddHours(11), c.Sla, cidade.CIDADE_ID));
 
             Assert.True(feriados.inserirFeriado("Padroeira " + c.Tag, new DateTime(2000, 6, 3), null, null, cidade.CIDADE_ID));
             Assert.True(feriados.EFeriado(segunda.AddDays(1), cidade.CIDADE_ID));

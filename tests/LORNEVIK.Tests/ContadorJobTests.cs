@@ -102,13 +102,13 @@ namespace LORNEVIK.Tests
             db.SaveChanges();
         }
 
-        public void Contador(int i, int idTipoContador, int qtde, DateTime data, bool manual)
+        public void Contador(int i, int idTipoContador, int qtde, DateTime data, bool manual, int? idUsuario = null)
         {
             var db = new LORNEVIKEntities();
             db.CONTADOR_FISICO.Add(new CONTADOR_FISICO
             {
                 IMPRESSORA_ID = Impressoras[i].IMPRESSORA_ID, TIPO_CONTADOR_ID = idTipoContador, CONTADOR_FISICO_QUANTIDADE = qtde,
-                CONTADOR_FISICO_DATA = data, CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now, CONTADOR_FISICO_MANUAL = manual
+                CONTADOR_FISICO_DATA = data, CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now, CONTADOR_FISICO_MANUAL = manual, USUARIO_ID = idUsuario
             });
             db.SaveChanges();
         }
@@ -373,8 +373,14 @@ namespace LORNEVIK.Tests
         [Fact]
         public void ArquivoUSB_GravaContadoresDasImpressorasConhecidas()
         {
-            var p = Parque.Novo(2, colorido: false);
+            var p = Parque.Novo(2);
             var ontem = DateTime.Now.Date.AddDays(-1);
+            // Earlier readings of the colour printer: 500 colour pages for each 1000 general ones.
+            int idUsuario = p.Tipo.CONTRATO.USUARIO.USUARIO_ID;
+            p.Contador(0, 1, 10000, ontem.AddDays(-10), false, idUsuario);
+            p.Contador(0, 1, 11000, ontem.AddDays(-5), false, idUsuario);
+            p.Contador(0, 3, 2000, ontem.AddDays(-10), false, idUsuario);
+            p.Contador(0, 3, 2500, ontem.AddDays(-5), false, idUsuario);
             Func<string, string, XElement> bilhete = (serial, contador) => new XElement("Bilhete",
                 new XElement("Serial", serial), new XElement("Modelo", "Modelo " + p.Tag), new XElement("Contador", contador), new XElement("Data", ontem.ToString(F)));
             var doc = new XDocument(new XElement("BilhetagemUSB",
@@ -383,9 +389,9 @@ namespace LORNEVIK.Tests
 
             Assert.True(new ContadorBL().importaDadosArquivoUSB(doc));
 
-            var lido = Assert.Single(p.Contadores(0));
-            Assert.Equal(12000, lido.CONTADOR_FISICO_QUANTIDADE);
-            Assert.Equal(ontem, lido.CONTADOR_FISICO_DATA);
+            // The general reading and the colour one estimated from it: 2500 + 1000 * 0.5.
+            Assert.Equal(new[] { "1:10000", "1:11000", "1:12000", "3:2000", "3:2500", "3:3000" }, p.Contadores(0).Select(c => c.TIPO_CONTADOR_ID + ":" + c.CONTADOR_FISICO_QUANTIDADE));
+            Assert.All(p.Contadores(0).Where(c => c.CONTADOR_FISICO_QUANTIDADE == 12000 || c.CONTADOR_FISICO_QUANTIDADE == 3000), c => Assert.Equal(ontem, c.CONTADOR_FISICO_DATA));
             Assert.Empty(p.Contadores(1));
             Assert.Equal("USB" + p.Tag, new ImpressoraBL().obterImpressora(p.Impressoras[0].IMPRESSORA_ID).IMPRESSORA_NOME);
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using VELDAFEN.Consumivel;
 using VELDAFEN.Faturamento;
 using WELMERA;
 using WELMERA.Faturamento;
@@ -9,8 +8,8 @@ using Xunit;
 namespace LORNEVIK.Tests
 {
     /// <summary>
-    /// The billing, approval and supply request queries (FaturamentoDAO, FaturamentoAprovacaoDAO,
-    /// FaturamentoLocacaoDAO, FaturamentoImpressaoDAO, SolicitacaoDAO) through their BLs, on the
+    /// The billing and approval queries (FaturamentoDAO, FaturamentoAprovacaoDAO,
+    /// FaturamentoLocacaoDAO, FaturamentoImpressaoDAO) through their BLs, on the
     /// local PostgreSQL (scripts/db.sh). Each test builds its own project, told apart by a fresh tag.
     /// </summary>
     public class DaoFaturamentoTests
@@ -30,7 +29,6 @@ namespace LORNEVIK.Tests
             public LOCAL LocalA, LocalB;
             public FILA FilaA, FilaB;
             public FATURAMENTO Faturamento;
-            public CONSUMIVEL Papel;
         }
 
         static Cenario NovoCenario()
@@ -112,8 +110,6 @@ namespace LORNEVIK.Tests
             posicao(c.FilaA, 1, 3000);
             posicao(c.FilaB, 1, 1500);
             posicao(c.FilaB, 3, 400);
-            c.Papel = new CONSUMIVEL { CONSUMIVEL_DESCRICAO = "Papel " + tag, CONSUMIVEL_PART_NUMBER = "P" + tag, TIPO_CONSUMIVEL_ID = 2, TIPO_TONER_ID = 1 };
-            db.CONSUMIVELs.Add(c.Papel);
             db.SaveChanges();
             return c;
         }
@@ -134,6 +130,7 @@ namespace LORNEVIK.Tests
             Assert.Equal("SB" + c.Tag, Assert.Single(bl.RelFaturamentoLocal(null, idFat, c.LocalB.LOCAL_ID)).Serial);
             Assert.Equal(2, bl.RelFaturamentoLocal(null, idFat, null).Count);
             Assert.Equal("SA" + c.Tag, Assert.Single(bl.ObtemRelatorioFaturamentoDetalhado(idFat, c.Usuario.USUARIO_ID)).Serial);
+            Assert.Equal(c.FilaB.FILA_ID, new VELDAFEN.Fila.FilaBL().obterFila("SB" + c.Tag, idFat).FILA_ID);
         }
 
         [Fact]
@@ -164,19 +161,24 @@ namespace LORNEVIK.Tests
             var c = NovoCenario();
             var db = new LORNEVIKEntities();
             // Printer A: readings of the general counter before and after the period's position of
-            // 3000; printer B has no reading and is left out.
+            // 3000; printer B: 300 pages after its position of 1500, 100 of them colour (position 400).
             db.CONTADOR_FISICO.Add(new CONTADOR_FISICO { IMPRESSORA_ID = c.FilaA.IMPRESSORA_ID, TIPO_CONTADOR_ID = 1, CONTADOR_FISICO_QUANTIDADE = 900, CONTADOR_FISICO_DATA = DateTime.Now.AddMonths(-2), CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now });
             db.CONTADOR_FISICO.Add(new CONTADOR_FISICO { IMPRESSORA_ID = c.FilaA.IMPRESSORA_ID, TIPO_CONTADOR_ID = 1, CONTADOR_FISICO_QUANTIDADE = 3500, CONTADOR_FISICO_DATA = DateTime.Now.AddMinutes(-5), CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now });
+            db.CONTADOR_FISICO.Add(new CONTADOR_FISICO { IMPRESSORA_ID = c.FilaB.IMPRESSORA_ID, TIPO_CONTADOR_ID = 1, CONTADOR_FISICO_QUANTIDADE = 1800, CONTADOR_FISICO_DATA = DateTime.Now.AddMinutes(-5), CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now });
+            db.CONTADOR_FISICO.Add(new CONTADOR_FISICO { IMPRESSORA_ID = c.FilaB.IMPRESSORA_ID, TIPO_CONTADOR_ID = 3, CONTADOR_FISICO_QUANTIDADE = 500, CONTADOR_FISICO_DATA = DateTime.Now.AddMinutes(-5), CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now });
             db.SaveChanges();
             long qtdeMono, qtdeMonoColor, qtdeColor;
             decimal? valorMono, valorMonoColor, valorColor, valorPI;
 
             var lista = new FaturamentoBL().PrevisaoFaturamento(c.Contrato.CONTRATO_ID, out qtdeMono, out qtdeMonoColor, out qtdeColor, out valorMono, out valorMonoColor, out valorColor, out valorPI);
 
-            Assert.Equal(c.FilaA.IMPRESSORA_ID, Assert.Single(lista).idImpressora);
+            Assert.Equal(new[] { c.FilaA.IMPRESSORA_ID, c.FilaB.IMPRESSORA_ID }.OrderBy(i => i), lista.Select(r => r.idImpressora).OrderBy(i => i));
             Assert.Equal(500, qtdeMono);
             Assert.Equal(25m, valorMono);
-            Assert.Equal(100m, valorPI);
+            // A colour printer's total is its mono part (200 pages) plus its colour part (100 pages).
+            var b = lista.Single(r => r.idImpressora == c.FilaB.IMPRESSORA_ID);
+            Assert.Equal(new decimal?[] { 10m, 20m, 30m }, new[] { b.valorMIMono, b.valorMIColor, b.valorTotal });
+            Assert.Equal(200m, valorPI); // the rent of both queues
         }
 
         [Fact]
@@ -210,35 +212,6 @@ namespace LORNEVIK.Tests
             Assert.Null(relatorio.Single(r => r.idFila == c.FilaB.FILA_ID).DataAprovacao);
             Assert.True(bl.VerificaSePendenteAprovacao("SB" + c.Tag, c.Projeto.PROJETO_ID));
             Assert.False(bl.VerificaSePendenteAprovacao("SA" + c.Tag, c.Projeto.PROJETO_ID));
-        }
-
-        [Fact]
-        public void Solicitacao_RegistroEntregaERelatorios()
-        {
-            var c = NovoCenario();
-            var bl = new SolicitacaoBL();
-            string erro;
-            int idInventario = c.FilaA.IMPRESSORA.INVENTARIO_ID;
-            int id = bl.inserirSolicitacaoConsumivel(c.Papel.CONSUMIVEL_ID, c.LocalA.LOCAL_ID, idInventario, 3, "obs", 1000, null, null, null, out erro, c.Usuario.USUARIO_ID);
-            int idOutra = bl.inserirSolicitacaoConsumivel(c.Papel.CONSUMIVEL_ID, c.LocalB.LOCAL_ID, c.FilaB.IMPRESSORA.INVENTARIO_ID, 1, "obs", 500, null, null, null, out erro, c.Usuario.USUARIO_ID);
-            Assert.True(id > 0 && idOutra > 0, erro);
-            Assert.True(bl.existePedido(c.Papel.CONSUMIVEL_ID, "SA" + c.Tag));
-            Assert.Contains(bl.obterSolicitacaoPendente(), s => s.SOLICITACAO_CONSUMIVEL_ID == id);
-
-            // Delivery with a receiver moves the request to status 4 and closes the order.
-            Assert.True(bl.AtualizaSolicitacao(id, "entregue", "Recebedor", "123", DateTime.Now, 30m, c.Usuario.USUARIO_ID));
-            Assert.Equal(4, bl.ObterSolicitacao(id).SOLICITACAO_STATUS_ID);
-            Assert.False(bl.existePedido(c.Papel.CONSUMIVEL_ID, "SA" + c.Tag));
-
-            var faturar = Assert.Single(bl.ObterSolicitacaoFaturamento(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1), c.Projeto.PROJETO_ID, null));
-            Assert.Equal(id, faturar.SOLICITACAO_CONSUMIVEL_ID);
-            Assert.Equal(30m, faturar.SOLICITACAO_CONSUMIVEL_VALOR);
-            Assert.Equal(2, bl.ObterSolicitacaoSuprimentos(null, null, null, null, null, c.Projeto.PROJETO_ID, null, null, null, null, 2, null, null).Count);
-            var pendente = Assert.Single(bl.ObterSolicitacaoSuprimentos(null, null, null, null, 1, c.Projeto.PROJETO_ID, null, null, null, null, null, null, false));
-            Assert.Equal(idOutra, pendente.SOLICITACAO_CONSUMIVEL_ID);
-            Assert.Equal("SB" + c.Tag, pendente.INVENTARIO_SERIAL);
-            Assert.Equal("Usuario " + c.Tag, pendente.USUARIO_SOLICITANTE);
-            Assert.Empty(bl.ObterSolicitacaoSuprimentos(null, null, null, null, null, c.Projeto.PROJETO_ID, null, null, null, null, null, null, true));
         }
     }
 }

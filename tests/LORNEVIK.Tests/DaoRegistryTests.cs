@@ -29,44 +29,6 @@ namespace LORNEVIK.Tests
         private static readonly DateTime Jan1 = new DateTime(2020, 1, 1), Fev1 = new DateTime(2020, 2, 1);
 
         [Fact]
-        public void ListasDeChamadosSelecionamPorFiltroEPorAcessoDoUsuario()
-        {
-            var bl = new ChamadoBL();
-            TimeSpan t; string erro;
-            Func<List<int>, string, int?, List<int>> lista = (status, serial, idGrupo) =>
-                bl.obterListaChamados(c.Projeto.PROJETO_ID, null, null, null, idGrupo, Jan1, Fev1, serial, status, null, null, null, null,
-                                      out t, c.Usuario.USUARIO_ID, "", 1, false, out erro).Select(r => r.CHAMADO_ID).OrderBy(i => i).ToList();
-
-            Assert.Equal(new[] { c.ChamadoAberto.CHAMADO_ID, c.ChamadoFechado.CHAMADO_ID }, lista(null, null, null));
-            Assert.Equal(new[] { c.ChamadoFechado.CHAMADO_ID }, lista(new List<int> { 6 }, null, null));
-            Assert.Equal(new[] { c.ChamadoAberto.CHAMADO_ID }, lista(null, c.Serial1.ToLower(), null));
-            Assert.Equal(new[] { c.ChamadoAberto.CHAMADO_ID }, lista(null, null, c.Grupo.GRUPO_ATENDIMENTO_ID));
-
-            // A GOLDEN profile outside its list sees only the tickets it opened or its groups hold.
-            Assert.Empty(bl.obterListaChamados(c.Projeto.PROJETO_ID, null, null, null, null, null, null, null, null, null, null, null, null,
-                                               out t, c.Usuario2.USUARIO_ID, "GOLDEN", 99, false, out erro));
-
-            var view = bl.obterListaChamadosview(c.Projeto.PROJETO_ID, null, null, null, null, null, null, null, null, null, null,
-                                                 new DateTime(2020, 1, 19), new DateTime(2020, 1, 21), out t, c.Usuario.USUARIO_ID, "", 1, false, out erro);
-            Assert.Equal(c.ChamadoFechado.CHAMADO_ID, Assert.Single(view).CHAMADO_ID);
-            Assert.Equal(c.ChamadoFechado.CHAMADO_ID, Assert.Single(bl.obterListaChamadosFechados(c.Projeto.PROJETO_ID, null, null, null, null)).CHAMADO_ID);
-
-            var semAcao = bl.obterListaChamadosSemAcao();
-            Assert.Equal("segunda acao", semAcao.Single(s => s.CHAMADO_ID == c.ChamadoAberto.CHAMADO_ID).CHAMADO_ULTIMA_ACAO);
-            Assert.DoesNotContain(semAcao, s => s.CHAMADO_ID == c.ChamadoFechado.CHAMADO_ID);
-        }
-
-        [Fact]
-        public void ImpressorasDoMedidorEDoPeriodo()
-        {
-            var bl = new ImpressoraBL();
-            Assert.Equal(new[] { c.Serial1 }, bl.ObterImpressrasBilhetador(c.Bilhetador.BILHETADOR_ID).Select(i => i._impressora_serial));
-            Assert.Equal(new[] { c.Serial1, c.Serial2 }, bl.ObterTodasImpressrasBilhetador(c.Bilhetador.BILHETADOR_ID).Select(i => i._impressora_serial).OrderBy(s => s));
-            Assert.Equal(2, bl.obterListaImpressoras(c.Projeto.PROJETO_ID, null, c.Local.LOCAL_ID, Jan1, Fev1).Count);
-            Assert.Empty(bl.obterListaImpressoras(c.Projeto.PROJETO_ID, null, c.Local.LOCAL_ID, new DateTime(2019, 1, 1), new DateTime(2019, 6, 1)));
-        }
-
-        [Fact]
         public void FilasPorSerialFiltroStatusERanking()
         {
             var bl = new FilaBL();
@@ -116,38 +78,20 @@ namespace LORNEVIK.Tests
             Assert.Equal(new[] { c.Agrupamento.AGRUPAMENTO_ID }, new AgrupamentoBL().obterAgrupamentoERP(c.Local.LOCAL_CODIGO_ERP).Select(x => x.AGRUPAMENTO_ID));
         }
 
-        [Fact]
-        public void BilhetagemLogicaSelecionaPorLoginEFila()
-        {
-            var bl = new BilhetagemLogicaBL();
-            Func<string, int?, int> qtde = (login, idFila) =>
-                bl.obterBilhetagemLogica(c.Projeto.PROJETO_ID, null, null, null, null, null, Jan1, Fev1, login, null, idFila, null, null, 1, c.Usuario.USUARIO_ID).Count;
-            Assert.Equal(2, qtde("", null));
-            Assert.Equal(1, qtde("ana" + c.Sufixo, null));
-            Assert.Equal(0, qtde("", c.Fila2.FILA_ID));
-        }
-
-        [Fact]
-        public void MapeamentoComRatNaoEDesativado()
-        {
-            string msg;
-            Assert.False(new MapeamentoBL().desativarMapeamento(c.Mapeamento.MAPEAMENTO_ID, out msg));
-            Assert.NotEmpty(msg);
-        }
 
         /// <summary>
         /// One client, project, grouping and location read by one meter, with two printers (network
-        /// and USB) in two queues, tickets, supplies, stock, counters and users.
+        /// and USB) in two queues, a service group, supplies, stock, counters and users.
         /// </summary>
         public class Cadastro
         {
             public string Sufixo = Guid.NewGuid().ToString("N").Substring(0, 10);
             public string Serial1, Serial2;
-            public CLIENTE Cliente; public PROJETO Projeto; public AGRUPAMENTO Agrupamento; public LOCAL Local; public BILHETADOR Bilhetador;
+            public CLIENTE Cliente; public PROJETO Projeto; public AGRUPAMENTO Agrupamento; public LOCAL Local;
             public EQUIPAMENTO Equipamento; public CONTRATO Contrato; public TIPO_EQUIPAMENTO TipoEquipamento;
             public IMPRESSORA Impressora1, Impressora2; public FILA Fila1, Fila2; public TONER Toner;
-            public USUARIO Usuario, Usuario2, SemAcesso; public PERFIL Perfil; public MODULO Modulo; public GRUPO_ATENDIMENTO Grupo;
-            public CHAMADO ChamadoAberto, ChamadoFechado; public CONSUMIVEL Toner1, Kit, Papel; public MAPEAMENTO Mapeamento;
+            public USUARIO Usuario, SemAcesso; public PERFIL Perfil; public MODULO Modulo; public GRUPO_ATENDIMENTO Grupo;
+            public CONSUMIVEL Toner1, Kit, Papel;
 
             private T Novo<T>(T obj) where T : class
             {
@@ -170,22 +114,19 @@ namespace LORNEVIK.Tests
                 Cliente = Novo(new CLIENTE { CLIENTE_NOME = "Cli" + Sufixo, CLIENTE_ATIVO = true, CIDADE_ID = cidade.CIDADE_ID, CLIENTE_DATA_CADASTRO = agora });
                 Projeto = Novo(new PROJETO { PROJETO_NOME = "Proj" + Sufixo, CLIENTE_ID = Cliente.CLIENTE_ID, PROJETO_ATIVO = true, PROJETO_DATA_CADASTRO = agora });
                 Agrupamento = Novo(new AGRUPAMENTO { AGRUPAMENTO_DESCRICAO = "Agr" + Sufixo, PROJETO_ID = Projeto.PROJETO_ID, AGRUPAMENTO_ATIVO = true, AGRUPAMENTO_DATA_CADASTRO = agora });
-                Bilhetador = Novo(new BILHETADOR { BILHETADOR_DESCRICAO = "B" + Sufixo, PROJETO_ID = Projeto.PROJETO_ID });
                 Local = Novo(new LOCAL { LOCAL_NOME = "Loc" + Sufixo, AGRUPAMENTO_ID = Agrupamento.AGRUPAMENTO_ID, CIDADE_ID = cidade.CIDADE_ID, LOCAL_ATIVO = true,
-                                         LOCAL_DATA_CADASTRO = agora, LOCAL_CODIGO_ERP = "ERP" + Sufixo, BILHETADOR_ID = Bilhetador.BILHETADOR_ID });
+                                         LOCAL_DATA_CADASTRO = agora, LOCAL_CODIGO_ERP = "ERP" + Sufixo });
 
                 var fabricante = Novo(new FABRICANTE { FABRICANTE_DESCRICAO = "F" + Sufixo, FABRICANTE_ATIVO = true, FABRICANTE_DATA_CADASTRO = agora });
                 Equipamento = Novo(new EQUIPAMENTO { EQUIPAMENTO_DESCRICAO = "Eq" + Sufixo, EQUIPAMENTO_ATIVO = true, FABRICANTE_ID = fabricante.FABRICANTE_ID, EQUIPAMENTO_DATA_CADASTRO = agora });
                 Perfil = Novo(new PERFIL { PERFIL_NOME = "Pf" + Sufixo, PERFIL_ATIVO = true });
                 Usuario = Novo(new USUARIO { USUARIO_NOME = "U" + Sufixo, USUARIO_LOGIN = "u" + Sufixo, USUARIO_ATIVO = true, PERFIL_ID = Perfil.PERFIL_ID });
-                Usuario2 = Novo(new USUARIO { USUARIO_NOME = "V" + Sufixo, USUARIO_LOGIN = "v" + Sufixo, USUARIO_ATIVO = true });
                 SemAcesso = Novo(new USUARIO { USUARIO_NOME = "W" + Sufixo, USUARIO_LOGIN = "w" + Sufixo, USUARIO_ATIVO = true });
                 Contrato = Novo(new CONTRATO { CONTRATO_NUMERO = "Ct" + Sufixo, CONTRATO_ATIVO = true, CONTRATO_DATA_CADASTRO = agora, CONTRATO_INICIO = instalacao,
                                                CONTRATO_FIM = instalacao.AddYears(3), PROJETO_ID = Projeto.PROJETO_ID, TIPO_CONTRATO_ID = 1, USUARIO_ID = Usuario.USUARIO_ID });
                 TipoEquipamento = Novo(new TIPO_EQUIPAMENTO { TIPO_EQUIPAMENTO_NOME = "T" + Sufixo, CONTRATO_ID = Contrato.CONTRATO_ID, EQUIPAMENTO_ID = Equipamento.EQUIPAMENTO_ID,
                                                               TIPO_EQUIPAMENTO_DATA_CADASTRO = agora, TIPO_EQUIPAMENTO_ATIVO = true });
                 Novo(new USUARIO_PROJETO { USUARIO_ID = Usuario.USUARIO_ID, PROJETO_ID = Projeto.PROJETO_ID, CONTRATO_ID = Contrato.CONTRATO_ID });
-                Novo(new USUARIO_PROJETO { USUARIO_ID = Usuario2.USUARIO_ID, PROJETO_ID = Projeto.PROJETO_ID, CONTRATO_ID = Contrato.CONTRATO_ID });
 
                 Impressora1 = NovaImpressora(Serial1, true, out Fila1, instalacao, agora);
                 Impressora2 = NovaImpressora(Serial2, false, out Fila2, instalacao, agora);
@@ -196,18 +137,9 @@ namespace LORNEVIK.Tests
                     Novo(new CONTADOR_FISICO { IMPRESSORA_ID = Impressora1.IMPRESSORA_ID, TIPO_CONTADOR_ID = 1, CONTADOR_FISICO_QUANTIDADE = leitura.Item2,
                                                CONTADOR_FISICO_DATA = Jan1.AddDays(leitura.Item1), CONTADOR_FISICO_DATA_REGISTRO = agora });
 
-                // Tickets: one open in a group with two history entries, one closed with no inventory.
-                var tipo = Novo(new TIPO_CHAMADO { TIPO_CHAMADO_DESCRICAO = "Tc" + Sufixo });
+                // A service group of the user.
                 Grupo = Novo(new GRUPO_ATENDIMENTO { GRUPO_ATENDIMENTO_DESCRICAO = "G" + Sufixo, GRUPO_ATENDIMENTO_ATIVO = true });
                 Novo(new USUARIO_GRUPO { USUARIO_ID = Usuario.USUARIO_ID, GRUPO_ATENDIMENTO_ID = Grupo.GRUPO_ATENDIMENTO_ID });
-                ChamadoAberto = Novo(new CHAMADO { TIPO_CHAMADO_ID = tipo.TIPO_CHAMADO_ID, PROJETO_ID = Projeto.PROJETO_ID, CHAMADO_STATUS_ID = 1, USUARIO_ID = Usuario.USUARIO_ID,
-                                                   GRUPO_ATENDIMENTO_ID = Grupo.GRUPO_ATENDIMENTO_ID, INVENTARIO_ID = Impressora1.INVENTARIO_ID, FILA_ID = Fila1.FILA_ID,
-                                                   CHAMADO_ATIVO = true, CHAMADO_DATA_ABERTURA = Jan1.AddDays(9), CHAMADO_DATA_CHAMADO = Jan1.AddDays(9) });
-                ChamadoFechado = Novo(new CHAMADO { TIPO_CHAMADO_ID = tipo.TIPO_CHAMADO_ID, PROJETO_ID = Projeto.PROJETO_ID, CHAMADO_STATUS_ID = 6, USUARIO_ID = Usuario.USUARIO_ID,
-                                                    FILA_ID = Fila2.FILA_ID, CHAMADO_ATIVO = true, CHAMADO_FINALIZADO = true, CHAMADO_DATA_ABERTURA = Jan1.AddDays(4),
-                                                    CHAMADO_DATA_CHAMADO = Jan1.AddDays(4), CHAMADO_DATA_SOLUCAO = Jan1.AddDays(19) });
-                Novo(new CHAMADO_HISTORICO { CHAMADO_ID = ChamadoAberto.CHAMADO_ID, USUARIO_ID = Usuario.USUARIO_ID, CHAMADO_HISTORICO_DESCRICAO = "primeira acao", CHAMADO_HISTORICO_DATA = Jan1.AddDays(9) });
-                Novo(new CHAMADO_HISTORICO { CHAMADO_ID = ChamadoAberto.CHAMADO_ID, USUARIO_ID = Usuario.USUARIO_ID, CHAMADO_HISTORICO_DESCRICAO = "segunda acao", CHAMADO_HISTORICO_DATA = Jan1.AddDays(10) });
 
                 // Supplies: a toner and a maintenance kit of the device, paper of the contract.
                 Toner1 = Novo(new CONSUMIVEL { CONSUMIVEL_DESCRICAO = "Tn" + Sufixo, TIPO_CONSUMIVEL_ID = 1, TIPO_TONER_ID = 1 });
@@ -226,19 +158,6 @@ namespace LORNEVIK.Tests
                 Novo(new MODULO { MODULO_NOME = "N" + Sufixo, MODULO_ORDEM_MENU = 2 });
                 var objeto = Novo(new OBJETO { OBJETO_NOME = "O" + Sufixo, MODULO_ID = Modulo.MODULO_ID });
                 Novo(new PERFIL_OBJETO { PERFIL_ID = Perfil.PERFIL_ID, OBJETO_ID = objeto.OBJETO_ID, FUNCIONALIDADE = 1 });
-
-                // Logical jobs of two logins on the network printer.
-                foreach (var login in new[] { "ana", "bob" })
-                {
-                    var ub = Novo(new USUARIO_BILHETAGEM { USUARIO_BILHEATEGM_LOGIN = login + Sufixo, PROJETO_ID = Projeto.PROJETO_ID });
-                    Novo(new BILHETAGEM_LOGICA { USUARIO_BILHETAGEM_ID = ub.USUARIO_BILHETAGEM_ID, IMPRESSORA_ID = Impressora1.IMPRESSORA_ID, PROJETO_ID = Projeto.PROJETO_ID,
-                                                 TAMANHO_PAPEL_ID = 1, TIPO_IMPRESSAO_ID = 1, APLICATIVO_ID = 6, BILHETAGEM_LOGICA_DATA = Jan1.AddDays(3),
-                                                 BILHETAGEM_LOGICA_PAGINAS_DOCUMENTO = 2, BILHETAGEM_LOGICA_PAGINAS_IMPRESSA = 2 });
-                }
-
-                Mapeamento = Novo(new MAPEAMENTO { LOCAL_ID = Local.LOCAL_ID, CONTRATO_ID = Contrato.CONTRATO_ID, EQUIPAMENTO_ID = Equipamento.EQUIPAMENTO_ID, MAPEAMENTO_QUANTIDADE = 1, MAPEAMENTO_ATIVO = true });
-                Novo(new RAT { MAPEAMENTO_ID = Mapeamento.MAPEAMENTO_ID, LOCAL_ID = Local.LOCAL_ID, EQUIPAMENTO_ID = Equipamento.EQUIPAMENTO_ID, RAT_SERIAL = Serial1,
-                               RAT_ATIVO = true, RAT_DATA_CADASTRO = agora, RAT_DATA_INSTALACAO = instalacao });
             }
 
             // A printer and its queue point at each other: the printer is saved first, then the

@@ -298,8 +298,20 @@ namespace LORNEVIK.Tests
             // Items: the two equipment types' rent, then the three print lines.
             Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Celulas(bl.ExportarFaturamentoMEC(idFat), null, 1).Select(v => v.ToString()).Where(v => v.All(char.IsDigit)));
             Assert.Equal(new object[] { "Agrup " + c.Tag, "TOTAL" }, Celulas(bl.ExportarRelatoriopoAgrupamento(c.idContrato), null, 1).Skip(2).ToArray());
-            // The approval report of project 6 only.
-            Assert.Equal(0, linhas(aprovacao.ExportarRelAprovacoes(idFat), 3, 1, 1));
+            // The approval report is the one of project 6's pending run: this run, moved there, one row per
+            // printer. Other pending runs of project 6, left by other tests, are closed first.
+            using (var db = new LORNEVIKEntities())
+            {
+                for (int i = 0; i < 6 && !db.PROJETO.Any(p => p.PROJETO_ID == 6); i++)
+                    JobDados.Projeto(JobDados.Tag());
+                foreach (var outro in db.FATURAMENTO.Where(f => f.PROJETO_ID == 6 && f.FATURAMENTO_STATUS_ID == 4).ToList())
+                    outro.FATURAMENTO_STATUS_ID = 6;
+                var fat = db.FATURAMENTO.Find(idFat);
+                fat.PROJETO_ID = 6;
+                fat.FATURAMENTO_STATUS_ID = 4;
+                db.SaveChanges();
+            }
+            Assert.Equal(c.Seriais.OrderBy(s => s), Celulas(aprovacao.ExportarRelAprovacoes(idFat), null, 3).Skip(1).Select(v => v.ToString()).OrderBy(s => s));
         }
 
         /// <summary>The values of one row or one column of the first sheet, blank cells left out.</summary>

@@ -155,7 +155,8 @@ namespace LORNEVIK.Tests
             }
         }
 
-        // G1 without BDLocal: the job goes to an XML file under "arquivos", which importarArquivo then stores.
+        // G1 without BDLocal: the job goes to an XML file under "arquivos", which importarArquivo then stores
+        // with the document's pages, as the database path does.
         [Fact]
         public void Job_GravadoEmArquivoEImportado()
         {
@@ -168,16 +169,16 @@ namespace LORNEVIK.Tests
                 servico.Impressora("HP", "127.0.0.74");
                 servico.Iniciar("idBilhetador=" + bilhetador.BILHETADOR_ID, "BDLocal=false");
                 Servico.Esperar(() => servico.Log().Contains("Iniciando monitoramento"), 20);
-                servico.Job("HP", "1", "bia" + tag, "planilha.xlsx", 4, 1, false);
+                servico.Job("HP", "1", "bia" + tag, "planilha.xlsx", 4, 2, false);
                 string arquivos = Path.Combine(servico.App, "arquivos");
                 Servico.Esperar(() => Directory.Exists(arquivos) && Directory.GetFiles(arquivos, "*.xml").Length > 0, 40);
 
                 Assert.True(new BilhetagemLogicaBL().importarArquivo(XDocument.Load(Directory.GetFiles(arquivos, "*.xml").Single())));
-                Assert.Equal(new[] { "bia" + tag + ":planilha.xlsx:4:4:1" }, Registros(projeto.PROJETO_ID));
+                Assert.Equal(new[] { "bia" + tag + ":planilha.xlsx:4:8:1" }, Registros(projeto.PROJETO_ID));
             }
         }
 
-        // G1 with quotas: the user over quota is refused and not registered, the one within quota is.
+        // G1 with quotas: the user over quota (pages times copies) is refused and not registered, the one within quota is.
         // The printer (SNMP agent) answers with the queue's serial.
         [Fact]
         public void Job_CotaDoUsuarioDecide()
@@ -186,7 +187,7 @@ namespace LORNEVIK.Tests
             var projeto = JobDados.Projeto(tag);
             JobDados.Fila(projeto, tag, "127.0.0.75", false);
             var bilhetador = Bilhetador(projeto);
-            Assert.True(new CotaBL().inserirCotaUsuario(projeto.PROJETO_ID, "ana" + tag, 2, null));
+            Assert.True(new CotaBL().inserirCotaUsuario(projeto.PROJETO_ID, "ana" + tag, 5, null));
             Assert.True(new CotaBL().inserirCotaUsuario(projeto.PROJETO_ID, "bia" + tag, 100, null));
             using (var servico = new Servico(tag))
             {
@@ -199,7 +200,7 @@ namespace LORNEVIK.Tests
                 {
                     servico.Iniciar("idBilhetador=" + bilhetador.BILHETADOR_ID, "BDLocal=true", "cotaUser=true", "EnderecoOkidata=http://127.0.0.1:9");
                     Servico.Esperar(() => servico.Log().Contains("Iniciando monitoramento"), 20);
-                    servico.Job("HP", "1", "ana" + tag, "contrato.pdf", 3, 1, false);
+                    servico.Job("HP", "1", "ana" + tag, "contrato.pdf", 3, 2, false);
                     Servico.Esperar(() => servico.Log().Contains("Cota do usuário ultrapassada"), 40);
                     servico.Job("HP", "2", "bia" + tag, "memorando.doc", 5, 1, false);
                     Servico.Esperar(() => Registros(projeto.PROJETO_ID).Length > 0, 40);

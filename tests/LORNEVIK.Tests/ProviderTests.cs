@@ -113,23 +113,6 @@ namespace LORNEVIK.Tests
         }
 
         [Fact]
-        public void ListaDeChamados_FiltraPorListasDeProjetosEStatus()
-        {
-            var c = NovoCenario();
-            var aberto = NovoChamado(c, 1, null, c.Local);
-            var emPausa = NovoChamado(c, 12, null, null);
-            NovoChamado(c, 2, null, c.Local);
-
-            string erro;
-            var lista = new ChamadoDAO().obterListaChamados(null, null, null, null, null, null, null, null, new List<int> { 1, 12 }, null, null, null, null,
-                                                            c.Solicitante.USUARIO_ID, new List<int> { c.Projeto.PROJETO_ID }, false, 0, new List<int>(), out erro);
-            Assert.True(lista != null, erro);
-            Assert.Equal(new[] { aberto.CHAMADO_ID, emPausa.CHAMADO_ID }, lista.Select(r => r.CHAMADO_ID));
-            Assert.Equal("Matriz - Sede " + c.Tag, lista[0].LOCAL_NOME);
-            Assert.Equal("Projeto " + c.Tag, lista[1].PROJETO);
-        }
-
-        [Fact]
         public void Chamado_InsereAtualizaEApaga()
         {
             var c = NovoCenario();
@@ -149,20 +132,6 @@ namespace LORNEVIK.Tests
             Assert.Equal(anexo.CHAMADO_ANEXO_ID, dao.obterChamadosAnexo(chamado.CHAMADO_ID, anexo.CHAMADO_ANEXO_FILE_NAME).CHAMADO_ANEXO_ID);
             Assert.True(dao.ApagarChamadoAnexo(anexo));
             Assert.Empty(dao.obterListaAnexos(chamado.CHAMADO_ID));
-        }
-
-        [Fact]
-        public void Manutencao_ApagaSoOsLogsAntigos()
-        {
-            var tag = Guid.NewGuid().ToString("N").Substring(0, 10);
-            var log = new LogDAO();
-            log.inserirLog(new LOG { LOG_DESCRICAO = "antigo " + tag, LOG_DATA = DateTime.Now.AddDays(-120) });
-            log.inserirLog(new LOG { LOG_DESCRICAO = "recente " + tag, LOG_DATA = DateTime.Now });
-
-            log.Manutencao();
-
-            var restantes = new LORNEVIKEntities().LOGs.Where(l => l.LOG_DESCRICAO.EndsWith(tag)).Select(l => l.LOG_DESCRICAO).ToList();
-            Assert.Equal(new[] { "recente " + tag }, restantes);
         }
     }
 }

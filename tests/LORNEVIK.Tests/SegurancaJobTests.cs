@@ -60,6 +60,8 @@ namespace LORNEVIK.Tests
                 Assert.True(bl.AlterarSenha(id, senha, "Nova#2026", "Nova#2026", out resultado), resultado);
                 Assert.Null(bl.ObterUsuario("u" + tag, senha, ref erro));
                 Assert.Equal(id, bl.ObterUsuario("u" + tag, "Nova#2026", ref erro).USUARIO_ID);
+                // The portal's log-in: the user's id, or 0 for a wrong password.
+                Assert.Equal(new[] { id, 0 }, new[] { bl.ObterUsuarioWeb("u" + tag, "Nova#2026"), bl.ObterUsuarioWeb("u" + tag, senha) });
 
                 Assert.False(bl.EsqueciSenha("ninguem" + tag, out resultado));
                 Assert.True(bl.DesativarLogin(id));

@@ -121,21 +121,20 @@ namespace VELDAFEN.BilhetagemLogica
 
                         bil.PROJETO_ID = Proj.PROJETO_ID;
                         bil.CENTRO_CUSTO_CLIENTE_ID = us.CENTRO_CUSTO_CLIENTE_ID;
+                        // A zero printed count falls back to the document page count. This runs
+                        // before the cost is computed, so the cost uses the document pages.
+                        if (bil.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA == 0)
+                            bil.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA = bil.BILHETAGEM_LOGICA_PAGINAS_DOCUMENTO;
+
                         if (Valor != null)
                         {
                             // Cost is pages times the rate per thousand divided by 1000. Example:
                             // 10 pages at 50 per thousand gives 10 * 0.05 = 0.5. The page count
-                            // here is the value before the zero fallback below, so a zero count
-                            // costs 0.
+                            // here is the value after the zero fallback above.
                             bil.BILHETAGEM_LOGICA_CUSTO = (bil.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA * (Valor.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_VALOR_MILHEIRO / 1000));
                         }
                         else
                             bil.BILHETAGEM_LOGICA_CUSTO = 0;
-
-                        // A zero printed count falls back to the document page count. This runs
-                        // after the cost is computed, so the cost still uses zero.
-                        if (bil.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA == 0)
-                            bil.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA = bil.BILHETAGEM_LOGICA_PAGINAS_DOCUMENTO;
 
                         bil.BILHETAGEM_LOGICA_CONTADOR = contadorIni;
                         bil.BILHETAGEM_LOGICA_CONTADOR_COPIA = contadorCopia;
@@ -630,6 +629,8 @@ namespace VELDAFEN.BilhetagemLogica
                         bil.BILHETAGEM_LOGICA_DATA = data;
                         bil.PROJETO_ID = Proj.PROJETO_ID;
                         bil.CENTRO_CUSTO_CLIENTE_ID = us.CENTRO_CUSTO_CLIENTE_ID;
+                        if (bil.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA == 0)
+                            bil.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA = bil.BILHETAGEM_LOGICA_PAGINAS_DOCUMENTO;
                         if (Valor != null)
                         {
                             bil.BILHETAGEM_LOGICA_CUSTO = (bil.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA * (Valor.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_VALOR_MILHEIRO / 1000));
@@ -637,8 +638,6 @@ namespace VELDAFEN.BilhetagemLogica
                         else
                             bil.BILHETAGEM_LOGICA_CUSTO = 0;
 
-                        if (bil.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA == 0)
-                            bil.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA = bil.BILHETAGEM_LOGICA_PAGINAS_DOCUMENTO;
                         //verifica se o bilhetador não enviou o número de paginas impressas "Cancelado em rede"
                         if (bil.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA > 0)
                             new BilhetagemLogicaDAO().inserirBilhetagemLogica(bil);

@@ -431,26 +431,6 @@ namespace VELDAFEN.Chamado
 
                 try
                 {
-                    // strHistorico holds only the last history text. Both branches send the
-                    // closing e-mail only when status 4 was set in this call. Mail failures do not
-                    // stop the update.
-                    if (string.IsNullOrEmpty(strHistorico))
-                    {
-                        if (finalizarChamado)
-                            new MailBL().sendMailFinalizacaoChamado(idChamado);
-                    }
-                    else
-                    {
-                        if (finalizarChamado)
-                            new MailBL().sendMailFinalizacaoChamado(idChamado);
-                    }
-                }
-                catch
-                {
-                }
-
-                try
-                {
                     List<int> chamadosAcompanhados = new List<int>();
                     TimeSpan ts = new TimeSpan();
 
@@ -474,7 +454,27 @@ namespace VELDAFEN.Chamado
 
                 // The ticket itself is saved only here. All history rows and the iteration were
                 // already written, so they remain even if this save fails.
-                return new ChamadoDAO().AtualizarChamado(chamado, idUsuarioAlteracao);
+                bool salvo = new ChamadoDAO().AtualizarChamado(chamado, idUsuarioAlteracao);
+                try
+                {
+                    // strHistorico holds only the last history text. Both branches send the
+                    // closing e-mail only when status 4 was set in this call. Mail failures do not
+                    // stop the update. It is sent after the save, so it shows the solution.
+                    if (string.IsNullOrEmpty(strHistorico))
+                    {
+                        if (finalizarChamado)
+                            new MailBL().sendMailFinalizacaoChamado(idChamado);
+                    }
+                    else
+                    {
+                        if (finalizarChamado)
+                            new MailBL().sendMailFinalizacaoChamado(idChamado);
+                    }
+                }
+                catch
+                {
+                }
+                return salvo;
             }
             catch (Exception ex)
             {
@@ -581,9 +581,6 @@ namespace VELDAFEN.Chamado
             chamado.CHAMADO_STATUS_ID = Convert.ToInt32(EnumStatusChamado.AguardandoConfirmacao);
             chamado.USUARIO_ATENDENTE_ID = idUsuario;
             chamado.CHAMADO_CONTADOR_GERAL = ContadorGeral;
-            // The closing e-mail is sent before the update is saved, and an exception here is not
-            // caught.
-            new MailBL().sendMailFinalizacaoChamado(idChamado);
 
             string erro = "";
             // This passes status 4 (FINALIZADO) with bTecnico true, so the mandatory-action check

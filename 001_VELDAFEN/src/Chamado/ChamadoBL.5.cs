@@ -1,6 +1,7 @@
 using WELMERA;
 using WELMERA.Chamados;
 using BraraDor;
+using SnmpSharpNet;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using VELDAFEN.Seguranca;
 using BraraDor;
 using WELMERA;
+using VELDAFEN.Util;
 using VELDAFEN.Local;
 
 namespace VELDAFEN.Chamado

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using WELMERA.Chamados;
 using WELMERA;
+using VELDAFEN.Util;
 
 namespace VELDAFEN.Chamado
 {

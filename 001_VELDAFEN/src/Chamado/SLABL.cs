@@ -338,8 +338,7 @@ namespace VELDAFEN.Chamado
                         dtInicioCalculo = dtInicioCalculo.AddDays(1);
                         if (dtInicioCalculo.DayOfWeek != DayOfWeek.Sunday && dtInicioCalculo.DayOfWeek != DayOfWeek.Saturday && !(objFeriadoBLL.EFeriado(dtInicioCalculo, idCidade, lTodosOsFeriados)))
                         {
-                            // In this branch full days add the whole shift with no lunch hour
-                            // taken off, unlike the open-ticket path.
+                            // Full days add the whole shift, less the lunch hour when the flag is set.
                             if (dtInicioCalculo.Date < dtSolucaoChamado.Value.Date)
                             {
                                 TimeSpan tsTurno;
@@ -347,6 +346,8 @@ namespace VELDAFEN.Chamado
                                     tsTurno = new TimeSpan(24, 0, 0);
                                 else
                                     tsTurno = objSLA.SLA_HORARIO_FIM_TURNO.Value - objSLA.SLA_HORARIO_INICIO_TURNO.Value;
+                                if (objSLA.SLA_PARADA_ALMOCO == true)
+                                    tsTurno -= new TimeSpan(1, 0, 0);
                                 tsTempoSLA += tsTurno;
                             }
                             else

@@ -72,8 +72,8 @@ namespace VELDAFEN.Contrato
                 List<WELMERA.LOCAL> l = new VELDAFEN.Local.LocalBL().obterLocais(idContrato).ToList<WELMERA.LOCAL>();
                 foreach (var lo in l)
                 {
-                    // Only the location filter is set; every other filter is null.
-                    List<WELMERA.FILA> f = new FilaBL().obterFilas(null, null, null, null, null, null, lo.LOCAL_ID, null, null);
+                    // The contract and location filters are set; every other filter is null.
+                    List<WELMERA.FILA> f = new FilaBL().obterFilas(idContrato, null, null, null, null, null, lo.LOCAL_ID, null, null);
                     foreach (var fi in f)
                     {
                         fdBL.desativarFila(fi.FILA_ID, dtR);

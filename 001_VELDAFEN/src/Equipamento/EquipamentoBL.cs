@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using WELMERA.Equipamento;
+using System.Data.Linq;
 
 namespace VELDAFEN.Equipamento
 {

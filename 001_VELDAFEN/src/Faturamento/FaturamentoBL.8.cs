@@ -75,7 +75,8 @@ namespace VELDAFEN.Faturamento
                                valorMIMono = (t == null ? mon.valorUnitario * mon.paginas :
                                mon.valorUnitario * (mon.paginas - t.paginas)),
                                valorMIColor = (t == null ? 0m : t.paginas * t.valorUnitario),
-                               valorTotal = (mon.valorUnitario * mon.paginas) + (t == null ? 0m :
+                               valorTotal = (t == null ? mon.valorUnitario * mon.paginas :
+                               mon.valorUnitario * (mon.paginas - t.paginas)) + (t == null ? 0m :
                                t.paginas * t.valorUnitario)
                            }).Distinct().OrderBy(p => p.QtdeMono).ToList();
 

@@ -205,7 +205,8 @@ namespace VELDAFEN.Fila
 
         public WELMERA.FILA obterFila(string serial, int idFaturamento)
         {
-            return new WELMERA.Fila.FilaDAO().obterFila(serial, idFaturamento);
+            IMPRESSORA impressora = new WELMERA.Impressora.ImpressoraDAO().obterImpressora(idFaturamento, serial);
+            return impressora == null ? null : impressora.FILA;
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace VELDAFEN.Implantacao
 
         /// <summary>
         /// Contract and site can only change while the plan has no installation records (RAT); the
-        /// message is returned in retorno. Quantity is never updated here.
+        /// message is returned in retorno.
         /// </summary>
         public bool AtualizarMapeamento(int idMapeamento, int idContrato, int idEquipamento, int idLocal, int qtde, DateTime? dtEntrega, DateTime? dtInstalacao,out string retorno)
         {
@@ -69,6 +69,7 @@ namespace VELDAFEN.Implantacao
             obj.CONTRATO_ID = idContrato;
             obj.EQUIPAMENTO_ID = idEquipamento;
             obj.LOCAL_ID = idLocal;            
+            obj.MAPEAMENTO_QUANTIDADE = qtde;
             obj.MAPEAMENTO_DATA_ENTREGA = dtEntrega;
             obj.MAPEAMENTO_DATA_INSTALACAO = dtInstalacao;
 

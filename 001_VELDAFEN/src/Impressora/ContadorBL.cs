@@ -859,15 +859,12 @@ namespace VELDAFEN.Impressora
 
                                     yIntervalo += cult.CONTADOR_FISICO_QUANTIDADE.Value;
 
-                                    // The estimated value yIntervalo is computed but this object
-                                    // is stored as type 1 with the general counter, not as a color
-                                    // reading.
                                     CONTADOR_FISICO objContador2 = new CONTADOR_FISICO();
                                     objContador2.CONTADOR_FISICO_DATA = dtBilhete;
                                     objContador2.CONTADOR_FISICO_MANUAL = false;
-                                    objContador2.CONTADOR_FISICO_QUANTIDADE = Contador;
+                                    objContador2.CONTADOR_FISICO_QUANTIDADE = yIntervalo;
                                     objContador2.IMPRESSORA_ID = impressora.IMPRESSORA_ID;
-                                    objContador2.TIPO_CONTADOR_ID = 1;
+                                    objContador2.TIPO_CONTADOR_ID = 3;
                                     objContador2.CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now;
                                     objContador2.USUARIO_ID = idUsuario;
                                     dao.inserirContador(objContador2);

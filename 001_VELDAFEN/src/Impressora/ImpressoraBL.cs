@@ -5,6 +5,7 @@ using WELMERA.Equipamento;
 using WELMERA.Impressora;
 using VELDAFEN.Equipamento;
 using BraraDor;
+using SnmpSharpNet;
 using System;
 using System.Collections.Generic;
 using System.Linq;

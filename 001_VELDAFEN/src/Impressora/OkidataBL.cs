@@ -4,6 +4,7 @@ using WELMERA.Consumivel;
 using WELMERA.Equipamento;
 using WELMERA.Impressora;
 using BraraDor;
+using SnmpSharpNet;
 using System;
 using System.Text;
 using System.Net;

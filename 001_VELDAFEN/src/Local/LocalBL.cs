@@ -121,6 +121,7 @@ namespace VELDAFEN.Local
             _local.LOCAL_NUMERO = numero;
             _local.LOCAL_CODIGO_ERP = codERP;
             _local.LOCAL_COMPLEMENTO = complemento;
+            _local.LOCAL_ESTOQUE = temEstoque;
             _local.LOCAL_NOME = nome;
             _local.LOCAL_RESPONSAVEL = responsavel;
             _local.LOCAL_TELEFONE = telefone;

@@ -108,9 +108,9 @@ namespace VELDAFEN.Mail
                 }
                 else if (idTipoAlerta == 9)
                 {
-                    // Types 9 and 13 read the subscription's project name, so they need a
-                    // subscription that has a project.
-                    mailBL.sendMailTrocaToner(alerta.ALERTA_EMAIL, alerta.PROJETO.PROJETO_NOME, serial, IP, consumivel);
+                    // Types 9 and 13 name the subscription's project, or the alert's one for a
+                    // subscription with no project.
+                    mailBL.sendMailTrocaToner(alerta.ALERTA_EMAIL, alerta.PROJETO != null ? alerta.PROJETO.PROJETO_NOME : new Projeto.ProjetoBL().obterProjeto(idProjeto.Value).PROJETO_NOME, serial, IP, consumivel);
                 }
                 else if (idTipoAlerta == 11)
                 {
@@ -127,7 +127,7 @@ namespace VELDAFEN.Mail
                         nomeLocal = local.LOCAL_NOME;
                     }
 
-                    mailBL.sendMailEstoqueBaixo(alerta.ALERTA_EMAIL, alerta.PROJETO.PROJETO_NOME, nomeLocal, consumivel);
+                    mailBL.sendMailEstoqueBaixo(alerta.ALERTA_EMAIL, alerta.PROJETO != null ? alerta.PROJETO.PROJETO_NOME : new Projeto.ProjetoBL().obterProjeto(idProjeto.Value).PROJETO_NOME, nomeLocal, consumivel);
                 }
 
             }

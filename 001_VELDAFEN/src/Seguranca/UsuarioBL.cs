@@ -102,7 +102,7 @@ namespace VELDAFEN.Seguranca
             string senha_texto = CalculaHashSHA256(senha);
             USUARIO objUsuario = objDAO.ObterUsuario(Login, senha_texto, ref erro);
 
-            return objUsuario.USUARIO_ID;
+            return objUsuario == null ? 0 : objUsuario.USUARIO_ID;
         }
 
         public USUARIO ObterUsuario(int idUsuario)

@@ -285,20 +285,17 @@ namespace WELMERA.BilhetagemLogica
             {
                 LORNEVIKEntities db = new LORNEVIKEntities();
 
-                // A null sum from an empty set throws on the cast and jumps to the catch. In that
-                // case the out values hold 1000 or the mono already computed, while the return is
-                // 0.
-                mono = (int) db.BILHETAGEM_LOGICA
+                mono = db.BILHETAGEM_LOGICA
                               .Where(b => b.APLICATIVO_ID == idAplicativo &&
                                      b.BILHETAGEM_LOGICA_DATA > inicio &&
                                      b.BILHETAGEM_LOGICA_DATA < Fim &&
-                                     (b.TIPO_IMPRESSAO_ID == 1 || b.TIPO_IMPRESSAO_ID == 2)).Sum(p => p.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA);
+                                     (b.TIPO_IMPRESSAO_ID == 1 || b.TIPO_IMPRESSAO_ID == 2)).Sum(p => (int?)p.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA) ?? 0;
 
-                color = (int)db.BILHETAGEM_LOGICA
+                color = db.BILHETAGEM_LOGICA
                               .Where(b => b.APLICATIVO_ID == idAplicativo &&
                                      b.BILHETAGEM_LOGICA_DATA > inicio &&
                                      b.BILHETAGEM_LOGICA_DATA < Fim &&
-                                     (b.TIPO_IMPRESSAO_ID == 3 || b.TIPO_IMPRESSAO_ID == 4)).Sum(p => p.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA);
+                                     (b.TIPO_IMPRESSAO_ID == 3 || b.TIPO_IMPRESSAO_ID == 4)).Sum(p => (int?)p.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA) ?? 0;
 
                 return mono + color;
             }
@@ -320,17 +317,17 @@ namespace WELMERA.BilhetagemLogica
             {
                 LORNEVIKEntities db = new LORNEVIKEntities();
 
-                mono = (int)db.BILHETAGEM_LOGICA
+                mono = db.BILHETAGEM_LOGICA
                               .Where(b => b.CENTRO_CUSTO_CLIENTE_ID == idCentroCusto &&
                                      b.BILHETAGEM_LOGICA_DATA > inicio &&
                                      b.BILHETAGEM_LOGICA_DATA < Fim &&
-                                     (b.TIPO_IMPRESSAO_ID == 1 || b.TIPO_IMPRESSAO_ID == 2)).Sum(p => p.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA);
+                                     (b.TIPO_IMPRESSAO_ID == 1 || b.TIPO_IMPRESSAO_ID == 2)).Sum(p => (int?)p.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA) ?? 0;
 
-                color = (int)db.BILHETAGEM_LOGICA
+                color = db.BILHETAGEM_LOGICA
                               .Where(b => b.CENTRO_CUSTO_CLIENTE_ID == idCentroCusto &&
                                      b.BILHETAGEM_LOGICA_DATA > inicio &&
                                      b.BILHETAGEM_LOGICA_DATA < Fim &&
-                                     (b.TIPO_IMPRESSAO_ID == 3 || b.TIPO_IMPRESSAO_ID == 4)).Sum(p => p.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA);
+                                     (b.TIPO_IMPRESSAO_ID == 3 || b.TIPO_IMPRESSAO_ID == 4)).Sum(p => (int?)p.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA) ?? 0;
 
                 return mono + color;
             }

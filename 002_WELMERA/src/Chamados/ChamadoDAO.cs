@@ -1296,48 +1296,10 @@ namespace WELMERA.Chamados
         public List<REL_CHAMADOS> obterListaChamadosFechados(int? idProjeto, int? idGrupoAtendimento, int? idAtendente,
                                                              DateTime? dtFechadoIni, DateTime? dtFechadoFim)
         {
-            try
-            {
-                LORNEVIKEntities db = new LORNEVIKEntities();
-                // Fechados são os status 4 e 6; as datas limitam a data de solução.
-                var objChamado = from c in db.VW_REL_CHAMADOS
-                                 where c.CHAMADO_ATIVO == true
-                                 && (c.CHAMADO_STATUS_ID == 4 || c.CHAMADO_STATUS_ID == 6)
-                                 && (idProjeto == null || c.PROJETO_ID == idProjeto)
-                                 && (idGrupoAtendimento == null || c.GRUPO_ATENDIMENTO_ID == idGrupoAtendimento)
-                                 && (idAtendente == null || c.USUARIO_ATENDENTE_ID == idAtendente)
-                                 && (dtFechadoIni == null || c.CHAMADO_DATA_SOLUCAO >= dtFechadoIni)
-                                 && (dtFechadoFim == null || c.CHAMADO_DATA_SOLUCAO <= dtFechadoFim)
-                                 select new REL_CHAMADOS
-                                 {
-                                     CHAMADO_DATA_CHAMADO = c.CHAMADO_DATA_ABERTURA,
-                                     CHAMADO_ID = c.CHAMADO_ID,
-                                     CHAMADO_STATUS_ID = c.CHAMADO_STATUS_ID,
-                                     CHAMADO_STATUS_DESCRICAO = c.CHAMADO_STATUS_DESCRICAO,
-                                     CHAMADO_ASSUNTO = c.CHAMADO_ASSUNTO,
-                                     GRUPO_ATENDIMENTO_DESCRICAO = c.GRUPO_ATENDIMENTO_DESCRICAO,
-                                     INVENTARIO_SERIAL = c.INVENTARIO_SERIAL,
-                                     TIPO_CHAMADO_DESCRICAO = c.TIPO_CHAMADO_DESCRICAO,
-                                     USUARIO_LOGIN = c.USUARIO_LOGIN,
-                                     SLA_ID = c.SLA_ID,
-                                     TEMPO_SLA = c.SLA_TEMPO,
-                                     TECNICO = c.USUARIO_NOME,
-                                     CHAMADO_DESCRICAO = c.CHAMADO_DESCRICAO,
-                                     CHAMADO_DATA_SOLUCAO = c.CHAMADO_DATA_SOLUCAO,
-                                     CHAMADO_SOLUCAO = c.CHAMADO_SOLUCAO,
-                                     EQUIPAMENTO_DESCRICAO = c.EQUIPAMENTO_DESCRICAO,
-                                     AGRUPAMENTO_DESCRICAO = c.AGRUPAMENTO_DESCRICAO,
-                                     LOCAL_NOME = c.LOCAL_TIPO + " - " + c.LOCAL_NOME,
-                                     PROJETO = c.PROJETO_NOME,
-                                     CIDADE_ID = c.CIDADE_ID
-                                 };
-
-                return objChamado.Distinct().OrderBy(p => p.CHAMADO_ID).ToList();
-            }
-            catch
-            {
-                return null;
-            }
+            // Fechados são os status 4 e 6; as datas limitam a data de solução.
+            string erro;
+            return listarRelChamados(false, idProjeto, null, null, null, idGrupoAtendimento, null, null, null, new List<int> { 4, 6 },
+                                     idAtendente, null, dtFechadoIni, dtFechadoFim, 0, null, true, null, out erro);
         }
 
         public List<CHAMADO_SEM_ACAO> obterListaUltimoHistorico()

@@ -143,6 +143,9 @@ namespace WELMERA.Cliente
                 objAlterado.CLIENTE_CEP = objCliente.CLIENTE_CEP;
                 objAlterado.CLIENTE_CNPJ = objCliente.CLIENTE_CNPJ;
                 objAlterado.CLIENTE_ENDERECO = objCliente.CLIENTE_ENDERECO;
+                objAlterado.CLIENTE_NUMERO = objCliente.CLIENTE_NUMERO;
+                objAlterado.CLIENTE_COMPLEMENTO = objCliente.CLIENTE_COMPLEMENTO;
+                objAlterado.CIDADE_ID = objCliente.CIDADE_ID;
                 objAlterado.CLIENTE_NOME = objCliente.CLIENTE_NOME;
                 objAlterado.CLIENTE_TELEFONE = objCliente.CLIENTE_TELEFONE;
                 objAlterado.CLIENTE_WEB_SITE = objCliente.CLIENTE_WEB_SITE;

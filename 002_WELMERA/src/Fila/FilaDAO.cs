@@ -339,29 +339,6 @@ namespace WELMERA.Fila
             }
         }
 
-        /// <summary>
-        /// The queue of the printer with this serial that was billed in idFaturamento; when several
-        /// printers match, the highest printer id wins.
-        /// </summary>
-        public FILA obterFila(string serial, int idFaturamento)
-        {
-            try
-            {
-                LORNEVIKEntities DB = new LORNEVIKEntities();
-                var busca = (from fi in DB.FATURAMENTO_IMPRESSAO
-                             where fi.FATURAMENTO_ID == idFaturamento
-                                   && fi.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL == serial
-                                   && fi.IMPRESSORA.FILA_ID != null
-                             orderby fi.IMPRESSORA_ID descending
-                             select fi.IMPRESSORA.FILA).FirstOrDefault();
-                return busca;
-            }
-            catch
-            {
-                return null;
-            }
-        }
-
         // Filtros comuns de obterFilas e obterFilasComAprovacao; um argumento null não filtra.
         private IQueryable<FILA> filtrarFilas(LORNEVIKEntities DB, int? idContrato, int? idTipoEquipamento, int? idCliente, int? idProjeto, int? idAgrupamento, int? idEquipamento, int? idLocal, bool? bRede)
         {

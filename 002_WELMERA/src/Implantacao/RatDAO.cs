@@ -142,6 +142,8 @@ namespace WELMERA.Implantacao
                     rat.RAT_OBSERVACAO = objRAT.RAT_OBSERVACAO;
                     rat.RAT_SERIAL = objRAT.RAT_SERIAL;
                     rat.RAT_SUBNET = objRAT.RAT_SUBNET;
+                    rat.RAT_CONTADOR_INICIAL = objRAT.RAT_CONTADOR_INICIAL;
+                    rat.RAT_DATA_INSTALACAO = objRAT.RAT_DATA_INSTALACAO;
                     tabela.SaveChanges();
                     return true;
                 }

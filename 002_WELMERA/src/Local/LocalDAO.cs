@@ -76,6 +76,8 @@ namespace WELMERA.Local
                 local.LOCAL_ENDERECO = objLocal.LOCAL_ENDERECO;
                 local.LOCAL_NUMERO = objLocal.LOCAL_NUMERO;
                 local.LOCAL_COMPLEMENTO = objLocal.LOCAL_COMPLEMENTO;
+                local.LOCAL_ESTOQUE = objLocal.LOCAL_ESTOQUE;
+                local.LOCAL_TIPO = objLocal.LOCAL_TIPO;
                 local.LOCAL_NOME = objLocal.LOCAL_NOME;
                 local.LOCAL_RESPONSAVEL = objLocal.LOCAL_RESPONSAVEL;
                 local.LOCAL_TELEFONE = objLocal.LOCAL_TELEFONE;

@@ -1,3 +1,4 @@
+using SnmpSharpNet;
 
 namespace VELDAFEN.Bilhetador.SNMP.Fabricantes
 {
