@@ -104,7 +104,8 @@ namespace LORNEVIK.Tests
             Assert.Equal(27, new EstadoBL().ObterEstado(1).Count);
             Assert.Equal("Razao " + c.Tag, new ClienteBL().obterCliente(c.idCliente).CLIENTE_RAZAO_SOCIAL);
             Assert.True(new ClienteBL().atualizarCliente(c.idCliente, "Cliente " + c.Tag, "00.000.000/0001-00", "Rua " + c.Tag, 11, "Sala 2", "Razao " + c.Tag, null, "Centro", "00000-000", "0000-0000", null, c.idCidade, c.idUsuario));
-            Assert.Equal("11 Sala 2", new ClienteBL().obterCliente(c.idCliente).CLIENTE_NUMERO + " " + new ClienteBL().obterCliente(c.idCliente).CLIENTE_COMPLEMENTO);
+            var cliente = new ClienteBL().obterCliente(c.idCliente);
+            Assert.Equal("11 Sala 2", cliente.CLIENTE_NUMERO + " " + cliente.CLIENTE_COMPLEMENTO);
             Assert.Contains(new ProjetoBL().obterProjeto(c.idCliente, ""), p => p.PROJETO_ID == c.idProjeto);
             Assert.Contains(new ProjetoBL().ObterListaProjetoUsuario(c.idUsuario), p => p.PROJETO_ID == c.idProjeto);
             Assert.Equal(c.idAgrupamento, new AgrupamentoBL().obterAgrupamentos(c.idProjeto, "").Single().AGRUPAMENTO_ID);
@@ -112,7 +113,8 @@ namespace LORNEVIK.Tests
             Assert.Equal(c.idLocal, new LocalBL().obterLocalERP("ERP" + c.Tag).LOCAL_ID);
             Assert.True(new LocalBL().AtualizaLocal(c.idLocal, c.idAgrupamento, c.idCidade, "Local " + c.Tag, "Centro", null, "local" + c.Tag + "@cliente.example", "Rua " + c.Tag, 1, null, false,
                 "Resp " + c.Tag, null, "L" + c.Tag, null, null, "Filial", null, "ERP" + c.Tag, null, c.idUsuario));
-            Assert.Equal("False|Filial", new LocalBL().obterLocal(c.idLocal).LOCAL_ESTOQUE + "|" + new LocalBL().obterLocal(c.idLocal).LOCAL_TIPO);
+            var local = new LocalBL().obterLocal(c.idLocal);
+            Assert.Equal("False|Filial", local.LOCAL_ESTOQUE + "|" + local.LOCAL_TIPO);
             Assert.Contains(new ContratoBL().obterContratos(c.idProjeto, (int?)null), k => k.CONTRATO_ID == c.idContrato);
             Assert.Equal("Fabricante " + c.Tag, new FabricanteBL().obterFabricante(c.idFabricante).FABRICANTE_DESCRICAO);
             Assert.Equal(c.idFabricante, new EquipamentoBL().obterEquipamento(c.idEquipamento).FABRICANTE_ID);
