@@ -21,9 +21,6 @@ namespace VELDAFEN.Bilhetador.SNMP
             try
             {
 
-                // This overwrites the configured community, so the counter query and any later
-                // call on this instance use "public" regardless of the "community" setting.
-                community = "public";
                 SimpleSnmp snmp = new SimpleSnmp(ip, community);
 
                 // Only SNMP v1 is tried here; there is no v2 retry as in ObterOID.
