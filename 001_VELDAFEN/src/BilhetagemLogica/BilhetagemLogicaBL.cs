@@ -173,7 +173,7 @@ namespace VELDAFEN.BilhetagemLogica
                        bilSem.CENTRO_CUSTO_CLIENTE_ID = us.CENTRO_CUSTO_CLIENTE_ID;
 
                        if (bilSem.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA == 0)
-                           bilSem.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA = bil.BILHETAGEM_LOGICA_PAGINAS_DOCUMENTO;
+                           bilSem.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA = bilSem.BILHETAGEM_LOGICA_PAGINAS_DOCUMENTO;
 
                         if(bilSem.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA > 0)
                            new BilhetagemLogicaDAO().inserirBilhetagemLogicaSemImpressora(bilSem);
@@ -663,7 +663,7 @@ namespace VELDAFEN.BilhetagemLogica
                         bilSem.CENTRO_CUSTO_CLIENTE_ID = us.CENTRO_CUSTO_CLIENTE_ID;
 
                         if (bilSem.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA == 0)
-                            bilSem.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA = bil.BILHETAGEM_LOGICA_PAGINAS_DOCUMENTO;
+                            bilSem.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA = bilSem.BILHETAGEM_LOGICA_PAGINAS_DOCUMENTO;
                         //verifica se o bilhetador não enviou o número de paginas impressas "Cancelado em rede"
                         if (bilSem.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA > 0)
                             new BilhetagemLogicaDAO().inserirBilhetagemLogicaSemImpressora(bilSem);
