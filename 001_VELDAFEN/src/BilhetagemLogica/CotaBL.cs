@@ -198,8 +198,8 @@ namespace VELDAFEN.BilhetagemLogica
                         Log += "\nCota qtde impressa: " + consumo.ToString();
                         String[] textLog = { "LOG Cota BL: ", Log };
                         // The log file is overwritten on every call and keeps only the last check.
-                        // A write failure falls into the catch and yields false.
-                        File.WriteAllLines("C:\\Dradanix\\LogCotaUser1.txt", textLog);
+                        try { File.WriteAllLines("C:\\Dradanix\\LogCotaUser1.txt", textLog); }
+                        catch { }
 
                         // Equality counts as exceeded: with quota 100 and 100 printed, the result
                         // is true.
@@ -214,9 +214,8 @@ namespace VELDAFEN.BilhetagemLogica
         }
 
         /// <summary>
-        /// Wraps the out-parameter overload. Returns null only if the wrapper itself throws, for
-        /// example on the log write. Otherwise the counts are whatever that overload set, zeros
-        /// included.
+        /// Wraps the out-parameter overload. Returns null only if the wrapper itself throws.
+        /// Otherwise the counts are whatever that overload set, zeros included.
         /// </summary>
         public COTA_USER ObterCotaUsuarioQtde(int idBilhetador, string User)
         {
@@ -228,7 +227,8 @@ namespace VELDAFEN.BilhetagemLogica
                 Boolean resultado = new CotaBL().ObterCotaUsuarioQtde(idBilhetador, User, out qtdePaginasMono, out qtdePaginasColor);
 
                 String[] textLog = { "obterCota: ", "idBilhetador:" + idBilhetador.ToString() + " - User: " + User, "Resultado: " + resultado.ToString() + " Mono:" + qtdePaginasMono.ToString() + " Color: " + qtdePaginasColor.ToString() };
-                File.WriteAllLines("C:\\Dradanix\\LogCotaUser.txt", textLog);
+                try { File.WriteAllLines("C:\\Dradanix\\LogCotaUser.txt", textLog); }
+                catch { }
 
                 COTA_USER cotaUser = new COTA_USER();
                 cotaUser.qtdeMono = qtdePaginasMono;
@@ -279,7 +279,8 @@ namespace VELDAFEN.BilhetagemLogica
                         Log += "\nCota qtde impressa: " + consumo.ToString();
 
                         String[] textLog = { "LOG Cota BL: ", Log };
-                        File.WriteAllLines("C:\\Dradanix\\LogCotaUser1.txt", textLog);
+                        try { File.WriteAllLines("C:\\Dradanix\\LogCotaUser1.txt", textLog); }
+                        catch { }
 
                         qtdePaginasMono = cota.USUARIO_BILHETAGEM_COTA_QTDE - qtdePaginasMonoImpressa;
 
@@ -375,7 +376,8 @@ namespace VELDAFEN.BilhetagemLogica
 
                             Log += "\nRetornou: true";
                             String[] textLog = { "LOG Cota BL: ", Log };
-                            File.WriteAllLines("C:\\Dradanix\\LogCotaUser2.txt", textLog);
+                            try { File.WriteAllLines("C:\\Dradanix\\LogCotaUser2.txt", textLog); }
+                            catch { }
 
 
                             return true;
