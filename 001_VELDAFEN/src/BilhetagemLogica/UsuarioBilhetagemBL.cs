@@ -31,9 +31,8 @@ namespace VELDAFEN.BilhetagemLogica
             }
             else
             {
-                // Convert.ToInt32 turns a null cost centre into 0, so an existing user is assigned
-                // id 0 instead of being cleared.
-                this.AtualizarUsuario(Convert.ToInt32(idCentroCustoCliente), uBilhetagem.USUARIO_BILHETAGEM_ID);
+                // The cost centre is passed as given, so a null clears it on the existing user.
+                this.AtualizarUsuario(idCentroCustoCliente, uBilhetagem.USUARIO_BILHETAGEM_ID);
 
                 return uBilhetagem;
             }
