@@ -116,7 +116,7 @@ namespace VELDAFEN.Chamado
                     //INSERIR HISTORICO
                     WELMERA.SLA sla = new SLABL().obterSLA((int)idSLA);
 
-                    strHistorico = "Alterado o SLA do chamado de " + chamado.SLA.TIPO_CHAMADO.TIPO_CHAMADO_DESCRICAO + " para " + sla.TIPO_CHAMADO.TIPO_CHAMADO_DESCRICAO;
+                    strHistorico = (chamado.SLA != null ? "Alterado o SLA do chamado de " + chamado.SLA.TIPO_CHAMADO.TIPO_CHAMADO_DESCRICAO + " para " : "Alterado o SLA do chamado para ") + sla.TIPO_CHAMADO.TIPO_CHAMADO_DESCRICAO;
                     inserirChamadoHistorico(strHistorico, Mensagem, idUsuarioAlteracao, idChamado, false);
 
                     chamado.SLA_ID = idSLA;
@@ -584,8 +584,8 @@ namespace VELDAFEN.Chamado
 
             string erro = "";
             // This passes status 4 (FINALIZADO) with bTecnico true, so the mandatory-action check
-            // is skipped. It uses action 1 and clears both monetary values.
-            return AtualizarChamado(chamado.TIPO_CHAMADO_ID, chamado.SLA_ID, chamado.GRUPO_ATENDIMENTO_ID, chamado.CHAMADO_STATUS_ID, chamado.USUARIO_ATENDENTE_ID, chamado.CHAMADO_ASSUNTO, chamado.CHAMADO_DESCRICAO, chamado.CHAMADO_DATA_CHAMADO, chamado.CHAMADO_SOLUCAO, chamado.CHAMADO_CANCELADO, chamado.CHAMADO_FINALIZADO, chamado.CHAMADO_EMAIL_ACOMPANHAMENTO, chamado.CHAMADO_DATA_SOLUCAO, chamado.CHAMADO_ID, "Finalizando chamado", false, idUsuario, string.Empty, chamado.CHAMADO_CONTADOR_GERAL, null, null, 1, true, out erro);
+            // is skipped. It uses action 1 and keeps both monetary values.
+            return AtualizarChamado(chamado.TIPO_CHAMADO_ID, chamado.SLA_ID, chamado.GRUPO_ATENDIMENTO_ID, chamado.CHAMADO_STATUS_ID, chamado.USUARIO_ATENDENTE_ID, chamado.CHAMADO_ASSUNTO, chamado.CHAMADO_DESCRICAO, chamado.CHAMADO_DATA_CHAMADO, chamado.CHAMADO_SOLUCAO, chamado.CHAMADO_CANCELADO, chamado.CHAMADO_FINALIZADO, chamado.CHAMADO_EMAIL_ACOMPANHAMENTO, chamado.CHAMADO_DATA_SOLUCAO, chamado.CHAMADO_ID, "Finalizando chamado", chamado.CHAMADO_EQUIPAMENTO_PARADO, idUsuario, string.Empty, chamado.CHAMADO_CONTADOR_GERAL, chamado.CHAMADO_VALOR_CHAMADO, chamado.CHAMADO_VALOR_DESLOCAMENTO, 1, true, out erro);
 
         }
         /// <summary>

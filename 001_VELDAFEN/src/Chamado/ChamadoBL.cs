@@ -408,8 +408,8 @@ namespace VELDAFEN.Chamado
                         , idUsuario
                         , string.Empty
                         , null
-                        , null
-                        , null
+                        , chamado.CHAMADO_VALOR_CHAMADO
+                        , chamado.CHAMADO_VALOR_DESLOCAMENTO
                         , 1 //id motivo
                         , false
                         , out msg);
