@@ -30,6 +30,8 @@ namespace VELDAFEN.Chamado
             VELDAFEN.Consumivel.SolicitacaoBL bl = new VELDAFEN.Consumivel.SolicitacaoBL();
             CHAMADO chamado = obterChamado(idChamado);
             string msgretorno = string.Empty;
+            if (chamado.INVENTARIO_ID == null)
+                return false;
             // Atualiza o chamado para pendente em peça
             if (AtualizarChamado(chamado.TIPO_CHAMADO_ID, chamado.SLA_ID, chamado.GRUPO_ATENDIMENTO_ID,
                 Convert.ToInt32(EnumStatusChamado.AguardandoPeca), idUsuario, chamado.CHAMADO_ASSUNTO,
@@ -41,17 +43,17 @@ namespace VELDAFEN.Chamado
                 string solicitacao = "Pedido solicitado pelo Técnico chamado nº " + idChamado.ToString();
                 long? protocolo = null;
                 string SqlResult = "";
-                // INVENTARIO_ID.Value throws when the ticket has no inventory. This happens after
-                // the status has already changed.
+                // INVENTARIO_ID was checked before the status change, so .Value has a value here.
                 int retorno = bl.inserirSolicitacaoConsumivel(idConsumivel, chamado.FILA.LOCAL_ID, chamado.INVENTARIO_ID.Value,
                                                                     qtde, solicitacao, 0, protocolo, "pedidos@fornecedor.example", null, out SqlResult, idUsuario);
                 // A return of 0 from the insert is treated as failure.
                 if (retorno == 0)
                     return false;
+                return true;
             }
-            // Also returns true when the status update fails, in which case no part request is
+            // Returns false when the status update fails, in which case no part request is
             // made.
-            return true;
+            return false;
         }
         /// <summary>
         /// Returns the ticket to pending with no technician assigned, and records Motivo in the
@@ -157,15 +159,16 @@ namespace VELDAFEN.Chamado
                                 contadorColor, null, null, null,idUsuario, out SqlResultFila))
                             {
                                 blWS.EscreverLogWS(1, "Resultado: " + SqlResultFila, DateTime.Now, "Chamado " + chamado.CHAMADO_ID.ToString());
-                                // The ticket is closed only after the queue insert succeeds. Its
-                                // result is ignored, so true is returned even if this update
-                                // fails.
-                                AtualizarChamado(chamado.TIPO_CHAMADO_ID, chamado.SLA_ID, chamado.GRUPO_ATENDIMENTO_ID,
+                                // The ticket is closed only after the queue insert succeeds. If
+                                // this update fails, false is returned.
+                                if (AtualizarChamado(chamado.TIPO_CHAMADO_ID, chamado.SLA_ID, chamado.GRUPO_ATENDIMENTO_ID,
                                     Convert.ToInt32(EnumStatusChamado.AguardandoConfirmacao), chamado.USUARIO_ATENDENTE_ID, chamado.CHAMADO_ASSUNTO,
                                     chamado.CHAMADO_DESCRICAO, chamado.CHAMADO_DATA_CHAMADO, "Impressora instalada", chamado.CHAMADO_CANCELADO,
                                     chamado.CHAMADO_FINALIZADO, chamado.CHAMADO_EMAIL_ACOMPANHAMENTO, DateTime.Now, chamado.CHAMADO_ID, chamado.CHAMADO_DESCRICAO,
-                                    false, chamado.USUARIO_ATENDENTE_ID.Value, string.Empty, contadorGeral, null, null, null, true, out msgerro);
-                                return true;
+                                    false, chamado.USUARIO_ATENDENTE_ID.Value, string.Empty, contadorGeral, null, null, null, true, out msgerro))
+                                    return true;
+                                blWS.EscreverLogWS(1, "Resultado: " + msgerro, DateTime.Now, "Chamado " + chamado.CHAMADO_ID.ToString());
+                                return false;
                             }
                             else
                             {
@@ -353,11 +356,12 @@ namespace VELDAFEN.Chamado
                 // Escreve log.
                 string erro = "";
                 texto += "Vai atualiza! \n";
-                if (AtualizarChamado(chamado.TIPO_CHAMADO_ID, chamado.SLA_ID, chamado.GRUPO_ATENDIMENTO_ID,
+                bool atualizado = AtualizarChamado(chamado.TIPO_CHAMADO_ID, chamado.SLA_ID, chamado.GRUPO_ATENDIMENTO_ID,
                      chamado.CHAMADO_STATUS_ID, chamado.USUARIO_ATENDENTE_ID, chamado.CHAMADO_ASSUNTO,
                      chamado.CHAMADO_DESCRICAO, chamado.CHAMADO_DATA_CHAMADO, chamado.CHAMADO_SOLUCAO, chamado.CHAMADO_CANCELADO,
                      chamado.CHAMADO_FINALIZADO, chamado.CHAMADO_EMAIL_ACOMPANHAMENTO, chamado.CHAMADO_DATA_SOLUCAO, chamado.CHAMADO_ID, descricao,
-                     chamado.CHAMADO_EQUIPAMENTO_PARADO, idUsuario, string.Empty, contadorGeral, null, null, null, true, out erro))
+                     chamado.CHAMADO_EQUIPAMENTO_PARADO, idUsuario, string.Empty, contadorGeral, null, null, null, true, out erro);
+                if (atualizado)
                 {
 
                     // Parts are requested only after the ticket update succeeds. pecas is a list
@@ -412,9 +416,9 @@ namespace VELDAFEN.Chamado
                 texto += "\n" + erro;
                 blWS.EscreverLogWS(1, "Iniciando", DateTime.Now, "Chamado " + idChamado.ToString() + " - " + texto);
 
-                // Returns true even when the final update failed. In that case only the log text
-                // records "Não atualizou!".
-                return true;
+                // Returns false when the final update failed, and the log text records
+                // "Não atualizou!".
+                return atualizado;
             }
             catch (Exception ex)
             {
