@@ -52,9 +52,10 @@ namespace VELDAFEN.Chamado
                     chamInd.TOTAL_HORAS_UTEIS = ((int)totalDeHoras.TotalHours).ToString() + "hs";
 
                     DateTime inicio = (cham.CHAMADO_DATA_ABERTURA < dtInicio) ? dtInicio : cham.CHAMADO_DATA_ABERTURA;
-                    // Uses the solution date only when it is after the period start. Otherwise, or
-                    // when the ticket is still open, downtime runs to the end of the period.
-                    DateTime fim = (cham.CHAMADO_DATA_SOLUCAO != null && cham.CHAMADO_DATA_SOLUCAO > dtInicio) ? cham.CHAMADO_DATA_SOLUCAO.Value : dtFim;
+                    // Uses the solution date kept within the period. When the ticket is still
+                    // open, downtime runs to the end of the period.
+                    DateTime fim = (cham.CHAMADO_DATA_SOLUCAO != null && cham.CHAMADO_DATA_SOLUCAO > dtInicio) ? cham.CHAMADO_DATA_SOLUCAO.Value : (cham.CHAMADO_DATA_SOLUCAO != null ? dtInicio : dtFim);
+                    if (fim > dtFim) fim = dtFim;
 
                     chamInd.DATA_1_ATENDIMENTO = cham.CHAMADO_PRIMEIRO_ATENDIMENTO;
                     TimeSpan t = slabl.calculaSLA(inicio, fim, cham.SLA_ID.Value, chamInd.CIDADE_ID);
@@ -306,9 +307,11 @@ namespace VELDAFEN.Chamado
                     try
                     {
                         SLABL slabl = new SLABL();
-                        // This time the full open-to-solution span is measured, not clipped to the
-                        // period. A ticket that is still open passes a null solution date.
-                        TimeSpan t = slabl.calculaSLA(chamnd.DATA_ABERTURA, chamnd.DATA_SOLUCAO, chamnd.SLA_ID, chamnd.CIDADE_ID);
+                        // The open-to-solution span is clipped to the period. A ticket that is
+                        // still open runs to the period end.
+                        DateTime inicioPer = (chamnd.DATA_ABERTURA < dtInicio) ? dtInicio : chamnd.DATA_ABERTURA;
+                        DateTime fimPer = (chamnd.DATA_SOLUCAO == null || chamnd.DATA_SOLUCAO > dtFim) ? dtFim : (chamnd.DATA_SOLUCAO < inicioPer ? inicioPer : chamnd.DATA_SOLUCAO.Value);
+                        TimeSpan t = slabl.calculaSLA(inicioPer, fimPer, chamnd.SLA_ID, chamnd.CIDADE_ID);
 
                         workSheet.Cells[row, 10].Value = ((int)t.TotalHours).ToString() + "hs " + t.Minutes.ToString() + "m";
                         // TOTAL_HORAS_UTEIS is overwritten with the raw minutes.
@@ -343,15 +346,15 @@ namespace VELDAFEN.Chamado
                     {
 
                         // Only tickets flagged as stopped equipment count, matched by site name
-                        // and the literal type name "Tipo 1". A site with no such tickets lands in
-                        // the catch and reports 100.
+                        // and the literal type name "Tipo 1". A site with no such tickets reports
+                        // 100.
                         var itensLoc1 = listaCham.Where(e => e.LOCAL_NOME == l.LOCAL_NOME && e.EQUIPAMENTO_PARADO  == "Sim" &&  e.TIPO_EQUIPAMENTO == "Tipo 1" ).ToList();
                         decimal local1 = itensLoc1.Select(t => t.TEMPO_INDISPONIVEL).Sum();
                         decimal local1div = (decimal)(l.FILAs.Count * horas_dias_uteis);
-                        // Fewer stopped minutes make this quotient larger, so it is not a
-                        // percentage of downtime. With no matching tickets the sum is 0, dividing
-                        // throws DivideByZeroException, and the catch writes 100.
-                        decimal div1 = Math.Round((local1div / local1), 4);
+                        // Stopped minutes as a percentage of the available minutes. With no
+                        // available hours, dividing throws DivideByZeroException, and the catch
+                        // writes 100.
+                        decimal div1 = Math.Round(((local1 * 100) / (local1div * 60)), 4);
                         
                         worksheetIndisp.Cells[row, 2].Value = 100 - div1;
                     }
@@ -367,7 +370,7 @@ namespace VELDAFEN.Chamado
                         var itensLoc2 = listaCham.Where(e => e.LOCAL_NOME == l.LOCAL_NOME && e.EQUIPAMENTO_PARADO == "Sim" && e.TIPO_EQUIPAMENTO == "Tipo 2").ToList();
                         decimal local2 = itensLoc2.Select(t => t.TEMPO_INDISPONIVEL).Sum();
                         decimal local2div = (decimal)(l.FILAs.Count * horas_dias_uteis);
-                        decimal div2 = Math.Round((local2div / local2), 4);
+                        decimal div2 = Math.Round(((local2 * 100) / (local2div * 60)), 4);
 
                         worksheetIndisp.Cells[row, 3].Value = 100 - div2;
                     }
@@ -383,7 +386,7 @@ namespace VELDAFEN.Chamado
                         var itensLoc3 = listaCham.Where(e => e.LOCAL_NOME == l.LOCAL_NOME && e.EQUIPAMENTO_PARADO == "Sim" && e.TIPO_EQUIPAMENTO == "Tipo 3").ToList();
                         decimal local3 = itensLoc3.Select(t => t.TEMPO_INDISPONIVEL).Sum();
                         decimal local3div = (decimal)(l.FILAs.Count * horas_dias_uteis);
-                        decimal div3 = Math.Round((local3div / local3), 4);
+                        decimal div3 = Math.Round(((local3 * 100) / (local3div * 60)), 4);
 
                         worksheetIndisp.Cells[row, 4].Value = 100 - div3;
                     }
