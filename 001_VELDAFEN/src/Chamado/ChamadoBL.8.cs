@@ -54,12 +54,12 @@ namespace VELDAFEN.Chamado
         }
         
         /// <summary>
-        /// idprojeto is not passed on: the DAO always receives null, so the result is never
-        /// filtered by project.
+        /// idprojeto is passed on to the DAO, so the result is filtered by project when one is
+        /// given.
         /// </summary>
         public List<V_GRAFICO> obterlistaCustos(DateTime dtInicio, DateTime dtFim, int? idprojeto)
         {
-            List<V_GRAFICO> resultado = new ChamadoDAO().obterlistaCustos(dtInicio,dtFim,null);
+            List<V_GRAFICO> resultado = new ChamadoDAO().obterlistaCustos(dtInicio,dtFim,idprojeto);
 
             return resultado;
         }
