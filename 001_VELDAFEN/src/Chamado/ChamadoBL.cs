@@ -59,32 +59,38 @@ namespace VELDAFEN.Chamado
                 // The client name comes from AppSettings and is compared trimmed and upper-cased.
                 // A missing "Cliente" key throws here, before any insert, and the catch then
                 // returns 0.
-                if (Cliente.ToUpper().Trim() == "GOLDEN")
+                try
                 {
-                    if (id > 0 && idProjeto == 14)
+                    if (Cliente.ToUpper().Trim() == "GOLDEN")
+                    {
+                        if (id > 0 && idProjeto == 14)
+                        {
+                            new Mail.MailBL().sendMailChamadoParceiro(id);
+                        }
+                    }
+                    else if (Cliente.ToUpper().Trim() == "LS")
                     {
                         new Mail.MailBL().sendMailChamadoParceiro(id);
                     }
+                    else
+                    {
+                        new Mail.MailBL().sendMailChamadoParceiro(id);
+                    }
+
+                    if (!string.IsNullOrEmpty(email))
+                        new Mail.MailBL().sendMailChamadoAberto(id);
+                    // Each configured alert address for alert type 12 and this project gets its own
+                    // email.
+                    List<WELMERA.ALERTA> listaAlerta = new Mail.AlertaBL().obterListAlerta(12, idProjeto);
+                    foreach (var item in listaAlerta)
+                        new Mail.MailBL().sendMailChamadoAbertoAlerta(item.ALERTA_EMAIL, id);
                 }
-                else if (Cliente.ToUpper().Trim() == "LS")
+                catch
                 {
-                    new Mail.MailBL().sendMailChamadoParceiro(id);
-                }
-                else
-                {
-                    new Mail.MailBL().sendMailChamadoParceiro(id);
                 }
 
-                if (!string.IsNullOrEmpty(email))
-                    new Mail.MailBL().sendMailChamadoAberto(id);
-                // Each configured alert address for alert type 12 and this project gets its own
-                // email.
-                List<WELMERA.ALERTA> listaAlerta = new Mail.AlertaBL().obterListAlerta(12, idProjeto);
-                foreach (var item in listaAlerta)
-                    new Mail.MailBL().sendMailChamadoAbertoAlerta(item.ALERTA_EMAIL, id);
-
-                // The history entry is written after the emails, so if an email throws, the ticket
-                // exists but has no opening history, and 0 is returned.
+                // The history entry is written after the emails; an email failure is ignored and
+                // does not stop the history entry or the returned id.
                 inserirChamadoHistorico("Abertura de chamado!", "Chamado aberto!", idUsuarioInclusao, id, false);
 
                 return id;
@@ -142,10 +148,14 @@ namespace VELDAFEN.Chamado
 
                 int id = DAO.inserirChamado(obj, idUsuario);
 
-               
-                if (!string.IsNullOrEmpty(email))
-                    new Mail.MailBL().sendMailChamadoAberto(id);
-               
+                try
+                {
+                    if (!string.IsNullOrEmpty(email))
+                        new Mail.MailBL().sendMailChamadoAberto(id);
+                }
+                catch
+                {
+                }
 
                 inserirChamadoHistorico("Abertura de chamado!", "Chamado aberto!", idUsuarioInclusao, id, false);
 
@@ -386,7 +396,7 @@ namespace VELDAFEN.Chamado
                 // The elapsed time is measured from the time the ticket was opened in the system,
                 // not from the reported call date.
                 TimeSpan ts = DateTime.Now - chamado.CHAMADO_DATA_ABERTURA;
-                chamado.CHAMADO_TEMPO_EFETIVO_ATENDIMENTO = ts.Minutes;
+                chamado.CHAMADO_TEMPO_EFETIVO_ATENDIMENTO = (int)ts.TotalMinutes;
                 string msg = "";
 
                 bool atualizar = AtualizarChamado(chamado.TIPO_CHAMADO_ID
