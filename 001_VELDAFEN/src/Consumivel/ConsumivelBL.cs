@@ -204,9 +204,14 @@ namespace VELDAFEN.Consumivel
             Error = "";
             string Erro = "";
             MemoryStream stream = new MemoryStream();
-            // The error text from the report query goes into a local and is not passed back
-            // through Error.
+            // The error text from the report query goes into a local and is passed back through
+            // Error only when no list comes back.
             List<CONSUMIVEL_RENDIMENTO> lstRelatorio = RelatorioRendimento(idcliente, idProjeto, idAgrupamento, idContrato, Porcentagem, idImpressora, bAtivo, out Erro);
+            if (lstRelatorio == null)
+            {
+                Error = Erro;
+                lstRelatorio = new List<CONSUMIVEL_RENDIMENTO>();
+            }
             // The package writes into the stream it was given, so the stream still holds the
             // workbook after the package is disposed. Its position is left wherever Save ended, so
             // a reader may need to rewind it.
