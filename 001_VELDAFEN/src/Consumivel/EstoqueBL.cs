@@ -64,12 +64,12 @@ namespace VELDAFEN.Consumivel
             List<ESTOQUE_CLIENTE> retorno = new List<ESTOQUE_CLIENTE>();
             List<ESTOQUE_CLIENTE> estoqueLocal = obterEstoqueLocal(idLocal);
 
-            // Only the count of distinct consumable IDs is compared. If the counts match, the
-            // stored list is returned as it is, with no per-item check.
+            // The count of distinct consumable IDs is compared, and every consumable of the site
+            // must have a stock row. If both hold, the stored list is returned as it is.
             int cntConsumivelLocal = consumivelLocal.Select(c => c.CONSUMIVEL_ID).Distinct().Count();
             int cntEstoqueLocal = estoqueLocal.Select(e => e.CONSUMIVEL_ID).Distinct().Count();
 
-            if (cntConsumivelLocal == cntEstoqueLocal)
+            if (cntConsumivelLocal == cntEstoqueLocal && consumivelLocal.All(c => estoqueLocal.Any(e => e.CONSUMIVEL_ID == c.CONSUMIVEL_ID)))
             {
                 retorno = estoqueLocal;
             }
