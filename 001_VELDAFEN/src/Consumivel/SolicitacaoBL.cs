@@ -54,7 +54,7 @@ namespace VELDAFEN.Consumivel
                 // was given.
                 if (idSolicitacao > 0 && !string.IsNullOrEmpty(email))
                     //Envia email para quando cadastra a solicitação.
-                    new VELDAFEN.Mail.MailBL().sendMailSolicitacao(email, idSolicitacao, objConsumivel.CONSUMIVEL_DESCRICAO);
+                    new VELDAFEN.Mail.MailBL().sendMailSolicitacao(email, idSolicitacao, objConsumivel != null ? objConsumivel.CONSUMIVEL_DESCRICAO : "");
                 return idSolicitacao;
             }
             catch
@@ -454,7 +454,7 @@ namespace VELDAFEN.Consumivel
             //Busca os faturamentos do projeto 
             List<FATURAMENTO> lFaturamento = new VELDAFEN.Faturamento.FaturamentoBL().obterFaturamentoImpressao(dtFat, idContrato, idProjeto);
             //Busca as solicitações do projeto
-            List<SOLICITACAO_CONSUMIVEL> lSolicitacao = new SolicitacaoDAO().obterSolicitacaoProjeto(idProjeto, lFaturamento.ElementAt(0).FATURAMENTO_DATA_INICIAL, 2);
+            List<SOLICITACAO_CONSUMIVEL> lSolicitacao = new SolicitacaoDAO().obterSolicitacaoProjeto(idProjeto, lFaturamento.Select(f => f.FATURAMENTO_DATA_INICIAL).DefaultIfEmpty(dtFat).First(), 2);
             int? qtde;
             int? qtde2;
             int? qtde3;
