@@ -167,7 +167,7 @@ namespace VELDAFEN.Contrato
         /// </summary>
         public List<TIPO_EQUIPAMENTO> obterTipoEquipamentosCombo(int idContrato)
         {
-            List<TIPO_EQUIPAMENTO> lista = new WELMERA.Contrato.TipoEquipamentoDAO().obterTipoEquipamentos(idContrato, null);
+            List<TIPO_EQUIPAMENTO> lista = new WELMERA.Contrato.TipoEquipamentoDAO().obterTipoEquipamentos(idContrato, (int?)null);
             foreach (var item in lista)
             {
                 item.TIPO_EQUIPAMENTO_NOME = item.TIPO_EQUIPAMENTO_NOME + " - " + item.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO;
