@@ -69,6 +69,8 @@ namespace VELDAFEN.Equipamento
                     etipoSC.TIPO_IMPRESSAO_ID = 4;
                     ed.inserirEquipamentoTipoImpressao(etipoSC);
            
+                }
+
                     //Cadastrar o tamanho A3 P&B
                     WELMERA.EQUIPAMENTO_TIPO_IMPRESSAO_TAMANHO_PAPEL etipoPA = new WELMERA.EQUIPAMENTO_TIPO_IMPRESSAO_TAMANHO_PAPEL();
                     etipoPA.EQUIPAMENTO_ID = idequipamento;
@@ -82,6 +84,8 @@ namespace VELDAFEN.Equipamento
                     etipoSA.TIPO_IMPRESSAO_ID = 2;
                     ed.inserirEquipamentoTipoImpressao(etipoSA);
 
+                if (colorido == true)
+                {
                     //Cadastrar o tamanho A3 COLORIDO
                     WELMERA.EQUIPAMENTO_TIPO_IMPRESSAO_TAMANHO_PAPEL etipoICA = new WELMERA.EQUIPAMENTO_TIPO_IMPRESSAO_TAMANHO_PAPEL();
                     etipoICA.EQUIPAMENTO_ID = idequipamento;
