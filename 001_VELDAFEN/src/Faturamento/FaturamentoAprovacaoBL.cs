@@ -16,12 +16,12 @@ namespace VELDAFEN.Faturamento {
             FaturamentoAprovacaoDAO FaturamentoApr = new FaturamentoAprovacaoDAO();
             FaturamentoDAO faturamentoDAO = new FaturamentoDAO();
             WELMERA.FATURAMENTO faturamento = new FaturamentoDAO().obterFaturamento(idFaturamento);
-            WELMERA.FATURAMENTO faturamentoAnterior = new FaturamentoDAO().ObtemFaturamentoAnterior(faturamento.PROJETO_ID, Convert.ToInt32(faturamento.CONTRATO_ID), faturamento.FATURAMENTO_ID);
+            WELMERA.FATURAMENTO faturamentoAnterior = faturamento == null ? null : new FaturamentoDAO().ObtemFaturamentoAnterior(faturamento.PROJETO_ID, Convert.ToInt32(faturamento.CONTRATO_ID), faturamento.FATURAMENTO_ID);
             List<FATURAMENTO_APROVACAO> lstFaturamento = new List<FATURAMENTO_APROVACAO>();
             List<FATURAMENTO_APROVACAO> listFinal;
             // Project 9 takes its own path. It uses different DAO queries, dates come only from
             // counter readings, and the color count is loaded per printer.
-            if (faturamento.PROJETO_ID != 9)
+            if (faturamento != null && faturamento.PROJETO_ID != 9)
             {
                 if (faturamento != null)
                 {
@@ -114,9 +114,9 @@ namespace VELDAFEN.Faturamento {
             // Collapses rows that match on every listed field and sums their mono and color pages.
             // Two rows for the same queue and counters with 100 and 40 mono pages become one row
             // with 140. idImpressora, EquipamentoColorido and the price fields are not part of the
-            // key, so they come back with their default values.
+            // key, so they are taken from the first row of each group.
             listFinal = (from a in lstFaturamento
-                         group new { a.QtdeMono, a.QtdeColor }
+                         group a
                          by new
                          {
                              a.TipoLocal,
@@ -162,6 +162,14 @@ namespace VELDAFEN.Faturamento {
                              DataAprovacao = g.Key.DataAprovacao,
                              QtdeMono = g.Sum(p => p.QtdeMono),
                              QtdeColor = g.Sum(p => p.QtdeColor),
+                             idImpressora = g.First().idImpressora,
+                             EquipamentoColorido = g.First().EquipamentoColorido,
+                             TipoEquipamento = g.First().TipoEquipamento,
+                             TipoImpressao = g.First().TipoImpressao,
+                             PrecoFixo = g.First().PrecoFixo,
+                             PrecoFixoFinal = g.First().PrecoFixoFinal,
+                             PrecoUniMono = g.First().PrecoUniMono,
+                             PrecoUniColor = g.First().PrecoUniColor,
                          }
                                                      ).ToList();
 
@@ -546,9 +554,8 @@ namespace VELDAFEN.Faturamento {
                     workSheet.Cells["H" + count].Value = fa.ContadorFinal.ToString();
                     workSheet.Cells["I" + count].Value = fa.QtdeMono.ToString();
                     workSheet.Cells["J" + count].Value = fa.QtdeColor.ToString();
-                    // Throws NullReferenceException when a row has no approver, and the
-                    // spreadsheet is not produced.
-                    workSheet.Cells["K" + count].Value = fa.Aprovador.ToString();
+                    // A row with no approver gets an empty cell.
+                    workSheet.Cells["K" + count].Value = fa.Aprovador != null ? fa.Aprovador.ToString() : "";
                     workSheet.Cells["L" + count].Value = fa.DataAprovacao.HasValue ? fa.DataAprovacao.Value.ToString() : "";
                 }
 
