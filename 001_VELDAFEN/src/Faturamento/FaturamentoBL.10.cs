@@ -211,6 +211,9 @@ namespace VELDAFEN.Faturamento {
                            }
                        }
                        worksheet.Cells[nLinha, 16].Value = contadorMonoFinal.FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE;
+                   } catch {
+                   }
+                   try {
 
                        worksheet.Cells[nLinha, 18].Value = lstFatImpAuto.Where(fi => fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == 1 && fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID == 1).FirstOrDefault().FATURAMENTO_IMPRESSAO_VALOR_UNITARIO;
                        worksheet.Cells[nLinha, 17].Value = lstFatImpAuto.Where(fi => fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == 1 && fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID == 1).FirstOrDefault().FATURAMENTO_IMPRESSAO_CONTADOR_QTDE;
@@ -248,7 +251,7 @@ namespace VELDAFEN.Faturamento {
                                nColuna++;
                                // A missing end counter repeats the start counter, so the cell
                                // shows zero movement instead of an empty value.
-                               if (contadorMonoFinal == null) worksheet.Cells[nLinha, nColuna].Value = worksheet.Cells[nLinha, nColuna - 2].Value;
+                               if (contadorMonoFinal == null) worksheet.Cells[nLinha, nColuna].Value = worksheet.Cells[nLinha, nColuna - 1].Value;
                                else worksheet.Cells[nLinha, nColuna].Value = contadorMonoFinal.FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE;
                                nColuna++;
                                worksheet.Cells[nLinha, nColuna].Value = lstFatImpAuto.Where(fi => fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == 1 && fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID == 3).FirstOrDefault().FATURAMENTO_IMPRESSAO_VALOR_UNITARIO;
@@ -263,21 +266,21 @@ namespace VELDAFEN.Faturamento {
                                valorProducao += Convert.ToDecimal(worksheet.Cells[nLinha, nColuna].Value);
                                nColuna++;
                            } catch {
-                               contadorMonoFinal = fatAtual.FATURAMENTO_COTADOR_FISICO_POSICAO.Where(cp => cp.IMPRESSORA_ID == impressora.IMPRESSORA_ID && cp.TIPO_CONTADOR_ID == 1).FirstOrDefault();
+                               contadorMonoFinal = fatAtual.FATURAMENTO_COTADOR_FISICO_POSICAO.Where(cp => cp.IMPRESSORA_ID == impressora.IMPRESSORA_ID && cp.TIPO_CONTADOR_ID == 3).FirstOrDefault();
                                if (fatAnterior != null) {
-                                   contadorMonoInicial = fatAnterior.FATURAMENTO_COTADOR_FISICO_POSICAO.Where(cp => cp.IMPRESSORA_ID == impressora.IMPRESSORA_ID && cp.TIPO_CONTADOR_ID == 1).FirstOrDefault();
+                                   contadorMonoInicial = fatAnterior.FATURAMENTO_COTADOR_FISICO_POSICAO.Where(cp => cp.IMPRESSORA_ID == impressora.IMPRESSORA_ID && cp.TIPO_CONTADOR_ID == 3).FirstOrDefault();
                                    if (contadorMonoInicial != null)
                                        worksheet.Cells[nLinha, nColuna].Value = contadorMonoInicial.FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE;
                                    else {
-                                       CONTADOR_FISICO contadorInicialP = new ContadorDAO().obterPrimeiroContador(impressora.IMPRESSORA_ID, 1);
-                                       worksheet.Cells[nLinha, nColuna].Value = contadorInicialP.CONTADOR_FISICO_QUANTIDADE;
+                                       CONTADOR_FISICO contadorInicialP = new ContadorDAO().obterPrimeiroContador(impressora.IMPRESSORA_ID, 3);
+                                       worksheet.Cells[nLinha, nColuna].Value = contadorInicialP != null ? (object)contadorInicialP.CONTADOR_FISICO_QUANTIDADE : null;
                                    }
                                } else {
-                                   CONTADOR_FISICO contadorInicialP = new ContadorDAO().obterPrimeiroContador(impressora.IMPRESSORA_ID, 1);
-                                   worksheet.Cells[nLinha, nColuna].Value = contadorInicialP.CONTADOR_FISICO_QUANTIDADE;
+                                   CONTADOR_FISICO contadorInicialP = new ContadorDAO().obterPrimeiroContador(impressora.IMPRESSORA_ID, 3);
+                                   worksheet.Cells[nLinha, nColuna].Value = contadorInicialP != null ? (object)contadorInicialP.CONTADOR_FISICO_QUANTIDADE : null;
                                }
                                nColuna++;
-                               if (contadorMonoFinal == null) worksheet.Cells[nLinha, nColuna].Value = worksheet.Cells[nLinha, nColuna - 2].Value;
+                               if (contadorMonoFinal == null) worksheet.Cells[nLinha, nColuna].Value = worksheet.Cells[nLinha, nColuna - 1].Value;
                                else worksheet.Cells[nLinha, nColuna].Value = contadorMonoFinal.FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE;
                                nColuna++;
                                worksheet.Cells[nLinha, nColuna].Value = lstFatImpAuto.Where(fi => fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == 1 && fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID == 3).FirstOrDefault().FATURAMENTO_IMPRESSAO_VALOR_UNITARIO;
@@ -417,7 +420,7 @@ namespace VELDAFEN.Faturamento {
                            // Both branches leave the cursor past A3 Mono and A3 Color as if the
                            // block had succeeded. When A3 Color is present, the A3 Color cells are
                            // also blanked, because temporarioGA3 starts ten columns back.
-                           if (!possuiGranotA3) nColuna += 5;
+                           if (!possuiGranotA3) nColuna = temporarioGA3 + 5;
                            else nColuna = temporarioGA3 + 10;
                            worksheet.Cells[nLinha, temporarioGA3].Value = "";
                            temporarioGA3++;
@@ -434,9 +437,8 @@ namespace VELDAFEN.Faturamento {
                    if (possuiDigitaliz) {
                        int temporarioDig = 0;
                        try {
-                           // The gap here keeps the Digitalização block aligned with its header
-                           // when A3 Color is present.
-                           if (possuiGranotA3) nColuna += 5;
+                           // The blocks above already leave the cursor at the Digitalização
+                           // start, so the block stays aligned with its header.
                            temporarioDig = nColuna;
                            worksheet.Cells[nLinha, nColuna].Value = lstFatImpAuto.Where(fi => fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID == 5).FirstOrDefault().FATURAMENTO_IMPRESSAO_CONTADOR_INICIAL;
                            nColuna++;
@@ -455,6 +457,7 @@ namespace VELDAFEN.Faturamento {
                        } catch {
                            // If the failure happens before temporarioDig is set, it is still 0,
                            // and the writes here target column 0.
+                           nColuna = temporarioDig + 5;
                            worksheet.Cells[nLinha, temporarioDig].Value = "";
                            temporarioDig++;
                            worksheet.Cells[nLinha, temporarioDig].Value = "";
