@@ -84,6 +84,7 @@ namespace VELDAFEN.Faturamento
                         ws.Cells[j, 8].Value = imp.FILA.TIPO_EQUIPAMENTO.TIPO_EQUIPAMENTO_LOCACAO.ElementAt(0).TIPO_EQUIPAMENTO_LOCACAO_VALOR_MENSAL;
                         somaValorLocacao = somaValorLocacao + faturmentoImpressoraDetalhe.ElementAt(0).FATURAMENTO_LOCACAO.FATURAMENTO_LOCACAO_VALOR;
                         ws.Cells[j, 9].Value = faturmentoImpressoraDetalhe.ElementAt(0).FATURAMENTO_LOCACAO.FATURAMENTO_LOCACAO_VALOR;
+                        x = imp.FILA_ID.Value;
                     }
                     else
                     {
@@ -101,9 +102,10 @@ namespace VELDAFEN.Faturamento
                     // Fetched for every printer, but used only when the previous billing has no
                     // reading for it.
                     var bilhetageminicial = new ContadorDAO().obterPrimeiroContador(imp.IMPRESSORA_ID, 1);
-                    // A failure anywhere in this block blanks only columns 14 to 16. Date and
-                    // counter cells already written stay as they are. A missing final reading or a
-                    // missing A4 mono line (FirstOrDefault returning null) both land in the catch.
+                    // A failure in the counter block leaves its remaining cells unwritten, and the
+                    // mono block still runs. A failure in the mono block blanks only columns 14 to
+                    // 16. A missing final reading or a missing A4 mono line (FirstOrDefault
+                    // returning null) each land in their own catch.
                     try
                     {
                         //VALORES
@@ -121,6 +123,12 @@ namespace VELDAFEN.Faturamento
                             ws.Cells[j, 12].Value = fatu.FATURAMENTO_DATA_FINAL.ToString();
 
                         ws.Cells[j, 13].Value = cotadorFinal.FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE;
+                    }
+                    catch
+                    {
+                    }
+                    try
+                    {
 
                         // The page total is incremented before the cells are written. If the mono
                         // line exists, every later lookup in this block finds the same line, so a
