@@ -67,6 +67,7 @@ namespace VELDAFEN.Faturamento
                     result += faturamentoImpressao.ElementAt(0).FATURAMENTO_LOCACAO.FATURAMENTO_LOCACAO_DIAS + ";";
                     result += i.FILA.TIPO_EQUIPAMENTO.TIPO_EQUIPAMENTO_LOCACAO.ElementAt(0).TIPO_EQUIPAMENTO_LOCACAO_VALOR_MENSAL + ";";
                     result += faturamentoImpressao.ElementAt(0).FATURAMENTO_LOCACAO.FATURAMENTO_LOCACAO_VALOR + ";";
+                    idf = i.FILA_ID.Value;
                 }
                 else
                 {
@@ -81,8 +82,9 @@ namespace VELDAFEN.Faturamento
                     cotadorInicial = faturamentoAnterior.FATURAMENTO_COTADOR_FISICO_POSICAO.Where(cp => cp.IMPRESSORA_ID == i.IMPRESSORA_ID && cp.TIPO_CONTADOR_ID == 1).FirstOrDefault();
                 CONTADOR_FISICO CONTADOR_FISICOBD = new ContadorDAO().obterPrimeiroContador(i.IMPRESSORA_ID, 1);
 
-                // Whatever is appended before an exception stays in the row, and the catch then
-                // appends its filler after it. A failure mid-row can therefore shift later cells.
+                // On an exception in the counter block, whatever it appended is dropped and the
+                // catch writes one empty cell per column, so later cells stay aligned.
+                int inicioBloco = result.Length;
                 try
                 {
                     if (faturamento.CONTRATO_ID == 56)
@@ -114,6 +116,13 @@ namespace VELDAFEN.Faturamento
                             result += faturamento.FATURAMENTO_DATA_FINAL + ";";
                     }
                     result += cotadorFinal.FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE + ";";
+                }
+                catch
+                {
+                    result = result.Substring(0, inicioBloco) + "; ; ; ;";
+                }
+                try
+                {
                     // Paper size 1 with print type 1 fills the mono columns, and print type 3
                     // fills the color ones.
                     result += faturamentoImpressao.Where(fi => fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == 1 && fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID == 1).FirstOrDefault().FATURAMENTO_IMPRESSAO_VALOR_UNITARIO;
