@@ -30,9 +30,8 @@ namespace VELDAFEN.Faturamento
             List<FATURAMENTO> faturamentoAnterior = new FaturamentoDAO().ObterUltimosFaturamento(DateTime.Now.AddYears(-1), 2);
             List<FATURAMENTO> faturamentoAtual = new FaturamentoDAO().ObterUltimosFaturamento(DateTime.Now.AddYears(-1), 3);
 
-            // Groups come from the project of the first current period, not from idProjeto; if
-            // that list is empty, ElementAt(0) throws before the workbook is built.
-            List<AGRUPAMENTO> agrupamento = new AgrupamentoBL().obterAgrupamentos(faturamentoAtual.ElementAt(0).PROJETO_ID, "");            
+            // Groups come from the project given by idProjeto.
+            List<AGRUPAMENTO> agrupamento = new AgrupamentoBL().obterAgrupamentos(idProjeto, "");            
 
             // The package writes into arquivo on Save; the stream is returned without being
             // disposed, so the caller owns it and may need to reset its position before reading.
@@ -125,15 +124,15 @@ namespace VELDAFEN.Faturamento
                             coluna++; coluna++;
                         }
 
-                        // This increment sits inside the try, so a group that throws leaves its
-                        // row in place and the next group writes over it.
+                        // This increment sits inside the try, and the catch repeats it, so a group
+                        // that throws keeps its partial row and the next group starts below it.
                         linha++;
                     }
                     catch (Exception erro)
                     {
-                        // The caught message is kept only in a local, so a failing group is
-                        // skipped with nothing reported.
+                        // The caught message is kept only in a local.
                         string erroMensagem = erro.Message;
+                        linha++;
                     }
                 }
 
