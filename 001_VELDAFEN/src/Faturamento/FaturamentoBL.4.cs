@@ -141,10 +141,9 @@ namespace VELDAFEN.Faturamento
                     totalImpressao = Convert.ToInt64(worksheet.Cells[i, 3].Value) + Convert.ToInt64(worksheet.Cells[i + 1, 3].Value) + Convert.ToInt64(worksheet.Cells[i + 2, 3].Value) + Convert.ToInt64(worksheet.Cells[i + 3, 3].Value) + Convert.ToInt64(worksheet.Cells[i + 4, 3].Value);
 
                     // One unit price is applied to all pages of a category in a group: the highest
-                    // price for mono and the lowest for color. This Max has no try/catch. A group
-                    // with no mono A4 record on a non-color machine makes Max on an empty decimal
-                    // sequence throw, which ends the whole export.
-                    maxValorMono = impressoes.Where(f => f.FATURAMENTO_LOCACAO.FILA.LOCAL.AGRUPAMENTO_ID == item.AGRUPAMENTO_ID).Where(f => f.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID <= 2 && f.FATURAMENTO_LOCACAO.FILA.TIPO_EQUIPAMENTO.EQUIPAMENTO.EQUIPAMENTO_COLORIDO == false && f.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == 1).Max(p => p.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO);
+                    // price for mono and the lowest for color. A group with no mono A4 record on a
+                    // non-color machine gets a mono price of 0.
+                    maxValorMono = impressoes.Where(f => f.FATURAMENTO_LOCACAO.FILA.LOCAL.AGRUPAMENTO_ID == item.AGRUPAMENTO_ID).Where(f => f.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID <= 2 && f.FATURAMENTO_LOCACAO.FILA.TIPO_EQUIPAMENTO.EQUIPAMENTO.EQUIPAMENTO_COLORIDO == false && f.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == 1).Select(p => p.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO).DefaultIfEmpty(0).Max();
                     worksheet.Cells[i, 4].Value = "R$ " + maxValorMono.ToString();
                     decimal minValorColorido = 0;
                     try
@@ -244,9 +243,9 @@ namespace VELDAFEN.Faturamento
 
                     worksheetDados.Cells[row, 1].Value = item.AGRUPAMENTO_DESCRICAO;
                     // The text shows the 21st of the month after the period's final date. The year
-                    // is taken from the final date itself, not from the advanced month. Month
+                    // is taken from the advanced month. Month
                     // names follow the current culture.
-                    worksheetDados.Cells[row, 2].Value = "21 de " + _faturamento.FATURAMENTO_DATA_FINAL.AddMonths(1).Date.ToString("MMMM") + " de " + _faturamento.FATURAMENTO_DATA_FINAL.Year.ToString();
+                    worksheetDados.Cells[row, 2].Value = "21 de " + _faturamento.FATURAMENTO_DATA_FINAL.AddMonths(1).Date.ToString("MMMM") + " de " + _faturamento.FATURAMENTO_DATA_FINAL.AddMonths(1).Year.ToString();
                     worksheetDados.Cells[row, 3].Value = "";
                     worksheetDados.Cells[row, 4].Value = _faturamento.FATURAMENTO_DATA_FINAL.ToString("MMMM");
                     worksheetDados.Cells[row, 5].Value = "";
@@ -385,10 +384,11 @@ namespace VELDAFEN.Faturamento
 
                 worksheet.Cells[i, 3].Value = totalMonoAgrupamento;
 
-                // There is no zero check here, so a zero total makes the parse of an empty string
-                // throw. The same holds for the next two categories and for the overall value
-                // below.
-                worksheet.Cells[i, 5].Value = Convert.ToDecimal(valorMonoAgrupamento.ToString("#.######"));
+                // A zero total is written as 0 directly, since the parse of an empty string would
+                // throw. The same holds for the next two categories; the overall value below is
+                // formatted with a leading 0 instead.
+                if (valorMonoAgrupamento != 0) worksheet.Cells[i, 5].Value = Convert.ToDecimal(valorMonoAgrupamento.ToString("#.######"));
+                else worksheet.Cells[i, 5].Value = 0;
 
                 // Mono da Color
                 worksheet.Cells[i+1, 2].Value = "Valor Mensal - Impressão Mono da color";
@@ -398,7 +398,8 @@ namespace VELDAFEN.Faturamento
                 worksheet.Cells[i+1, 3].Value = totalMonoColoridaAgrupamento;
 
 
-                worksheet.Cells[i+1, 5].Value = Convert.ToDecimal(valorMonoColoridaAgrupamento.ToString("#.######"));
+                if (valorMonoColoridaAgrupamento != 0) worksheet.Cells[i+1, 5].Value = Convert.ToDecimal(valorMonoColoridaAgrupamento.ToString("#.######"));
+                else worksheet.Cells[i+1, 5].Value = 0;
 
 
                 // Colorido
@@ -407,7 +408,8 @@ namespace VELDAFEN.Faturamento
                 worksheet.Cells[i + 2, 2].Style.Font.Size = 14;
 
                 worksheet.Cells[i + 2, 3].Value = totalColoridoAgrupamento;
-                worksheet.Cells[i + 2, 5].Value = Convert.ToDecimal(valorColoridoAgrupamento.ToString("#.######"));
+                if (valorColoridoAgrupamento != 0) worksheet.Cells[i + 2, 5].Value = Convert.ToDecimal(valorColoridoAgrupamento.ToString("#.######"));
+                else worksheet.Cells[i + 2, 5].Value = 0;
 
                 // Mono A3
                 worksheet.Cells[i + 3, 2].Value = "Valor Mensal - Impressão A3 Mono";
@@ -434,7 +436,7 @@ namespace VELDAFEN.Faturamento
                 worksheet.Cells[i + 5, 3].Value = totalColoridoA3Agrupamento + totalMonoAgrupamento + totalMonoColoridaAgrupamento + totalColoridoAgrupamento + totalMonoA3Agrupamento;
                 // The overall value is built from the untruncated running totals. It does not
                 // include discounts.
-                worksheet.Cells[i + 5, 5].Value = Convert.ToDecimal((valorColoridoA3Agrupamento + valorMonoAgrupamento + valorMonoColoridaAgrupamento + valorColoridoAgrupamento + valorMonoA3Agrupamento).ToString("#.######"));
+                worksheet.Cells[i + 5, 5].Value = Convert.ToDecimal((valorColoridoA3Agrupamento + valorMonoAgrupamento + valorMonoColoridaAgrupamento + valorColoridoAgrupamento + valorMonoA3Agrupamento).ToString("0.######"));
 
                 // Passing null fetches the discounts that apply to the whole billing. These are
                 // the only discounts subtracted from valueFinal.
