@@ -112,8 +112,8 @@ namespace VELDAFEN.Faturamento
                     pagina.Cells[5 + x, 19].Value = item.valorTotal + item.ValorEquipamento;
 
                     // A colour device takes two rows. The first row carries the colour counters in
-                    // columns 13 and 15, and the second row carries the mono counters. Columns 8
-                    // and 15 are not merged, so each row keeps its own Monocromatica or
+                    // columns 13 and 15, and the second row carries the mono counters. Columns 8,
+                    // 13 and 15 are not merged, so each row keeps its own Monocromatica or
                     // Policromatica label and its own final split.
                     if (item.EquipamentoColorido == true)
                     {
@@ -133,7 +133,6 @@ namespace VELDAFEN.Faturamento
                         pagina.Cells[(5 + x), 10, ((6 + x)), 10].Merge = true;
                         pagina.Cells[(5 + x), 11, ((6 + x)), 11].Merge = true;
                         pagina.Cells[(5 + x), 12, ((6 + x)), 12].Merge = true;
-                        pagina.Cells[(5 + x), 13, ((6 + x)), 13].Merge = true;
                         pagina.Cells[(5 + x), 14, ((6 + x)), 14].Merge = true;
 
                         pagina.Cells[(5 + x), 16, ((6 + x)), 16].Merge = true;
