@@ -30,6 +30,9 @@ namespace VELDAFEN.Faturamento
             decimal ValorTotalA3 = 0;
             decimal ValorTotalA3Color = 0;
             decimal ValorTotalGeral = 0;
+            decimal ValorSomaA4 = 0;
+            decimal ValorSomaA3 = 0;
+            decimal ValorSomaA3Color = 0;
 
             // The package writes the workbook into Mems when Save is called.
             using (OfficeOpenXml.ExcelPackage xl = new OfficeOpenXml.ExcelPackage(Mems))
@@ -116,9 +119,9 @@ namespace VELDAFEN.Faturamento
 
                 // Reseta a Contagem de linhas
                 int row = 7;
-                // The row index advances only at the end of this block. If anything in the outer
-                // try throws, such as a null IMPRESSORA or TIPO_EQUIPAMENTO, the next printer
-                // overwrites the same row. Any counts already added to the running totals for the
+                // The row index advances at the end of this block, or in the catch if anything in
+                // the outer try throws, such as a null IMPRESSORA or TIPO_EQUIPAMENTO, so the next
+                // printer gets its own row. Any counts already added to the running totals for the
                 // failed printer stay in them.
                 foreach (var impressora in impressoras)
                 {
@@ -150,16 +153,16 @@ namespace VELDAFEN.Faturamento
                         // The unit price is the highest one among the matching rows, and it is
                         // applied to the summed count. For example, rows of 100 pages at 0.05 and
                         // 50 pages at 0.04 give 150 * 0.05 = 7.50 in column 11. Sum over no rows
-                        // is 0, but Max over no rows can throw, which skips the rest of this
-                        // printer's outer block.
+                        // is 0, and over no rows the price is taken as 0.
                         ValorTotalA4 = (from f in impressoes
                                         where
                                               f.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID <= 2 &&
                                               f.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == 1 &&
                                               f.IMPRESSORA_ID == impressora.IMPRESSORA_ID
-                                        select f.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO).Max();
+                                        select f.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO).DefaultIfEmpty().Max();
 
                         excelWorksheet.Cells[row, 11].Value = (Convert.ToInt32(excelWorksheet.Cells[row, 10].Value) * ValorTotalA4);
+                        ValorSomaA4 += (Convert.ToInt32(excelWorksheet.Cells[row, 10].Value) * ValorTotalA4);
 
                         // Each section in its own try fails on its own. When one throws, its cells
                         // stay empty. Convert.ToInt32 on an empty cell value gives 0, so the total
@@ -183,6 +186,7 @@ namespace VELDAFEN.Faturamento
                                             select f.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO).Max();
 
                             excelWorksheet.Cells[row, 13].Value = (Convert.ToInt32(excelWorksheet.Cells[row, 12].Value) * ValorTotalA3);
+                            ValorSomaA3 += (Convert.ToInt32(excelWorksheet.Cells[row, 12].Value) * ValorTotalA3);
                         }
                         catch { }
 
@@ -231,6 +235,7 @@ namespace VELDAFEN.Faturamento
                                                  select f.FATURAMENTO_IMPRESSAO_VALOR_UNITARIO).Max();
 
                             excelWorksheet.Cells[row, 17].Value = (Convert.ToInt32(excelWorksheet.Cells[row, 16].Value) * ValorTotalA3Color);
+                            ValorSomaA3Color += (Convert.ToInt32(excelWorksheet.Cells[row, 16].Value) * ValorTotalA3Color);
                         }
                         catch { }
 
@@ -250,27 +255,27 @@ namespace VELDAFEN.Faturamento
 
                         row++;
                     }
-                    catch { }
+                    catch { row++; }
                 }
 
-                // The grand total row 6 is filled only after the loop, above the detail rows. At
-                // this point ValorTotalA4, ValorTotalA3 and ValorTotalA3Color hold the price from
-                // the last printer that set them. The page counters hold sums over all printers.
+                // The grand total row 6 is filled only after the loop, above the detail rows. The
+                // values come from per-printer sums of count times that printer's price. The page
+                // counters hold sums over all printers.
                 excelWorksheet.Cells[6, 6].Value = (ImpressoesA4 + ImpressaoColorA4);
-                excelWorksheet.Cells[6, 7].Value = ((ImpressoesA4 * ValorTotalA4) + ValorTotalGeral);
+                excelWorksheet.Cells[6, 7].Value = (ValorSomaA4 + ValorTotalGeral);
                 excelWorksheet.Cells[6, 8].Value = (ImpressoesA3 + ImpressaoColorA3);
-                excelWorksheet.Cells[6, 9].Value = ((ImpressoesA3 * ValorTotalA3) + (ImpressaoColorA3 * ValorTotalA3Color));
+                excelWorksheet.Cells[6, 9].Value = (ValorSomaA3 + ValorSomaA3Color);
 
                 excelWorksheet.Cells[6, 10].Value = (ImpressoesA4);
-                excelWorksheet.Cells[6, 11].Value = ((ImpressoesA4 * ValorTotalA4));
+                excelWorksheet.Cells[6, 11].Value = (ValorSomaA4);
                 excelWorksheet.Cells[6, 12].Value = (ImpressoesA3);
-                excelWorksheet.Cells[6, 13].Value = ((ImpressoesA3 * ValorTotalA3));
+                excelWorksheet.Cells[6, 13].Value = (ValorSomaA3);
 
                 excelWorksheet.Cells[6, 14].Value = (ImpressaoColorA4);
                 // Column 15 takes the accumulated A4 colour value instead of count times price.
                 excelWorksheet.Cells[6, 15].Value = ValorTotalGeral;
                 excelWorksheet.Cells[6, 16].Value = (ImpressaoColorA3);
-                excelWorksheet.Cells[6, 17].Value = ((ImpressaoColorA3 * ValorTotalA3Color));
+                excelWorksheet.Cells[6, 17].Value = (ValorSomaA3Color);
 
                 excelWorksheet.Column(1).AutoFit();
                 excelWorksheet.Column(2).AutoFit();
