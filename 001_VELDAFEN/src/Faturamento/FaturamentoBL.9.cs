@@ -195,18 +195,18 @@ namespace VELDAFEN.Faturamento
                         relFaturamento.ContadorA3Inicial = contadorimpressoraColorA3Inicial.CONTADOR_FISICO_QUANTIDADE != null ? (long)(contadorimpressoraColorA3Inicial.CONTADOR_FISICO_QUANTIDADE - valorContadorColorA3Inicial) : (long?)null;
                     }
                     relFaturamento.ContadorA3Final = (long)(contadorFinal.FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE - valorContadorColorA3Final);
-                    relFaturamento.valorMIMonoA3 = faturamentoImpressaoPorImpressora.Where(fi=> fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == (int)FaturamentoConstantesBL.TamanhoPapel.A3 && fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID == (int)FaturamentoConstantesBL.TipoImpressao.Monocromatico).FirstOrDefault().FATURAMENTO_IMPRESSAO_VALOR_UNITARIO ;
-                    relFaturamento.valorUnitarioA3 = faturamentoImpressaoPorImpressora.Where(fi=> fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == (int)FaturamentoConstantesBL.TamanhoPapel.A3 && fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID == (int)FaturamentoConstantesBL.TipoImpressao.Monocromatico).FirstOrDefault().FATURAMENTO_IMPRESSAO_CONTADOR_QTDE;
+                    relFaturamento.valorUnitarioA3 = faturamentoImpressaoPorImpressora.Where(fi=> fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == (int)FaturamentoConstantesBL.TamanhoPapel.A3 && fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID == (int)FaturamentoConstantesBL.TipoImpressao.Monocromatico).FirstOrDefault().FATURAMENTO_IMPRESSAO_VALOR_UNITARIO ;
+                    relFaturamento.QtdeMonoA3 = faturamentoImpressaoPorImpressora.Where(fi=> fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == (int)FaturamentoConstantesBL.TamanhoPapel.A3 && fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID == (int)FaturamentoConstantesBL.TipoImpressao.Monocromatico).FirstOrDefault().FATURAMENTO_IMPRESSAO_CONTADOR_QTDE;
                     relFaturamento.valorMIMonoA3 = faturamentoImpressaoPorImpressora.Where(fi=> fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == (int)FaturamentoConstantesBL.TamanhoPapel.A3 && fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID == (int)FaturamentoConstantesBL.TipoImpressao.Monocromatico).FirstOrDefault().FATURAMENTO_IMPRESSAO_CONTADOR_QTDE * faturamentoImpressaoPorImpressora.Where(fi=> fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TAMANHO_PAPEL_ID == (int)FaturamentoConstantesBL.TamanhoPapel.A3 && fi.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.TIPO_IMPRESSAO_ID == (int)FaturamentoConstantesBL.TipoImpressao.Monocromatico).FirstOrDefault().FATURAMENTO_IMPRESSAO_VALOR_UNITARIO;
                 }
                 catch { }
 
                 if (idFila != impressora.FILA_ID && impressora.FILA_ID != null)
                 {
-                    // The ?? applies to the whole sum, so if any one of the four amounts is null,
-                    // the total becomes 0 rather than a partial sum. For example, 10 + 5 + null +
-                    // 2 gives 0.
-                    relFaturamento.valorMI = relFaturamento.valorMIMono + relFaturamento.valorMIColor + relFaturamento.valorMIMonoA3 + relFaturamento.valorMIColorA3 ?? 0;
+                    // Each amount falls back to 0 on its own, so a null amount leaves a partial
+                    // sum. For example, 10 + 5 + null +
+                    // 2 gives 17.
+                    relFaturamento.valorMI = (relFaturamento.valorMIMono ?? 0) + (relFaturamento.valorMIColor ?? 0) + (relFaturamento.valorMIMonoA3 ?? 0) + (relFaturamento.valorMIColorA3 ?? 0);
                     relFaturamento.ValorTotalFila = relFaturamento.valorMI + faturamentoImpressaoPorImpressora.ElementAt(0).FATURAMENTO_LOCACAO.FATURAMENTO_LOCACAO_VALOR;
 
                     // Recorded only after the totals are written, so the comparison at the top of
