@@ -157,14 +157,10 @@ namespace VELDAFEN.Faturamento
         private bool apagaFaturamento(int idFaturamento, ref string erro)
         {
             FaturamentoDAO fDao = new FaturamentoDAO();
-            try
-            {
-                // A failure deleting the main record is ignored, and the dependent deletes still
-                // run. The method stops at the first dependent delete that fails, leaving the
-                // later ones undone.
-                fDao.apagarFaturamento(idFaturamento, ref erro);
-            }
-            catch { }
+            // A failure deleting the main record stops the method before the dependent deletes
+            // run. The method stops at the first dependent delete that fails, leaving the later
+            // ones undone.
+            if (!fDao.apagarFaturamento(idFaturamento, ref erro)) return false;
             if (!fDao.apagaFaturamentoLog(idFaturamento)) return false;
             if (!fDao.apagaFaturamentoContad(idFaturamento)) return false;
             if (!fDao.apagaFaturamentoImp(idFaturamento)) return false;
