@@ -9,8 +9,7 @@ namespace VELDAFEN.Implantacao
     {
         /// <summary>
         /// Registers equipment by serial. Returns false with a message when the serial already
-        /// exists. The duplicate lookup removes inner spaces but the stored serial keeps them, so
-        /// "AB 12" is saved but later looked up as "AB12".
+        /// exists. The duplicate lookup uses the same normalised serial that is stored.
         /// </summary>
         public bool inserirInventario(int idEquipamento, string Serial, string NotaFiscal,out string result)
         {
@@ -18,7 +17,7 @@ namespace VELDAFEN.Implantacao
 
             var dalInventario = new WELMERA.Inventario.InventarioDAO();
 
-            var temp = dalInventario.obterInventario(Serial.Replace(" ","").ToUpper().Trim());
+            var temp = dalInventario.obterInventario(Serial.ToUpper().Trim());
             if (temp != null)
             {
                 result = "Impressora já cadastrada!";
