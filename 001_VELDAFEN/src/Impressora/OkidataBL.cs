@@ -61,7 +61,7 @@ namespace VELDAFEN.Impressora
                 httpWebRequest.Method = "POST";
                 var data = json;
 
-                byte[] something = new System.Text.ASCIIEncoding().GetBytes(data);
+                byte[] something = new System.Text.UTF8Encoding(false).GetBytes(data);
                 System.IO.Stream os = httpWebRequest.GetRequestStream();
                 os.Write(something, 0, something.Length);
                 os.Close();
@@ -101,7 +101,7 @@ namespace VELDAFEN.Impressora
                 httpWebRequest.Method = "POST";
                 var data = json;
 
-                byte[] something = new System.Text.ASCIIEncoding().GetBytes(data);
+                byte[] something = new System.Text.UTF8Encoding(false).GetBytes(data);
 
                 System.IO.Stream os = httpWebRequest.GetRequestStream();
 
