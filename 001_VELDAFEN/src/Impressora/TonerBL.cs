@@ -207,9 +207,9 @@ namespace VELDAFEN.Impressora
                     if (paginas != null && paginas > 0 && dtInstalacao != null)
                     {
                         decimal porcentoPorPagina=0;
-                        // At 100% nothing has been used, so the forecast falls back to the rated
-                        // yield and the default coverage of 5.
-                        if (porcentagem < 100)
+                        // At the highest level (100% by default) nothing has been used, so the
+                        // forecast falls back to the rated yield and the default coverage of 5.
+                        if (porcentagem < max)
                         {
                             // Pages per percent used. Example: 3000 pages from 100% down to 40% is
                             // 3000 / 60 = 50. The division is integer, so the fraction is dropped
