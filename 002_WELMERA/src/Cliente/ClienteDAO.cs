@@ -72,7 +72,9 @@ namespace WELMERA.Cliente
                 LORNEVIKEntities bdLORNEVIK = new LORNEVIKEntities();
                 // Only active clients; a row matching either the company name or the name
                 // qualifies. A null or empty argument still lets the other condition select rows.
-                List<CLIENTE> objCliente = bdLORNEVIK.CLIENTE.Where(c => (c.CLIENTE_RAZAO_SOCIAL.Contains(razao) || c.CLIENTE_NOME.Contains(nome)) && (c.CLIENTE_ATIVO == true)).Distinct().OrderBy(p => p.CLIENTE_NOME).ToList();
+                bool temRazao = !string.IsNullOrEmpty(razao);
+                bool temNome = !string.IsNullOrEmpty(nome);
+                List<CLIENTE> objCliente = bdLORNEVIK.CLIENTE.Where(c => ((!temRazao && !temNome) || (temRazao && c.CLIENTE_RAZAO_SOCIAL.Contains(razao)) || (temNome && c.CLIENTE_NOME.Contains(nome))) && (c.CLIENTE_ATIVO == true)).Distinct().OrderBy(p => p.CLIENTE_NOME).ToList();
                 return objCliente;
             }
             catch
