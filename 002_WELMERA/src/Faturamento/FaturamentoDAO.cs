@@ -1220,10 +1220,9 @@ namespace WELMERA.Faturamento
             {
                 var dtAtual = DateTime.Now;
                 LORNEVIKEntities objEntities = new LORNEVIKEntities();
-                // Takes the first type 1 reading of the printer from any period that ended before
-                // now; no order is applied, so which closed period it comes from is left to the
-                // database.
-                var lClientefaturamento = (from cp in objEntities.FATURAMENTO_COTADOR_FISICO_POSICAO where cp.IMPRESSORA_ID == idImpressora && cp.TIPO_CONTADOR_ID == 1 && cp.FATURAMENTO.FATURAMENTO_DATA_FINAL < dtAtual select cp).FirstOrDefault();
+                // Takes the type 1 reading of the printer from the period with the latest end
+                // date among those that ended before now.
+                var lClientefaturamento = (from cp in objEntities.FATURAMENTO_COTADOR_FISICO_POSICAO where cp.IMPRESSORA_ID == idImpressora && cp.TIPO_CONTADOR_ID == 1 && cp.FATURAMENTO.FATURAMENTO_DATA_FINAL < dtAtual orderby cp.FATURAMENTO.FATURAMENTO_DATA_FINAL descending select cp).FirstOrDefault();
                 return lClientefaturamento;
             }
             catch
