@@ -18,10 +18,9 @@ namespace WELMERA.Faturamento
                 lornevik.FATURAMENTO_IMPRESSAO.Add(objFatImpressao);
                 lornevik.SaveChanges();
 
-                // Returns the FATURAMENTO_LOCACAO_ID read from the saved entity, not its
-                // FATURAMENTO_IMPRESSAO_ID, so callers get whatever rental link the record
-                // carries; 0 means the save threw.
-                return objFatImpressao.FATURAMENTO_LOCACAO_ID;
+                // Returns the FATURAMENTO_IMPRESSAO_ID read from the saved entity, so callers
+                // get the id of the new record; 0 means the save threw.
+                return (int)objFatImpressao.FATURAMENTO_IMPRESSAO_ID;
             }
             catch
             {
