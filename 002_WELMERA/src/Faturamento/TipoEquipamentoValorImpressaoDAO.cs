@@ -104,13 +104,13 @@ namespace WELMERA.Faturamento
             try
             {
                 LORNEVIKEntities db = new LORNEVIKEntities();
-                // Every FILA row with this IMPRESSORA_ID contributes all price rows of its
-                // equipment type, so several queues on one printer repeat the same prices.
+                // Every FILA row with this IMPRESSORA_ID contributes all active price rows of its
+                // equipment type, and repeated prices from several queues are returned once.
                 List<TIPO_EQUIPAMENTO_VALOR_IMPRESSAO> resultado = db.FILA.Join(
                     db.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO,
                     f => f.TIPO_EQUIPAMENTO.TIPO_EQUIPAMENTO_ID,
                     tp => tp.TIPO_EQUIPAMENTO_ID,
-                    (f, tp) => new { f, tp }).Where(h => h.f.IMPRESSORA_ID == idImpressora).Select(h => h.tp).ToList();
+                    (f, tp) => new { f, tp }).Where(h => h.f.IMPRESSORA_ID == idImpressora && h.tp.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_ATIVO == true).Select(h => h.tp).AsEnumerable().Distinct().ToList();
                 return resultado;
             }
             catch
