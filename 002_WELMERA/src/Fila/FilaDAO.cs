@@ -241,7 +241,7 @@ namespace WELMERA.Fila
 
         /// <summary>
         /// A null idProjeto returns every queue, inactive ones included. A given project keeps only
-        /// active queues. The LOCAL field carries the group description, not the location name.
+        /// active queues. The LOCAL field carries the location name.
         /// </summary>
         public List<BraraDor.IMPLANTADO> obterImplantado(int? idProjeto)
         {
@@ -256,7 +256,7 @@ namespace WELMERA.Fila
                                        AGRUPAMENTO = M.LOCAL.AGRUPAMENTO.AGRUPAMENTO_DESCRICAO,
                                        DATA_INSTALACAO = M.FILA_DATA_INSTALACAO,
                                        EQUIPAMENTO = M.IMPRESSORA.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO,
-                                       LOCAL = M.LOCAL.AGRUPAMENTO.AGRUPAMENTO_DESCRICAO,
+                                       LOCAL = M.LOCAL.LOCAL_NOME,
                                        BAIRRO = M.LOCAL.LOCAL_BAIRRO,
                                        CEP = M.LOCAL.LOCAL_CEP,
                                        CIDADE = M.LOCAL.CIDADE.CIDADE_NOME,
