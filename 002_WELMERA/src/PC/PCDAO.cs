@@ -171,8 +171,10 @@ namespace WELMERA.PC
             try
             {
                 LORNEVIKEntities entity = new LORNEVIKEntities();
-                // Hardware rows are deleted and saved first. If the software step then fails, the
-                // hardware rows stay deleted.
+                // Hardware rows are deleted and saved first, then software rows, in one transaction.
+                // If the software step then fails, the hardware deletion is rolled back.
+                using (var tx = entity.Database.BeginTransaction())
+                {
                 List<FILA_PC_HARD> lstHard = entity.FILA_PC_HARD.Where(p => p.FILA_PC_ID == idFilaPC).ToList();
                  entity.FILA_PC_HARD.RemoveRange(lstHard);
                  entity.SaveChanges();
@@ -180,6 +182,8 @@ namespace WELMERA.PC
                  List<FILA_PC_SOFT> lstSoft = entity.FILA_PC_SOFT.Where(p => p.FILA_PC_ID == idFilaPC).ToList();
                  entity.FILA_PC_SOFT.RemoveRange(lstSoft);
                  entity.SaveChanges();
+                 tx.Commit();
+                }
             }
             catch (Exception)
             {
