@@ -80,7 +80,7 @@ namespace VELDAFEN.Seguranca
             {
                 erro = ex.Message.ToString();
                 string[] theArray = { "Erro: " + erro };
-                System.IO.File.WriteAllLines(@"C:\Dradanix\testewebServer.txt", theArray);
+                try { System.IO.File.WriteAllLines(@"C:\Dradanix\testewebServer.txt", theArray); } catch { }
                 return null;
             }
         }

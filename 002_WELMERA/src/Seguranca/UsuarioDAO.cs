@@ -38,7 +38,7 @@ namespace WELMERA.Seguranca
             catch (Exception e)
             {
                 string[] teste = { e.Message, e.InnerException == null ? string.Empty : e.InnerException.ToString(), e.StackTrace.ToString() };
-                System.IO.File.WriteAllLines(@"C:\Dradanix\WriteLines.txt", teste);
+                try { System.IO.File.WriteAllLines(@"C:\Dradanix\WriteLines.txt", teste); } catch { }
                 erro = e.Message.ToString();
                 return null;
             }
