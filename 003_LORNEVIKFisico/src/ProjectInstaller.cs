@@ -137,11 +137,11 @@ namespace LORNEVIKFisico
             try
             {
                 // Recupera o arquivo de configuração.
-                Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+                Configuration config = ConfigurationManager.OpenExeConfiguration(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 // Recupera a seção
                 NetSectionGroup configuracaoNet = (NetSectionGroup)config.GetSectionGroup("system.net");
                 // Modifica
-                if (String.IsNullOrEmpty(""))
+                if (String.IsNullOrEmpty(Proxy))
                     configuracaoNet.DefaultProxy.Enabled = false;
                 else
                 {
@@ -157,6 +157,7 @@ namespace LORNEVIKFisico
                     configuracaoNet.DefaultProxy.BypassList.Add(new
                      System.Net.Configuration.BypassElement(urlPortal));
                 }
+                config.Save(ConfigurationSaveMode.Modified);
             }
             catch
             {}
