@@ -16,7 +16,7 @@ namespace BraraDor
             TECNICO = tecnico;
             INVENTARIO_SERIAL = serial;
             CHAMADO_STATUS_DESCRICAO = StatusChamado;
-            CHAMADO_DATA_CHAMADO = DataAtendimento;
+            CHAMADO_DATA_CHAMADO = DataChamado;
             // The chained assignment gives the last-attendance date and the solution date the same
             // value, so both are null whenever dtSolucao is null.
             CHAMADO_DATA_ULT_ATENDIMENTO = this.CHAMADO_DATA_SOLUCAO = dtSolucao;
