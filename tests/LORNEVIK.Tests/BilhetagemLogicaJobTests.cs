@@ -125,8 +125,10 @@ namespace LORNEVIK.Tests
             // A job with no printed pages is billed by its document pages.
             var semPaginas = Job(4, "bia" + tag, false, 4, "zerado", "IP_127.0.0.21", hoje.AddMinutes(7), false, bilhetador.BILHETADOR_ID);
             semPaginas.Element("PagesPrinted").Value = "0";
+            var semPaginasNemImpressora = Job(5, "ana" + tag, false, 2, "zerado.txt", "IP_127.0.0.99", hoje.AddMinutes(11), false, bilhetador.BILHETADOR_ID);
+            semPaginasNemImpressora.Element("PagesPrinted").Value = "0";
 
-            Assert.True(new BilhetagemLogicaBL().importarArquivo(Arquivo(semPaginas,
+            Assert.True(new BilhetagemLogicaBL().importarArquivo(Arquivo(semPaginas, semPaginasNemImpressora,
                 Job(1, "ana" + tag, false, 10, "relatorio.x" + tag, "IP_127.0.0.21", hoje, null, bilhetador.BILHETADOR_ID),
                 Job(2, "bia" + tag, true, 4, "foto", "IP_127.0.0.21", hoje.AddMinutes(5), true, bilhetador.BILHETADOR_ID),
                 Job(3, "ana" + tag, false, 3, "semimpressora.txt", "IP_127.0.0.99", hoje.AddMinutes(9), false, bilhetador.BILHETADOR_ID))));
@@ -137,9 +139,11 @@ namespace LORNEVIK.Tests
                                            + r.BILHETAGEM_LOGICA_CUSTO.Value.ToString("0.00", CultureInfo.InvariantCulture) + ":" + r.TIPO_IMPRESSAO_DESCRICAO + ":" + r.APLICATIVO));
             Assert.All(lista, r => Assert.Equal("Fila " + tag, r.FILA_NOME));
 
-            // The job sent to an unknown printer is kept apart, with both addresses as its printer.
-            var sem = Assert.Single(new LORNEVIKEntities().BILHETAGEM_LOGICA_SEM_IMPRESSORA.Where(b => b.PROJETO_ID == projeto.PROJETO_ID).ToList());
-            Assert.Equal("127.0.0.99 - SERVIDOR", sem.IMPRESSORA_ID);
+            // The jobs sent to an unknown printer are kept apart, with both addresses as their printer,
+            // the one with no printed pages by its document pages.
+            var sem = new LORNEVIKEntities().BILHETAGEM_LOGICA_SEM_IMPRESSORA.Where(b => b.PROJETO_ID == projeto.PROJETO_ID).ToList();
+            Assert.Equal(new short?[] { 2, 3 }, sem.Select(b => b.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA).OrderBy(n => n));
+            Assert.All(sem, b => Assert.Equal("127.0.0.99 - SERVIDOR", b.IMPRESSORA_ID));
             Assert.Equal(2, new LORNEVIKEntities().USUARIO_BILHETAGEM.Count(u => u.PROJETO_ID == projeto.PROJETO_ID));
         }
 
@@ -362,6 +366,9 @@ namespace LORNEVIK.Tests
             Assert.Equal(ana.USUARIO_BILHETAGEM_ID, usuarios.inserirUsuarioBilhetagem("ANA" + tag, "Outra", "A2", projeto.PROJETO_ID, filial.CENTRO_CUSTO_CLIENTE_ID).USUARIO_BILHETAGEM_ID);
             Assert.Equal(new[] { "bia" + tag }, usuarios.ObterUsuarioBilhetagem(matriz.CENTRO_CUSTO_CLIENTE_ID).Select(u => u.USUARIO_BILHEATEGM_LOGIN));
             Assert.Equal("Filial Sul " + tag, cc.obterCentroCustoCliente("ana" + tag).CENTRO_CUSTO_CLIENTE_NOME);
+            // Again with no cost centre: the user leaves the one it had.
+            usuarios.inserirUsuarioBilhetagem("ana" + tag, "Ana", "A1", projeto.PROJETO_ID, null);
+            Assert.Null(new LORNEVIKEntities().USUARIO_BILHETAGEM.Single(u => u.USUARIO_BILHETAGEM_ID == ana.USUARIO_BILHETAGEM_ID).CENTRO_CUSTO_CLIENTE_ID);
             Assert.True(usuarios.gravarCartao("ana" + tag, "K" + tag));
             Assert.Equal("ana" + tag, usuarios.obterLoginCartao("K" + tag));
             Assert.Equal(string.Empty, usuarios.obterLoginCartao("nenhum" + tag));

@@ -106,6 +106,8 @@ namespace LORNEVIK.Tests
             Assert.True(new ClienteBL().atualizarCliente(c.idCliente, "Cliente " + c.Tag, "00.000.000/0001-00", "Rua " + c.Tag, 11, "Sala 2", "Razao " + c.Tag, null, "Centro", "00000-000", "0000-0000", null, c.idCidade, c.idUsuario));
             var cliente = new ClienteBL().obterCliente(c.idCliente);
             Assert.Equal("11 Sala 2", cliente.CLIENTE_NUMERO + " " + cliente.CLIENTE_COMPLEMENTO);
+            // A name alone, with no company name, finds only its own client.
+            Assert.Equal(new[] { c.idCliente }, new ClienteBL().obterClientes("Cliente " + c.Tag, "").Select(k => k.CLIENTE_ID));
             Assert.Contains(new ProjetoBL().obterProjeto(c.idCliente, ""), p => p.PROJETO_ID == c.idProjeto);
             Assert.Contains(new ProjetoBL().ObterListaProjetoUsuario(c.idUsuario), p => p.PROJETO_ID == c.idProjeto);
             Assert.Equal(c.idAgrupamento, new AgrupamentoBL().obterAgrupamentos(c.idProjeto, "").Single().AGRUPAMENTO_ID);
@@ -122,6 +124,12 @@ namespace LORNEVIK.Tests
             Assert.Equal(100m, tipo.TIPO_EQUIPAMENTO_LOCACAO.Single().TIPO_EQUIPAMENTO_LOCACAO_VALOR_MENSAL);
             Assert.Equal(2, new TipoEquipamentoBL().obterTipoEquipamentoImpressao(c.idTipoEquipamento).Count);
             Assert.True(tipo.TIPO_EQUIPAMENTO_COLOR);
+            Assert.Equal(new[] { "Tipo " + c.Tag + " - Modelo " + c.Tag }, new TipoEquipamentoBL().obterTipoEquipamentosCombo(c.idContrato).Select(k => k.TIPO_EQUIPAMENTO_NOME));
+            // An A3 model that is not colour still prints A3 in black and white.
+            Assert.True(new EquipamentoBL().inserirEquipamento(c.idFabricante, "A3 " + c.Tag, null, false, false, false, true));
+            int idA3 = new EquipamentoBL().ObterListaEquipamentoAtivos(c.idFabricante, "A3 " + c.Tag).Single().EQUIPAMENTO_ID;
+            Assert.Equal(2, new LORNEVIKEntities().EQUIPAMENTO_TIPO_IMPRESSAO_TAMANHO_PAPEL.Count(e => e.EQUIPAMENTO_ID == idA3 && e.TAMANHO_PAPEL_ID == 2));
+            Assert.Equal("Local " + c.Tag, new FilaBL().obterImplantado(c.idProjeto).First().LOCAL);
 
             var filas = new FilaBL().obterFilas(c.idContrato, null, null, null, null, null, null, null, null);
             Assert.Equal(c.Filas.Select(f => f.FILA_ID).OrderBy(i => i), filas.Select(f => f.FILA_ID).OrderBy(i => i));
@@ -181,6 +189,9 @@ namespace LORNEVIK.Tests
 
             Assert.False(new InventarioBL().inserirInventario(c.idEquipamento, " " + c.Seriais[0].ToLower(), "NF", out result));
             Assert.Equal("Impressora já cadastrada!", result);
+            // A serial with an inner space is found again as it was stored.
+            Assert.True(new InventarioBL().inserirInventario(c.idEquipamento, "E " + c.Tag, "NF", out result), result);
+            Assert.False(new InventarioBL().inserirInventario(c.idEquipamento, "E " + c.Tag, "NF", out result));
             Assert.False(instalar(novo));
             Assert.Equal("Não existe esse numero de série em nosso inventário!", result);
             Assert.False(instalar(c.Seriais[0]));

@@ -91,6 +91,7 @@ namespace LORNEVIK.Tests
             Assert.Equal(12345, fechado.CHAMADO_CONTADOR_GERAL);
             Assert.NotNull(fechado.CHAMADO_DATA_SOLUCAO);
             Assert.NotNull(fechado.CHAMADO_PRIMEIRO_ATENDIMENTO);
+            Assert.Equal(true, fechado.CHAMADO_EQUIPAMENTO_PARADO);
             Assert.True(bl.ConfimarFinalizacaoChamado(id, 5, "Resolvido", c.Solicitante.USUARIO_ID));
             Assert.Equal(6, bl.obterChamado(id).CHAMADO_STATUS_ID);
 

@@ -128,9 +128,18 @@ namespace LORNEVIK.Tests
             Assert.Equal(3, bl.obterFaturamentoImpressao(idFat).Count);
             Assert.Equal(c.FilaA.IMPRESSORA_ID, Assert.Single(bl.obterFaturamentoImpressao(idFat, c.Usuario.USUARIO_ID)).IMPRESSORA_ID);
             Assert.Equal("SB" + c.Tag, Assert.Single(bl.RelFaturamentoLocal(null, idFat, c.LocalB.LOCAL_ID)).Serial);
+            // Printer A, read first at 1000, has no colour or A3 amounts: its print value is its mono
+            // amount, 2000 × 0.05.
+            db.CONTADOR_FISICO.Add(new CONTADOR_FISICO { IMPRESSORA_ID = c.FilaA.IMPRESSORA_ID, TIPO_CONTADOR_ID = 1, CONTADOR_FISICO_QUANTIDADE = 1000, CONTADOR_FISICO_DATA = DateTime.Now.AddMonths(-2), CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now });
+            db.SaveChanges();
+            Assert.Equal(100m, Assert.Single(bl.RelFaturamentoLocal(null, idFat, c.LocalA.LOCAL_ID)).valorMI);
             Assert.Equal(2, bl.RelFaturamentoLocal(null, idFat, null).Count);
             Assert.Equal("SA" + c.Tag, Assert.Single(bl.ObtemRelatorioFaturamentoDetalhado(idFat, c.Usuario.USUARIO_ID)).Serial);
             Assert.Equal(c.FilaB.FILA_ID, new VELDAFEN.Fila.FilaBL().obterFila("SB" + c.Tag, idFat).FILA_ID);
+            // A price switched off is no longer charged.
+            db.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.Single(p => p.TIPO_EQUIPAMENTO.TIPO_EQUIPAMENTO_NOME == "Tipo " + c.Tag && p.TIPO_IMPRESSAO_ID == 1).TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_ATIVO = false;
+            db.SaveChanges();
+            Assert.Equal(3, Assert.Single(new TipoEquipamentoValorImpressaoBL().obterValorImpressora(c.FilaA.IMPRESSORA_ID)).TIPO_IMPRESSAO_ID);
         }
 
         [Fact]

@@ -269,7 +269,9 @@ namespace LORNEVIK.Tests
 
             // While the run waits for approval: what the approver sees.
             Assert.Equal(3, linhas(bl.ExportarRelatorioAprovador(c.idUsuario), 4, 1, 2));
-            Assert.Equal(3, linhas(aprovacao.ExportarRelAprovacoesJallazaCP(c.idUsuario, idFat, true), 3, 1, 2));
+            var jallazaCP = aprovacao.ExportarRelAprovacoesJallazaCP(c.idUsuario, idFat, true);
+            Assert.Equal(3, linhas(jallazaCP, 3, 1, 2));
+            Assert.Equal(100d, Celula(jallazaCP, 3, 5));
             foreach (var fila in c.Filas)
                 Assert.True(aprovacao.AprovarFaturamento(idFat, fila.FILA_ID, "Aprovador", c.idUsuario, "RF1"));
             Assert.Empty(new FaturamentoAprovacaoBL().ObterListaParaAprovarRelatorio(idFat, c.idProjeto, true));
@@ -286,7 +288,10 @@ namespace LORNEVIK.Tests
             Assert.Equal(3, linhas(bl.ExportarFaturamentoSerpro(idFat), 5, 1, 1));
             Assert.Equal(3, linhas(bl.ExportarFaturamentoJallaza(idFat, "LORNEVIK", null), 6, 1, 1));
             Assert.Equal(3, linhas(bl.ExportarFaturamentoJallazaCP(idFat), 6, 1, 5));
-            Assert.Equal(3, linhas(bl.ExportarFaturamentoLanlavio(idFat), 7, 1, 3));
+            var lanlavio = bl.ExportarFaturamentoLanlavio(idFat);
+            Assert.Equal(3, linhas(lanlavio, 7, 1, 3));
+            // Each printer's pages at its own price: 1500 × 0.01 + 800 × 0.01 + 3000 × 0.008.
+            Assert.Equal(47d, Celula(lanlavio, 6, 11));
             // Per cost centre (A: the two colour queues, B: the mono one), per group, per district.
             var centroCusto = bl.ExportarFaturamentoCentroCusto(idFat, null);
             Assert.Equal(2, linhas(centroCusto, 4, 1, 2));
@@ -312,6 +317,12 @@ namespace LORNEVIK.Tests
                 db.SaveChanges();
             }
             Assert.Equal(c.Seriais.OrderBy(s => s), Celulas(aprovacao.ExportarRelAprovacoes(idFat), null, 3).Skip(1).Select(v => v.ToString()).OrderBy(s => s));
+        }
+
+        static double Celula(MemoryStream planilha, int linha, int coluna)
+        {
+            using (var pacote = new OfficeOpenXml.ExcelPackage(new MemoryStream(planilha.ToArray())))
+                return Convert.ToDouble(pacote.Workbook.Worksheets[1].Cells[linha, coluna].Value);
         }
 
         /// <summary>The values of one row or one column of the first sheet, blank cells left out.</summary>

@@ -174,6 +174,12 @@ namespace LORNEVIK.Tests
             Assert.Equal(5000, lido.TONER_PREVISAO_PAGINAS);
             Assert.Equal(6m, lido.TONER_COBERTURA);
             Assert.Equal(DateTime.Now.AddDays(20).Date, lido.TONER_PREVISAO_TERMINO.Value.Date);
+
+            // A toner whose readings never left 90% has used nothing yet: its rated yield at coverage 5.
+            var cheio = bl.InserirToner("P2" + p.Tag, id, 1, 6000, null, instalado, true);
+            Leitura(cheio, 90, 12000, instalado);
+            Assert.True(bl.AtualizaDadosTonner("P2" + p.Tag, 1, 90, id, 6000, null, instalado, true, 15000));
+            Assert.Equal(6000, bl.ObterToner(cheio.TONER_ID).TONER_PREVISAO_PAGINAS);
         }
 
         [Fact]

@@ -24,7 +24,8 @@ namespace LORNEVIK.Tests
                 "1.3.6.1.2.1.43.5.1.1.17.1 string " + serial,
                 "1.3.6.1.2.1.43.10.2.1.4.1.1 counter " + contador
             });
-            var agente = new Agent("127.0.0.1", 161, arquivo);
+            // The community set in App.config, which every query uses.
+            var agente = new Agent("127.0.0.1", 161, arquivo, "lornevik");
             agente.Start();
             try
             {
@@ -33,6 +34,7 @@ namespace LORNEVIK.Tests
                 Assert.Equal(serial, snmp.ObterOIDs("127.0.0.1", ".1.3.6.1.2.1.43.5.1.1.17.1"));
                 Assert.Equal(contador, snmp.ObterOID("127.0.0.1", ".1.3.6.1.2.1.43.10.2.1.4.1.1"));
                 Assert.Equal(1, snmp.ObterFabricante("127.0.0.1"));
+                Assert.Equal(contador, snmp.ObterContador("127.0.0.1"));
             }
             finally
             {
