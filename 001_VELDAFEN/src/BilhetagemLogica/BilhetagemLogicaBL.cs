@@ -215,7 +215,7 @@ namespace VELDAFEN.BilhetagemLogica
                     string nome = i.Element("Document").Value;
                     string tamanho = i.Element("PaperSize").Value;
                     string IP = limparIP(i.Element("PrintPort").Value);
-                    string MachineName = i.Element("PrintHostName").Value;
+                    string IPOpcional = i.Element("PrintHostName").Value;
                     DateTime data = Convert.ToDateTime(i.Element("TimeSubmitted").Value);
                     // Quality, duplex and both counters are optional. A missing element or bad
                     // value leaves the default: empty, false or null.
@@ -238,8 +238,8 @@ namespace VELDAFEN.BilhetagemLogica
                     // The id goes through Int16, so values above 32767 throw.
                     int idBilhetador = Convert.ToInt16(i.Element("idBilhetador").Value);
 
-                    string IPOpcional = i.Element("IP").Value;
-                    string IPOrigem = i.Element("MachineName").Value;
+                    string IPOrigem = i.Element("IP").Value;
+                    string MachineName = i.Element("MachineName").Value;
 
 
                     int? contadorIni = null;
@@ -260,7 +260,7 @@ namespace VELDAFEN.BilhetagemLogica
                     {
                     }
 
-                    inserirBilhetagemLogica(nome, user, paginas, paginasImpressao, data, qualidade, idBilhetador, IP, tamanho, duplex, color, MachineName, IPOpcional, IPOrigem, contadorIni, contadorCopia);
+                    inserirBilhetagemLogica(nome, user, paginas, paginasImpressao, data, qualidade, idBilhetador, IP, tamanho, duplex, color, IPOpcional, IPOrigem, MachineName, contadorIni, contadorCopia);
 
                 }
 
@@ -486,7 +486,7 @@ namespace VELDAFEN.BilhetagemLogica
                             string nome = i.Element("Document").Value;
                             string tamanho = i.Element("PaperSize").Value;
                             string IP = limparIP(i.Element("PrintPort").Value);
-                            string MachineName = i.Element("PrintHostName").Value;
+                            string IPOpcional = i.Element("PrintHostName").Value;
                             DateTime data = Convert.ToDateTime(i.Element("TimeSubmitted").Value);
                             if (Data != null)
                             {
@@ -513,14 +513,14 @@ namespace VELDAFEN.BilhetagemLogica
                             }
                             int idBilhetador = Convert.ToInt16(i.Element("idBilhetador").Value);
 
-                            string IPOpcional = i.Element("IP").Value;
-                            string IPOrigem = i.Element("MachineName").Value;
+                            string IPOrigem = i.Element("IP").Value;
+                            string MachineName = i.Element("MachineName").Value;
 
                             // The printer name of the job is compared with the inventory serial.
                             // No match passes null, and the job is then not stored.
                             FILA fla = listaFilas.Where(a => a.IMPRESSORA.INVENTARIO.INVENTARIO_SERIAL == nomeImpressora).FirstOrDefault();
 
-                            inserirBilhetagemLogicaEmbarcado(nomeImpressora, nome, user, paginas, paginasImpressao, data, qualidade, idBilhetador, IP, tamanho, duplex, color, MachineName, IPOpcional, IPOrigem,fla);
+                            inserirBilhetagemLogicaEmbarcado(nomeImpressora, nome, user, paginas, paginasImpressao, data, qualidade, idBilhetador, IP, tamanho, duplex, color, IPOpcional, IPOrigem, MachineName,fla);
 
                         }
                     }
