@@ -140,12 +140,12 @@ namespace VELDAFEN.Chamado
                 {
                     try
                     {
-                        string[] teste = new string[] {"TipoEquipamento: ", chamado.TIPO_EQUIPAMENTO_ID.Value.ToString(), " - Contrato: ",
+                        string[] partesLog = new string[] {"TipoEquipamento: ", chamado.TIPO_EQUIPAMENTO_ID.Value.ToString(), " - Contrato: ",
                         chamado.TIPO_EQUIPAMENTO.CONTRATO_ID.ToString(), " - Local: ", chamado.LOCAL_ID.Value.ToString(), " Descricao: ",
                                     descricao,
                         " - Serial: ", Serial, " - IP: ", IP};
-                        string test2 = string.Join("", teste);
-                        blWS.EscreverLogWS(1, "" + test2, DateTime.Now, "Chamado " + chamado.CHAMADO_ID.ToString());
+                        string textoLog = string.Join("", partesLog);
+                        blWS.EscreverLogWS(1, textoLog, DateTime.Now, "Chamado " + chamado.CHAMADO_ID.ToString());
                         // When the installation is finished, a new queue entry is created from the
                         // technician's serial, IP and counters. contadorGeral must then be
                         // non-null, because .Value throws and the inner catch turns that into
@@ -369,24 +369,24 @@ namespace VELDAFEN.Chamado
                     // "12:2;40:1".
                     if (solicitarPeca != null && solicitarPeca == true)
                     {
-                        string[] teste = pecas.Split(';');
+                        string[] listaPecas = pecas.Split(';');
                         // Split always returns at least one element, so this check never returns
                         // false. An empty pecas fails on the first conversion instead.
-                        if (teste.Count() == 0)
+                        if (listaPecas.Count() == 0)
                         {
                             return false;
                         }
-                        foreach (string str in teste)
+                        foreach (string str in listaPecas)
                         {
                             try
                             {
-                                string[] test2 = str.Split(':');
+                                string[] parPeca = str.Split(':');
                                 // Consumable id 260 is skipped and never turned into a request.
-                                if (Convert.ToInt32(test2.ElementAt(0)) != 260)
+                                if (Convert.ToInt32(parPeca.ElementAt(0)) != 260)
                                 {
                                     string erroSql = "";
                                     WELMERA.SOLICITACAO_CONSUMIVEL eSolicitacao = new WELMERA.SOLICITACAO_CONSUMIVEL();
-                                    eSolicitacao.CONSUMIVEL_ID = Convert.ToInt32(test2.ElementAt(0));
+                                    eSolicitacao.CONSUMIVEL_ID = Convert.ToInt32(parPeca.ElementAt(0));
                                     eSolicitacao.INVENTARIO_ID = chamado.INVENTARIO_ID;
                                     eSolicitacao.LOCAL_ID = chamado.FILA.LOCAL_ID;
                                     eSolicitacao.SOLICITACAO_CONSUMIVEL_CONTADOR_GERAL = (contadorGeral == null ? (long?)null : (long?)contadorGeral);
@@ -395,7 +395,7 @@ namespace VELDAFEN.Chamado
                                     eSolicitacao.SOLICITACAO_CONSUMIVEL_EMAIL = chamado.CHAMADO_EMAIL_ACOMPANHAMENTO;
                                     eSolicitacao.SOLICITACAO_CONSUMIVEL_OBSERVACAO = "Solicitação feita via chamado técnico nº" + chamado.CHAMADO_ID;
                                     eSolicitacao.SOLICITACAO_STATUS_ID = (int)EnumStatusSolicitacao.PENDENTE;
-                                    eSolicitacao.SOLICITACAO_CONSUMIVEL_QUANTIDADE = Convert.ToInt32(test2.ElementAt(1));
+                                    eSolicitacao.SOLICITACAO_CONSUMIVEL_QUANTIDADE = Convert.ToInt32(parPeca.ElementAt(1));
                                     eSolicitacao.CHAMADO_ID = chamado.CHAMADO_ID;
                                     eSolicitacao.USUARIO_SOLICITANTE = idUsuario;
                                     new WELMERA.Consumivel.SolicitacaoDAO().inserirSolicitacaoConsumivel(eSolicitacao, out erroSql, idUsuario);

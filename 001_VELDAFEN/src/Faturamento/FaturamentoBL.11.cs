@@ -56,7 +56,7 @@ namespace VELDAFEN.Faturamento
 
                 var faturamentoImpressaoList = new FaturamentoDAO().obterFaturamentoImpressao(idFaturamento, idLocal);
                 var lstImpressoras = new FaturamentoDAO().obterImpressoraFaturamento(idFaturamento, idLocal);
-                int x = 0;
+                int idFila = 0;
                 // Row 1 holds the headers, and j is incremented before each write, so the first
                 // printer lands on row 2.
                 int j = 1;
@@ -73,10 +73,10 @@ namespace VELDAFEN.Faturamento
                     ws.Cells[j, 5].Value = imp.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_DESCRICAO;
                     ws.Cells[j, 6].Value = imp.INVENTARIO.INVENTARIO_SERIAL;
 
-                    // Since x starts at 0, only printers with a queue get rental days, monthly
+                    // Since idFila starts at 0, only printers with a queue get rental days, monthly
                     // value and rental value, and only those add to the rental total. Printers
                     // without a queue show "Troca de maquina" and contribute nothing to it.
-                    if (x != imp.FILA_ID && imp.FILA_ID.HasValue)
+                    if (idFila != imp.FILA_ID && imp.FILA_ID.HasValue)
                     {
                         // This sits outside any try block. A queued printer with no detail lines
                         // throws here and aborts the whole export.
@@ -84,7 +84,7 @@ namespace VELDAFEN.Faturamento
                         ws.Cells[j, 8].Value = imp.FILA.TIPO_EQUIPAMENTO.TIPO_EQUIPAMENTO_LOCACAO.ElementAt(0).TIPO_EQUIPAMENTO_LOCACAO_VALOR_MENSAL;
                         somaValorLocacao = somaValorLocacao + faturmentoImpressoraDetalhe.ElementAt(0).FATURAMENTO_LOCACAO.FATURAMENTO_LOCACAO_VALOR;
                         ws.Cells[j, 9].Value = faturmentoImpressoraDetalhe.ElementAt(0).FATURAMENTO_LOCACAO.FATURAMENTO_LOCACAO_VALOR;
-                        x = imp.FILA_ID.Value;
+                        idFila = imp.FILA_ID.Value;
                     }
                     else
                     {

@@ -61,9 +61,9 @@ namespace VELDAFEN.Impressora
                 httpWebRequest.Method = "POST";
                 var data = json;
 
-                byte[] something = new System.Text.UTF8Encoding(false).GetBytes(data);
+                byte[] corpo = new System.Text.UTF8Encoding(false).GetBytes(data);
                 System.IO.Stream os = httpWebRequest.GetRequestStream();
-                os.Write(something, 0, something.Length);
+                os.Write(corpo, 0, corpo.Length);
                 os.Close();
                 var response = httpWebRequest.GetResponse();
                 System.IO.Stream stream1 = response.GetResponseStream();
@@ -101,11 +101,11 @@ namespace VELDAFEN.Impressora
                 httpWebRequest.Method = "POST";
                 var data = json;
 
-                byte[] something = new System.Text.UTF8Encoding(false).GetBytes(data);
+                byte[] corpo = new System.Text.UTF8Encoding(false).GetBytes(data);
 
                 System.IO.Stream os = httpWebRequest.GetRequestStream();
 
-                os.Write(something, 0, something.Length);
+                os.Write(corpo, 0, corpo.Length);
                 os.Close();
                 var response = httpWebRequest.GetResponse();
                 System.IO.Stream stream1 = response.GetResponseStream();

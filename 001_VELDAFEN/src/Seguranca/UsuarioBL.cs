@@ -79,8 +79,8 @@ namespace VELDAFEN.Seguranca
             catch (Exception ex)
             {
                 erro = ex.Message.ToString();
-                string[] theArray = { "Erro: " + erro };
-                try { System.IO.File.WriteAllLines(@"C:\Dradanix\testewebServer.txt", theArray); } catch { }
+                string[] linhas = { "Erro: " + erro };
+                try { System.IO.File.WriteAllLines(@"C:\Dradanix\testewebServer.txt", linhas); } catch { }
                 return null;
             }
         }

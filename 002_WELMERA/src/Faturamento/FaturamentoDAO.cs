@@ -1222,8 +1222,8 @@ namespace WELMERA.Faturamento
                 LORNEVIKEntities objEntities = new LORNEVIKEntities();
                 // Takes the type 1 reading of the printer from the period with the latest end
                 // date among those that ended before now.
-                var lClientefaturamento = (from cp in objEntities.FATURAMENTO_COTADOR_FISICO_POSICAO where cp.IMPRESSORA_ID == idImpressora && cp.TIPO_CONTADOR_ID == 1 && cp.FATURAMENTO.FATURAMENTO_DATA_FINAL < dtAtual orderby cp.FATURAMENTO.FATURAMENTO_DATA_FINAL descending select cp).FirstOrDefault();
-                return lClientefaturamento;
+                var contadorPosicao = (from cp in objEntities.FATURAMENTO_COTADOR_FISICO_POSICAO where cp.IMPRESSORA_ID == idImpressora && cp.TIPO_CONTADOR_ID == 1 && cp.FATURAMENTO.FATURAMENTO_DATA_FINAL < dtAtual orderby cp.FATURAMENTO.FATURAMENTO_DATA_FINAL descending select cp).FirstOrDefault();
+                return contadorPosicao;
             }
             catch
             {

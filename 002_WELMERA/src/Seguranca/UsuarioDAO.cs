@@ -37,8 +37,8 @@ namespace WELMERA.Seguranca
             }
             catch (Exception e)
             {
-                string[] teste = { e.Message, e.InnerException == null ? string.Empty : e.InnerException.ToString(), e.StackTrace.ToString() };
-                try { System.IO.File.WriteAllLines(@"C:\Dradanix\WriteLines.txt", teste); } catch { }
+                string[] linhas = { e.Message, e.InnerException == null ? string.Empty : e.InnerException.ToString(), e.StackTrace.ToString() };
+                try { System.IO.File.WriteAllLines(@"C:\Dradanix\WriteLines.txt", linhas); } catch { }
                 erro = e.Message.ToString();
                 return null;
             }
