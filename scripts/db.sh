@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Local PostgreSQL 15 for LORNEVIK: starts a cluster on 127.0.0.1 (port LORNEVIK_PGPORT, default 55432,
 # data under LORNEVIK_PGDIR, default /var/tmp/lornevik-pg), creates the role and database lornevik
-# (password lornevik) and loads 002_WELMERA/sql/schema.sql into an empty database. Safe to run again.
+# (password lornevik) and loads WELMERA/sql/schema.sql into an empty database. Safe to run again.
 #   scripts/db.sh         start (creating what is missing)
 #   scripts/db.sh stop    stop the server
 #   scripts/db.sh reset   drop the database and load the schema again
@@ -12,7 +12,7 @@ PGBIN=${LORNEVIK_PGBIN:-/usr/lib/postgresql/15/bin}
 PORT=${LORNEVIK_PGPORT:-55432}
 DIR=${LORNEVIK_PGDIR:-/var/tmp/lornevik-pg}
 DATA=$DIR/data
-SCHEMA=002_WELMERA/sql/schema.sql
+SCHEMA=WELMERA/sql/schema.sql
 
 # The server may not run as root: as root, run it as the postgres user.
 as_server() {

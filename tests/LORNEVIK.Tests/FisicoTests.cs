@@ -122,7 +122,7 @@ namespace LORNEVIK.Tests
             /// <summary>A copy of the meter's config with the portal stand-in's address and this meter.</summary>
             public void EscreverConfig(string arquivo, params string[] chavesValores)
             {
-                var doc = XDocument.Load(Exe("003_LORNEVIKFisico", "LORNEVIKFisico.exe.config"));
+                var doc = XDocument.Load(Exe("LORNEVIKFisico", "LORNEVIKFisico.exe.config"));
                 var valores = new[] { "Endereco", "127.0.0.1:" + Porta, "BilhetadorId", IdBilhetador.ToString() }.Concat(chavesValores).ToArray();
                 for (int i = 0; i < valores.Length; i += 2)
                     doc.Root.Element("appSettings").Elements("add").Single(e => (string)e.Attribute("key") == valores[i]).SetAttributeValue("value", valores[i + 1]);
@@ -176,7 +176,7 @@ namespace LORNEVIK.Tests
         public void F1_CicloDoServicoLeAsImpressorasEnviaArquivoELog()
         {
             string svc = Path.Combine(amb.Pasta, "svc");
-            CopiarPasta(Path.GetDirectoryName(Exe("003_LORNEVIKFisico", "LORNEVIKFisico.exe")), svc);
+            CopiarPasta(Path.GetDirectoryName(Exe("LORNEVIKFisico", "LORNEVIKFisico.exe")), svc);
             amb.EscreverConfig(Path.Combine(svc, "LORNEVIKFisico.exe.config"), "Intervalo", "1", "EnviarLog", "true", "MonitorarImpressora", "false");
             Directory.CreateDirectory(Path.Combine(svc, "work"));
             string trava = Path.Combine(svc, "svc.lock");
@@ -261,7 +261,7 @@ namespace LORNEVIK.Tests
         string Instalar(string tecla)
         {
             string pasta = Path.Combine(amb.Pasta, "inst-" + tecla);
-            CopiarPasta(Path.GetDirectoryName(Exe("003_LORNEVIKFisico", "LORNEVIKFisico.exe")), pasta);
+            CopiarPasta(Path.GetDirectoryName(Exe("LORNEVIKFisico", "LORNEVIKFisico.exe")), pasta);
             File.WriteAllText(Path.Combine(pasta, "dialogo.sh"),
                 "mono /usr/lib/mono/4.5/installutil.exe LORNEVIKFisico.exe > installutil.txt 2>&1 &\n" +
                 "for i in $(seq 1 60); do xdotool search --name Instala >/dev/null 2>&1 && break; sleep 0.5; done\n" +
@@ -283,7 +283,7 @@ namespace LORNEVIK.Tests
         [Fact]
         public void F3_InstaladorCanceladoNaoAlteraAConfiguracao()
         {
-            string original = File.ReadAllText(Exe("003_LORNEVIKFisico", "LORNEVIKFisico.exe.config"));
+            string original = File.ReadAllText(Exe("LORNEVIKFisico", "LORNEVIKFisico.exe.config"));
             Assert.Equal(original, Instalar("Escape"));
         }
     }
