@@ -86,7 +86,7 @@ namespace LORNEVIK.Tests
     }
 
     /// <summary>
-    /// L3 logical billing and quotas through the BL, as the portal and the logical meter call it.
+    /// Logical billing and quotas through the BL, as the portal and the logical meter call it.
     /// </summary>
     public class BilhetagemLogicaJobTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace LORNEVIK.Tests
 {
     /// <summary>
-    /// L4 tickets through ChamadoBL and its registries, as the portal calls them: a ticket opened on a queue's printer,
+    /// Tickets through ChamadoBL and its registries, as the portal calls them: a ticket opened on a queue's printer,
     /// attended by a technician of the service group, paused, closed and confirmed.
     /// </summary>
     public class ChamadoJobTests

@@ -146,7 +146,7 @@ namespace LORNEVIK.Tests
     }
 
     /// <summary>
-    /// L1: the physical counters (ContadorBL) as the portal calls it: the XML file LORNEVIKFisico uploads
+    /// The physical counters (ContadorBL) as the portal calls it: the XML file LORNEVIKFisico uploads
     /// (written as BilhetarBL.enviarBilhetagem writes it), manual readings with their validation, offline
     /// printers, USB files and the toner alerts sent through AlertaBL/MailBL to the mail stand-in.
     /// </summary>

@@ -20,7 +20,7 @@ namespace LORNEVIK.Tests
     /// LORNEVIKFisico (the physical meter) as it runs: a meter in the database with two printers at
     /// SNMP agents (127.0.0.71 and .72) and one address where nothing answers (.73), the portal
     /// stand-in (stubs/PortalService) serving them through the library. The tests of this class run
-    /// alone (F2 changes the working folder).
+    /// alone (AjustaParametrosDoPortalEVarreClasseD changes the working folder).
     /// </summary>
     [Collection("Fisico")]
     public class FisicoTests : IClassFixture<FisicoTests.Ambiente>
@@ -173,7 +173,7 @@ namespace LORNEVIK.Tests
         public FisicoTests(Ambiente amb) { this.amb = amb; }
 
         [Fact]
-        public void F1_CicloDoServicoLeAsImpressorasEnviaArquivoELog()
+        public void CicloDoServicoLeAsImpressorasEnviaArquivoELog()
         {
             string svc = Path.Combine(amb.Pasta, "svc");
             CopiarPasta(Path.GetDirectoryName(Exe("LORNEVIKFisico", "LORNEVIKFisico.exe")), svc);
@@ -222,7 +222,7 @@ namespace LORNEVIK.Tests
         }
 
         [Fact]
-        public void F2_AjustaParametrosDoPortalEVarreClasseD()
+        public void AjustaParametrosDoPortalEVarreClasseD()
         {
             // As timer 2 does it, in a domain whose config file is the meter's (AjustarParametros
             // writes into it); the scan's local file lands under the working folder.
@@ -272,7 +272,7 @@ namespace LORNEVIK.Tests
         }
 
         [Fact]
-        public void F3_InstaladorOkGravaIntervaloBilhetadorEEndereco()
+        public void InstaladorOkGravaIntervaloBilhetadorEEndereco()
         {
             var gravado = XDocument.Parse(Instalar("Return")).Root.Element("appSettings").Elements("add").ToDictionary(e => (string)e.Attribute("key"), e => (string)e.Attribute("value"));
             Assert.Equal("9", gravado["Intervalo"]);
@@ -281,7 +281,7 @@ namespace LORNEVIK.Tests
         }
 
         [Fact]
-        public void F3_InstaladorCanceladoNaoAlteraAConfiguracao()
+        public void InstaladorCanceladoNaoAlteraAConfiguracao()
         {
             string original = File.ReadAllText(Exe("LORNEVIKFisico", "LORNEVIKFisico.exe.config"));
             Assert.Equal(original, Instalar("Escape"));

@@ -8,7 +8,7 @@ using Xunit;
 namespace LORNEVIK.Tests
 {
     /// <summary>
-    /// L2: the printer and meter registry as the portal calls it: ImpressoraBL (with the printer list the
+    /// The printer and meter registry as the portal calls it: ImpressoraBL (with the printer list the
     /// portal stand-in serves to LORNEVIKFisico), both BilhetadorBL and TonerBL.
     /// </summary>
     public class ImpressoraJobTests

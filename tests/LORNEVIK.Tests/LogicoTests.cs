@@ -120,7 +120,7 @@ namespace LORNEVIK.Tests
                 .ToArray();
         }
 
-        // G3: every printer of the spooler is added to the monitor at start.
+        // Every printer of the spooler is added to the monitor at start.
         [Fact]
         public void Inicio_MonitoraTodasAsImpressoras()
         {
@@ -135,7 +135,7 @@ namespace LORNEVIK.Tests
             }
         }
 
-        // G1 with BDLocal: the job dropped in the spool becomes a row with its user, document, pages (times copies) and colour.
+        // With BDLocal: the job dropped in the spool becomes a row with its user, document, pages (times copies) and colour.
         [Fact]
         public void Job_RegistradoNoBanco()
         {
@@ -155,7 +155,7 @@ namespace LORNEVIK.Tests
             }
         }
 
-        // G1 without BDLocal: the job goes to an XML file under "arquivos", which importarArquivo then stores
+        // Without BDLocal: the job goes to an XML file under "arquivos", which importarArquivo then stores
         // with the document's pages, as the database path does.
         [Fact]
         public void Job_GravadoEmArquivoEImportado()
@@ -178,7 +178,7 @@ namespace LORNEVIK.Tests
             }
         }
 
-        // G1 with quotas: the user over quota (pages times copies) is refused and not registered, the one within quota is.
+        // With quotas: the user over quota (pages times copies) is refused and not registered, the one within quota is.
         // The printer (SNMP agent) answers with the queue's serial.
         [Fact]
         public void Job_CotaDoUsuarioDecide()
@@ -212,7 +212,7 @@ namespace LORNEVIK.Tests
             }
         }
 
-        // G2: the housekeeping pass (virtual-queue mode, first tick after one minute). The WMI part fails and
+        // The housekeeping pass (virtual-queue mode, first tick after one minute). The WMI part fails and
         // is logged; the "<jobId>.del" markers are still swept (cancel tried, marker removed), other files stay.
         [Fact]
         public void Temporizador_VarreMarcadoresDeCancelamento()

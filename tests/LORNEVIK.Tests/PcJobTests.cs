@@ -10,7 +10,7 @@ using Xunit;
 namespace LORNEVIK.Tests
 {
     /// <summary>
-    /// L9: PCBL.importarArquivoPC over a folder of PC inventory files: each machine becomes a queue of the
+    /// PCBL.importarArquivoPC over a folder of PC inventory files: each machine becomes a queue of the
     /// meter's project (found by its mainboard serial in the inventory and its model among the contract's
     /// equipment types), with its hardware and software; imported files go to CaminhoProcessado.
     /// </summary>

@@ -11,7 +11,7 @@ using Xunit;
 namespace LORNEVIK.Tests
 {
     /// <summary>
-    /// L8 security through the BL as the portal calls it: users and their passwords (mailed through the mail
+    /// Security through the BL as the portal calls it: users and their passwords (mailed through the mail
     /// stand-in on 127.0.0.1:25), profiles and their pages, and the log with its maintenance.
     /// </summary>
     public class SegurancaJobTests
