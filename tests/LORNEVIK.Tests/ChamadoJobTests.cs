@@ -166,6 +166,8 @@ namespace LORNEVIK.Tests
             var segunda = new DateTime(2025, 6, 2);
             // 8-18 with the lunch hour off: 8h on Monday, 9h on Tuesday and 3h on Wednesday.
             Assert.Equal(TimeSpan.FromHours(20), sla.calculaSLA(segunda.AddHours(9), segunda.AddDays(2).AddHours(11), c.Sla, cidade.CIDADE_ID));
+            // A ticket opened just now and still open (after the shift end: nothing yet) never counts below zero.
+            Assert.True(sla.calculaSLA(DateTime.Now, null, c.Sla, cidade.CIDADE_ID) >= TimeSpan.Zero);
 
             Assert.True(feriados.inserirFeriado("Padroeira " + c.Tag, new DateTime(2000, 6, 3), null, null, cidade.CIDADE_ID));
             Assert.True(feriados.EFeriado(segunda.AddDays(1), cidade.CIDADE_ID));

@@ -142,7 +142,9 @@ namespace VELDAFEN.Chamado
                         if (DateTime.Now.Hour > objSLA.SLA_HORARIO_FIM_TURNO.Value.Hours)
                         {
                             DateTime dtFimExpediente = DateTime.Now.Date.AddHours(objSLA.SLA_HORARIO_FIM_TURNO.Value.Hours);
-                            tsTempoSLA = dtFimExpediente - dtAberturaChamado;
+                            // A ticket opened after the shift end counts nothing today.
+                            if (dtAberturaChamado.Hour < objSLA.SLA_HORARIO_FIM_TURNO.Value.Hours)
+                                tsTempoSLA = dtFimExpediente - dtAberturaChamado;
                             if (dtAberturaChamado.Hour < 13)
                             {
                                 if (objSLA.SLA_PARADA_ALMOCO == true)
@@ -394,7 +396,9 @@ namespace VELDAFEN.Chamado
                             if (DateTime.Now.Hour > objSLA.SLA_HORARIO_FIM_TURNO.Value.Hours)
                             {
                                 DateTime dtFimExpediente = DateTime.Now.Date.AddHours(objSLA.SLA_HORARIO_FIM_TURNO.Value.Hours);
-                                tsTempoSLA = dtFimExpediente - dtAberturaChamado;
+                                // A ticket opened after the shift end counts nothing today.
+                                if (dtAberturaChamado.Hour < objSLA.SLA_HORARIO_FIM_TURNO.Value.Hours)
+                                    tsTempoSLA = dtFimExpediente - dtAberturaChamado;
                                 if (dtAberturaChamado.Hour < 13)
                                 {
                                     if (objSLA.SLA_PARADA_ALMOCO == true)
