@@ -38,7 +38,9 @@ namespace LORNEVIK.Tests
                 Assert.True(id > 0);
                 // The new login's first password comes by mail.
                 var boasVindas = Mensagens(pasta, email).Single(m => m.Contains("Subject: Novo login!"));
-                string inicial = Regex.Match(boasVindas, @"inicial \S+ (\d{8})<").Groups[1].Value;
+                string inicial = Regex.Match(boasVindas, @"inicial \S+ ([\w-]{8})<").Groups[1].Value;
+                // Eight characters of 64, not eight digits from 0 to 7.
+                Assert.DoesNotMatch("^[0-7]{8}$", inicial);
                 string erro = null;
                 Assert.Equal(id, bl.ObterUsuario("u" + tag, inicial, ref erro).USUARIO_ID);
                 Assert.True(bl.AtualizarUsuario("u" + tag, "Usuaria " + tag, "M" + tag, email, perfil, id));
@@ -50,7 +52,7 @@ namespace LORNEVIK.Tests
                 Assert.True(bl.EsqueciSenha("U" + tag, out resultado), resultado);
                 Assert.Equal(email, resultado);
                 var mail = Mensagens(pasta, email).Single(m => m.Contains("Subject: Nova senha!"));
-                string senha = Regex.Match(mail, @"Sua nova senha \S+ (\d{8})<").Groups[1].Value; // "é:" goes quoted-printable
+                string senha = Regex.Match(mail, @"Sua nova senha \S+ ([\w-]{8})<").Groups[1].Value; // "é:" goes quoted-printable
                 Assert.Equal(id, bl.ObterUsuario("u" + tag, senha, ref erro).USUARIO_ID);
                 Assert.True(bl.ValidaSenha("u" + tag, senha, id));
 

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -320,6 +320,9 @@ namespace VELDAFEN.Seguranca
             return valor != null && valor.Length == 64 && valor.All(Uri.IsHexDigit);
         }
 
+        // 64 characters, so each random byte picks one with no bias.
+        private const string CaracteresSenha = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789-_";
+
         private string GerarSenha()
         {
             StringBuilder builder = new StringBuilder(8);
@@ -328,7 +331,7 @@ namespace VELDAFEN.Seguranca
                 byte[] dados = new byte[8];
                 random.GetBytes(dados);
                 for (int i = 0; i < 8; i++)
-                    builder.Append(dados[i] % 8);
+                    builder.Append(CaracteresSenha[dados[i] % CaracteresSenha.Length]);
             }
             return builder.ToString();
         }
