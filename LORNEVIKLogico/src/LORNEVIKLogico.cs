@@ -446,8 +446,6 @@ namespace LORNEVIKLogico
                         retornoImpressao = false;
 
                     }
-                    else
-                        retornoImpressao = true;
                 }
                 else
                 {
@@ -457,8 +455,6 @@ namespace LORNEVIKLogico
                         retornoImpressao = false;
 
                     }
-                    else
-                        retornoImpressao = true;
                 }
             }
 
@@ -486,8 +482,6 @@ namespace LORNEVIKLogico
                                 mensagem = "Cota de aplicativo ultrapassada";
                                 retornoImpressao = false;
                             }
-                            else
-                                retornoImpressao = true;
                         }
                         else
                         {
@@ -497,8 +491,6 @@ namespace LORNEVIKLogico
                                 retornoImpressao = false;
 
                             }
-                            else
-                                retornoImpressao = true;
                         }
                     }
                 }
@@ -535,8 +527,6 @@ namespace LORNEVIKLogico
                                 mensagem = "Cota de centro de custo ultrapassada";
                                 retornoImpressao = false;
                             }
-                            else
-                                retornoImpressao = true;
                         }
                         else
                         {
@@ -545,8 +535,6 @@ namespace LORNEVIKLogico
                                 mensagem = "Cota de centro de custo ultrapassada";
                                 retornoImpressao = false;
                             }
-                            else
-                                retornoImpressao = true;
                         }
                     }
 
@@ -578,8 +566,6 @@ namespace LORNEVIKLogico
                         mensagem = "Cota do usuário ultrapassada";
                         retornoImpressao = false;
                     }
-                    else
-                        retornoImpressao = true;
                 }
                 else
                 {
@@ -590,8 +576,6 @@ namespace LORNEVIKLogico
                         mensagem = "Cota do usuário ultrapassada";
                         retornoImpressao = false;
                     }
-                    else
-                        retornoImpressao = true;
                 }
             }
 
@@ -1332,9 +1316,10 @@ namespace LORNEVIKLogico
                 }
                 finally
                 {
+                    // A job deleted before it prints never reaches the printed state.
                     while (!pje.PrintJob.Printed)
                     {
-                        if (!retornoRegra)
+                        if (!retornoRegra || pje.PrintJob.Deleted)
                         {
                             break;
                         }
@@ -1514,7 +1499,7 @@ namespace LORNEVIKLogico
                                     {
 
 
-                                        Int16 idImpressao = Convert.ToInt16(xe.Element("IDOriginal").Value);
+                                        int idImpressao = Convert.ToInt32(xe.Element("IDOriginal").Value);
 
 
                                         retorno = xe.Element("user").Value;
@@ -1819,6 +1804,7 @@ namespace LORNEVIKLogico
             {
                 int hPrinter = CSOpenPrinter(nomeimpressora);
                 CSDisablePrinter(hPrinter);
+                CSClosePrinter(hPrinter);
             }
             catch { }
 
@@ -1830,6 +1816,7 @@ namespace LORNEVIKLogico
             {
                 int hPrinter = CSOpenPrinter(nomeImpressora);
                 CSEnablePrinter(hPrinter);
+                CSClosePrinter(hPrinter);
 
             }
             catch { }
@@ -1841,6 +1828,7 @@ namespace LORNEVIKLogico
             {
                 int hPrinter = CSOpenPrinter(nomeImpressora);
                 CSPausePrinter(hPrinter);
+                CSClosePrinter(hPrinter);
             }
             catch { }
         }
@@ -1852,6 +1840,7 @@ namespace LORNEVIKLogico
                 //Open the printer.
                 int hPrinter = CSOpenPrinter(nomeImpressora);
                 CSResumePrinter(hPrinter);
+                CSClosePrinter(hPrinter);
             }
             catch {
             }

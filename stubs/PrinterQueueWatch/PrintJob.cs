@@ -20,13 +20,13 @@ namespace PrinterQueueWatch
             Submitted = File.GetLastWriteTime(arquivo);
         }
 
-        /// <summary>The file is read again whenever it has been written since the last read.</summary>
+        /// <summary>The file is read again whenever it has been written since the last read; a deleted job keeps its values.</summary>
         private Dictionary<string, string> Valores
         {
             get
             {
                 DateTime escrito = File.GetLastWriteTimeUtc(arquivo);
-                if (valores == null || escrito != lido)
+                if (valores == null || (escrito != lido && !Deleted))
                 {
                     valores = Arquivo.Ler(arquivo);
                     lido = escrito;
@@ -66,8 +66,11 @@ namespace PrinterQueueWatch
         /// <summary>The job is still spooling while its file was written less than a second ago.</summary>
         public bool Spooling { get { return DateTime.UtcNow - File.GetLastWriteTimeUtc(arquivo) < TimeSpan.FromSeconds(1); } }
 
-        /// <summary>There is no device behind the stand-in: a job is printed as soon as it has spooled.</summary>
-        public bool Printed { get { return !Spooling; } }
+        /// <summary>The job's file has been removed from its printer's folder.</summary>
+        public bool Deleted { get { return !File.Exists(arquivo); } }
+
+        /// <summary>There is no device behind the stand-in: a job is printed as soon as it has spooled, unless it was deleted.</summary>
+        public bool Printed { get { return !Deleted && !Spooling; } }
 
         public int PagesPrinted { get { return Printed ? TotalPages : 0; } }
 

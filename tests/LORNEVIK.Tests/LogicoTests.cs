@@ -106,13 +106,6 @@ namespace LORNEVIK.Tests
             }
         }
 
-        static BILHETADOR Bilhetador(PROJETO projeto)
-        {
-            var bilhetador = JobDados.Bilhetador(projeto);
-            // BilhetagemLogicaBL reads meter 28 as meter 2.
-            return bilhetador.BILHETADOR_ID == 28 ? JobDados.Bilhetador(projeto) : bilhetador;
-        }
-
         static string[] Registros(int idProjeto)
         {
             return new LORNEVIKEntities().BILHETAGEM_LOGICA.Where(b => b.PROJETO_ID == idProjeto)
@@ -142,7 +135,7 @@ namespace LORNEVIK.Tests
             var tag = JobDados.Tag();
             var projeto = JobDados.Projeto(tag);
             JobDados.Fila(projeto, tag, "127.0.0.71", true);
-            var bilhetador = Bilhetador(projeto);
+            var bilhetador = JobDados.Bilhetador(projeto);
             using (var servico = new Servico(tag))
             {
                 servico.Impressora("HP", "127.0.0.71");
@@ -152,6 +145,14 @@ namespace LORNEVIK.Tests
                 Servico.Esperar(() => Registros(projeto.PROJETO_ID).Length > 0, 40);
 
                 Assert.Equal(new[] { "ana" + tag + ":relatorio.pdf:3:6:3" }, Registros(projeto.PROJETO_ID));
+
+                // A job deleted while it spools never prints: the meter stops waiting for it and goes on.
+                string arquivo = Path.Combine(servico.Spool, "HP", "2.job");
+                servico.Job("HP", "2", "bia" + tag, "rascunho.pdf", 2, 1, false);
+                Servico.Esperar(() => { File.SetLastWriteTime(arquivo, DateTime.Now); return servico.Log().Split(new[] { "Sem cota!" }, StringSplitOptions.None).Length > 2; }, 40);
+                File.Delete(arquivo);
+                Servico.Esperar(() => Registros(projeto.PROJETO_ID).Length > 1, 40);
+                Assert.Contains("bia" + tag + ":rascunho.pdf:2:2:1", Registros(projeto.PROJETO_ID));
             }
         }
 
@@ -163,7 +164,7 @@ namespace LORNEVIK.Tests
             var tag = JobDados.Tag();
             var projeto = JobDados.Projeto(tag);
             JobDados.Fila(projeto, tag, "127.0.0.74", false);
-            var bilhetador = Bilhetador(projeto);
+            var bilhetador = JobDados.Bilhetador(projeto);
             using (var servico = new Servico(tag))
             {
                 servico.Impressora("HP", "127.0.0.74");
@@ -185,10 +186,13 @@ namespace LORNEVIK.Tests
         {
             var tag = JobDados.Tag();
             var projeto = JobDados.Projeto(tag);
-            JobDados.Fila(projeto, tag, "127.0.0.75", false);
-            var bilhetador = Bilhetador(projeto);
+            var fila = JobDados.Fila(projeto, tag, "127.0.0.75", false);
+            var bilhetador = JobDados.Bilhetador(projeto);
             Assert.True(new CotaBL().inserirCotaUsuario(projeto.PROJETO_ID, "ana" + tag, 5, null));
             Assert.True(new CotaBL().inserirCotaUsuario(projeto.PROJETO_ID, "bia" + tag, 100, null));
+            // At most 10 pages a job on the queue.
+            Assert.True(new CotaBL().inserirCotaConfiguracao(projeto.PROJETO_ID, 10, false, false));
+            Assert.True(new CotaBL().inserirCotaFila(new CotaBL().obterListCotaConfiguracao(projeto.PROJETO_ID).Single().COTA_CONFIGURACAO_ID, 10, 10, null, fila.FILA_ID));
             using (var servico = new Servico(tag))
             {
                 servico.Impressora("HP", "127.0.0.75");
@@ -204,26 +208,44 @@ namespace LORNEVIK.Tests
                     Servico.Esperar(() => servico.Log().Contains("Cota do usuário ultrapassada"), 40);
                     servico.Job("HP", "2", "bia" + tag, "memorando.doc", 5, 1, false);
                     Servico.Esperar(() => Registros(projeto.PROJETO_ID).Length > 0, 40);
+                    // Within the user's quota but over the queue's: refused as well.
+                    servico.Job("HP", "3", "bia" + tag, "manual.doc", 12, 1, false);
+                    Servico.Esperar(() => servico.Log().Contains("Cota da fila ultrapassada"), 40);
 
                     Assert.Contains("Ultrapassou a cota!Cota do usuário ultrapassada", servico.Log());
+                    Assert.Contains("Ultrapassou a cota!Cota da fila ultrapassada", servico.Log());
                     Assert.Equal(new[] { "bia" + tag + ":memorando.doc:5:5:1" }, Registros(projeto.PROJETO_ID));
                 }
                 finally { agente.Stop(); }
             }
         }
 
-        // The housekeeping pass (virtual-queue mode, first tick after one minute). The WMI part fails and
-        // is logged; the "<jobId>.del" markers are still swept (cancel tried, marker removed), other files stay.
+        // Virtual-queue mode. A job the redirect robot sends gets back the user of its entry in the redirect
+        // folder. The housekeeping pass (first tick after one minute): the WMI part fails and is logged;
+        // the "<jobId>.del" markers are still swept (cancel tried, marker removed), other files stay.
         [Fact]
-        public void Temporizador_VarreMarcadoresDeCancelamento()
+        public void FilaVirtual_JobDoRoboETemporizadorVarreMarcadores()
         {
-            using (var servico = new Servico(JobDados.Tag()))
+            var tag = JobDados.Tag();
+            var projeto = JobDados.Projeto(tag);
+            JobDados.Fila(projeto, tag, "127.0.0.76", false);
+            var bilhetador = JobDados.Bilhetador(projeto);
+            using (var servico = new Servico(tag))
             {
-                string apagar = Path.Combine(servico.Pasta, "apagar");
+                string apagar = Path.Combine(servico.Pasta, "apagar"), redir = Path.Combine(servico.Trabalho, "Redir");
                 Directory.CreateDirectory(apagar);
+                Directory.CreateDirectory(redir);
                 File.WriteAllText(Path.Combine(apagar, "123.del"), "");
                 File.WriteAllText(Path.Combine(apagar, "nota.txt"), "");
-                servico.Iniciar("FilaVirtual=true", "Intervalo=1", "CaminhoApagar=" + apagar);
+                File.WriteAllText(Path.Combine(redir, "127.0.0.76_1.xml"), new XElement("Jobs", new XElement("JobRedirecionado", new XElement("dt", DateTime.Now.ToString()),
+                    new XElement("Document", "oficio.pdf"), new XElement("IDOriginal", 40000), new XElement("user", "carla" + tag))).ToString());
+                servico.Impressora("HP", "127.0.0.76");
+                servico.Iniciar("FilaVirtual=true", "Intervalo=1", "CaminhoApagar=" + apagar, "idBilhetador=" + bilhetador.BILHETADOR_ID, "BDLocal=true");
+                Servico.Esperar(() => servico.Log().Contains("Iniciando monitoramento"), 20);
+                servico.Job("HP", "1", "URedirect", "oficio.pdf", 1, 1, false);
+                Servico.Esperar(() => Registros(projeto.PROJETO_ID).Length > 0, 40);
+                Assert.Equal(new[] { "carla" + tag + ":oficio.pdf:1:1:1" }, Registros(projeto.PROJETO_ID));
+
                 Servico.Esperar(() => !File.Exists(Path.Combine(apagar, "123.del")), 90);
 
                 Assert.Equal(new[] { "nota.txt" }, Directory.GetFiles(apagar).Select(Path.GetFileName));
