@@ -238,6 +238,25 @@ namespace LORNEVIK.Tests
 
             Assert.Equal(new int?[] { 8000 }, p.Contadores(0).Select(c => c.CONTADOR_FISICO_QUANTIDADE));
             Assert.Equal(new[] { "4000:True", "5000:False" }, p.Contadores(1).Select(c => c.CONTADOR_FISICO_QUANTIDADE + ":" + c.CONTADOR_FISICO_MANUAL));
+
+            // A caller whose config has no Cliente setting still gets the general counter stored.
+            var config = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
+            config.Descendants("add").Single(a => (string)a.Attribute("key") == "Cliente").Remove();
+            string arquivoConfig = Path.Combine(Path.GetTempPath(), "sem-cliente-" + p.Tag + ".config");
+            config.Save(arquivoConfig);
+            var semCliente = AppDomain.CreateDomain("SemCliente", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = arquivoConfig });
+            semCliente.SetData("arquivo", Arquivo("SRV" + p.Tag, Impressora(p.Serial(0), "127.0.0.10", new[] { Contador(1, 9000, DateTime.Now) })).ToString());
+            semCliente.DoCallBack(ImportarArquivoDoDominio);
+            Assert.Equal(true, semCliente.GetData("importado"));
+            AppDomain.Unload(semCliente);
+            File.Delete(arquivoConfig);
+            Assert.Equal(new int?[] { 8000, 9000 }, p.Contadores(0).Select(c => c.CONTADOR_FISICO_QUANTIDADE));
+        }
+
+        static void ImportarArquivoDoDominio()
+        {
+            var dominio = AppDomain.CurrentDomain;
+            dominio.SetData("importado", new ContadorBL().importaDadosArquivo(XDocument.Parse((string)dominio.GetData("arquivo"))));
         }
 
         [Fact]
@@ -313,6 +332,15 @@ namespace LORNEVIK.Tests
             Assert.All(lidos, c => Assert.Equal(dia.Date.AddDays(1).AddMinutes(-1), c.CONTADOR_FISICO_DATA));
             Assert.All(lidos, c => Assert.True(c.CONTADOR_FISICO_MANUAL && c.USUARIO_ID == usuario.USUARIO_ID));
             Assert.Equal("Sim", Assert.Single(new ContadorBL().obterContadoresImpressora(p.Impressoras[0].IMPRESSORA_ID))._Manual);
+
+            // A model with no A3 flag takes a set; a set whose general reading is refused is refused
+            // whole, though its colour reading goes in.
+            db.EQUIPAMENTO.Single(e => e.EQUIPAMENTO_ID == p.Equipamento.EQUIPAMENTO_ID).EQUIPAMENTO_A3 = null;
+            db.SaveChanges();
+            int fila = p.Impressoras[0].FILA_ID.Value;
+            Assert.True(new ContadorBL().inserirContador(fila, dia.AddDays(1), "6500", "", "1600", "", true, usuario.USUARIO_ID, out idErro, out resultado), resultado);
+            Assert.False(new ContadorBL().inserirContador(fila, dia.AddDays(1), "6400", "", "1700", "", true, usuario.USUARIO_ID, out idErro, out resultado));
+            Assert.Equal("Contador inferior a um já cadastrado!", resultado);
         }
 
         [Fact]

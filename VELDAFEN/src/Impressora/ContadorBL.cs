@@ -84,8 +84,8 @@ namespace VELDAFEN.Impressora
         /// Manual entry of a whole set of readings for the printer behind a queue. General is
         /// required; duplex is optional and silently skipped when it does not parse; color and A3
         /// are only recorded when the equipment supports them and a value was typed. Each insert
-        /// overwrites idErro and result, so after several inserts only the message of the last one
-        /// survives, and the final return depends on that last message alone.
+        /// overwrites idErro and adds its message to result, so a rejected reading makes the
+        /// whole entry return false.
         /// </summary>
         public bool inserirContador(int idFila, DateTime dtBilhetagem, string ContadorGeral, string ContadorDuplex, string ContadorColor, string ContadorA3, bool validado, int idUsuario, out int idErro, out string result)
         {
@@ -93,6 +93,7 @@ namespace VELDAFEN.Impressora
             try
             {
                 result = String.Empty;
+                string resultado;
 
                 //Buscar fila
                 var objFila = new VELDAFEN.Fila.FilaBL().obterFila(idFila);
@@ -119,7 +120,8 @@ namespace VELDAFEN.Impressora
                     objContadorDuplex.CONTADOR_FISICO_QUANTIDADE = Duplex;
                     objContadorDuplex.IMPRESSORA_ID = objFila.IMPRESSORA_ID;
                     objContadorDuplex.TIPO_CONTADOR_ID = 2; // Duplex
-                    inserirContador(objContadorDuplex, validado, out idErro, out result, idUsuario);
+                    inserirContador(objContadorDuplex, validado, out idErro, out resultado, idUsuario);
+                    result += resultado;
                 }
                 catch {/* Não faz nada duplex é opicional. */ }
 
@@ -130,8 +132,9 @@ namespace VELDAFEN.Impressora
                 objContadorGeral.IMPRESSORA_ID = objFila.IMPRESSORA_ID;
                 objContadorGeral.TIPO_CONTADOR_ID = 1; //Contador Geral
                 // The return value is ignored; whether this reading was stored is only visible
-                // through result afterwards.
-                inserirContador(objContadorGeral, validado, out idErro, out result, idUsuario);
+                // through the message it adds to result.
+                inserirContador(objContadorGeral, validado, out idErro, out resultado, idUsuario);
+                result += resultado;
 
                 //Contador color
                 int Color;
@@ -156,15 +159,14 @@ namespace VELDAFEN.Impressora
                     objContadorColor.CONTADOR_FISICO_QUANTIDADE = Color;
                     objContadorColor.IMPRESSORA_ID = objFila.IMPRESSORA_ID;
                     objContadorColor.TIPO_CONTADOR_ID = 3; //Contador Colorido
-                    inserirContador(objContadorColor, validado, out idErro, out result, idUsuario);
+                    inserirContador(objContadorColor, validado, out idErro, out resultado, idUsuario);
+                    result += resultado;
                 }
 
                 //Contador A3
                 int A3;
-                // EQUIPAMENTO_A3 is nullable and read with .Value, so equipment with no A3 flag
-                // set throws here and ends the whole entry in the outer catch, after the general
-                // and color readings have already been inserted.
-                if (objFila.TIPO_EQUIPAMENTO.EQUIPAMENTO.EQUIPAMENTO_A3.Value && !String.IsNullOrEmpty(ContadorA3))
+                // Equipment with no A3 flag set takes no A3 reading.
+                if (objFila.TIPO_EQUIPAMENTO.EQUIPAMENTO.EQUIPAMENTO_A3 == true && !String.IsNullOrEmpty(ContadorA3))
                 {
                     try
                     {
@@ -181,7 +183,8 @@ namespace VELDAFEN.Impressora
                     objContadorA3.CONTADOR_FISICO_QUANTIDADE = A3;
                     objContadorA3.IMPRESSORA_ID = objFila.IMPRESSORA_ID;
                     objContadorA3.TIPO_CONTADOR_ID = 4; //Contador Geral A3
-                    inserirContador(objContadorA3, validado, out idErro, out result, idUsuario);
+                    inserirContador(objContadorA3, validado, out idErro, out resultado, idUsuario);
+                    result += resultado;
                 }
 
                 //gravar log
@@ -198,8 +201,7 @@ namespace VELDAFEN.Impressora
                     }
                     catch { }
                 }
-                // Success is judged only by result being empty, which reflects the last insert
-                // attempted, not every one.
+                // Success is judged by result being empty: every insert adds its rejection message.
                 if (String.IsNullOrEmpty(result))
                     return true;
                 return false;
@@ -332,9 +334,8 @@ namespace VELDAFEN.Impressora
             {
                 int idBilhetador = 0;
                 string cliente = "";
-                // When the setting is absent the value is null, and the later cliente.ToString()
-                // inside the general counter branch throws and sends that reading to the
-                // per-counter catch.
+                // When the setting is absent the value is null, which the log line below shows
+                // as empty.
                 try { cliente = ConfigurationManager.AppSettings["Cliente"]; }
                 catch { }
 
@@ -406,7 +407,7 @@ namespace VELDAFEN.Impressora
                                     objContador.IMPRESSORA_ID = impressora.IMPRESSORA_ID;
                                     objContador.TIPO_CONTADOR_ID = TipoContadorID;
                                     objContador.CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now;
-                                    EventLog.WriteEntry("LORNEVIKConsolidador", "Valida diferente cliente " + cliente.ToString() + " e contador" + Posicao.ToString());
+                                    EventLog.WriteEntry("LORNEVIKConsolidador", "Valida diferente cliente " + cliente + " e contador" + Posicao.ToString());
 
                                     // Readings already exceeded by a stored automatic reading are
                                     // dropped. After a successful insert, any manual readings
