@@ -161,6 +161,12 @@ namespace LORNEVIK.Tests
             Assert.Equal(15m, new AcessorioBL().obterAcessorioContrato(c.idContrato).Single().TIPO_EQUIPAMENTO_ACESSORIO_VALOR_MENSAL);
             Assert.True(new AcessorioBL().inserirFilaAcessorio(c.Filas[0].FILA_ID, idAcessorio, c.idTipoEquipamento, DateTime.Today, null));
             Assert.Equal(idAcessorio, new AcessorioBL().obterListaFilaAcessorio(c.Filas[0].FILA_ID).Single().ACESSORIO_ID);
+            // Priced again, the accessory is listed once for the type; with its links switched off, not at all.
+            Assert.True(new AcessorioBL().SalvarAcessorioContrato(idAcessorio, c.idTipoEquipamento, 18m));
+            Assert.Equal(idAcessorio, Assert.Single(new AcessorioBL().obterAcessorioEquipamento(c.idTipoEquipamento)).ACESSORIO_ID);
+            foreach (var link in new AcessorioBL().obterAcessorioContrato(c.idContrato))
+                Assert.True(new AcessorioBL().desativarTipoAcessorio(link.TIPO_EQUIPAMENTO_ACESSORIO_ID));
+            Assert.Empty(new AcessorioBL().obterAcessorioEquipamento(c.idTipoEquipamento));
 
             // A PC reported by the project's meter: its model has a type in a second contract (made
             // after another type, so type and contract ids differ), its mainboard is an inventory
@@ -185,7 +191,7 @@ namespace LORNEVIK.Tests
         {
             var c = Cadeia.Criar(1); // two units contracted, one installed
             string result, novo = "N" + c.Tag.ToUpper(), outro = "O" + c.Tag.ToUpper();
-            Func<string, bool> instalar = serial => new FilaBL().inserirFila(c.idTipoEquipamento, c.idContrato, c.idLocal, "Fila " + serial, null, DateTime.Today, serial, "127.0.0.40", 10, null, null, null, null, c.idUsuario, out result);
+            Func<string, bool> instalar = serial => new FilaBL().inserirFila(c.idTipoEquipamento, c.idContrato, c.idLocal, "Fila " + serial, null, DateTime.Today, serial, "127.0.0.40", 10, null, 4, null, null, c.idUsuario, out result);
 
             Assert.False(new InventarioBL().inserirInventario(c.idEquipamento, " " + c.Seriais[0].ToLower(), "NF", out result));
             Assert.Equal("Impressora já cadastrada!", result);
@@ -199,13 +205,25 @@ namespace LORNEVIK.Tests
 
             Assert.True(new InventarioBL().inserirInventario(c.idEquipamento, novo, "NF", out result), result);
             Assert.True(new InventarioBL().inserirInventario(c.idEquipamento, outro, "NF", out result), result);
+            // An A3 model gets its A3 reading at installation.
+            var db = new LORNEVIKEntities();
+            db.EQUIPAMENTO.Single(e => e.EQUIPAMENTO_ID == c.idEquipamento).EQUIPAMENTO_A3 = true;
+            db.SaveChanges();
             Assert.True(instalar(novo), result);
+            Assert.Equal("", result);
+            int idNovo = new FilaBL().obterFila(novo).IMPRESSORA_ID;
+            Assert.Equal(new[] { "1:10", "4:4" }, db.CONTADOR_FISICO.Where(l => l.IMPRESSORA_ID == idNovo).OrderBy(l => l.TIPO_CONTADOR_ID).ToList().Select(l => l.TIPO_CONTADOR_ID + ":" + l.CONTADOR_FISICO_QUANTIDADE));
             Assert.False(instalar(outro));
             Assert.Equal("Excedeu o numero de equipamentos contratados!", result);
             Assert.Equal(2, new FilaBL().obterFilas(c.idContrato, null, null, null, null, null, c.idLocal, null, null).Count);
             // Both contracted units are in queues: no installation report is taken for a third.
             Assert.False(new RatBL().inserirRAT(null, c.idLocal, c.idEquipamento, outro, "127.0.0.42", null, null, "Tecnico", "M1", "Fila", null, null, 0, DateTime.Today, out result));
             Assert.Equal("Excedeu o numero de equipamentos contratados!", result);
+
+            // After a swap each printer counts up to its own reading: 1000 to 1500 on the one taken out,
+            // 200 to 260 on the one put in.
+            Assert.True(new FilaBL().RealizaTrocaImpressora(new FilaBL().obterFila(c.Filas[0].FILA_ID), DateTime.Today, "1500", null, outro, "200", null, null, out result, c.idUsuario), result);
+            Assert.Equal(560, new FilaBL().obteQtdeImpressa(c.Filas[0].FILA_ID, 260));
         }
 
         [Fact]

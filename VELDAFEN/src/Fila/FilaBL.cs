@@ -125,13 +125,12 @@ namespace VELDAFEN.Fila
                         contFinal.CONTADOR_FISICO_QUANTIDADE = contadorGeral;
                         var _cbl = new VELDAFEN.Impressora.ContadorBL();
                         string ipRetorno = "";
-                        // inseriuContador is passed as true on every call and errors from the
-                        // counter service are written to erroContador and ipRetorno, which are
-                        // never inspected here.
+                        // inseriuContador is passed as true on every call; the message each insert
+                        // writes to ipRetorno is added to result.
                         _cbl.inserirContador(contFinal, inseriuContador, out erroContador, out ipRetorno, idUsuario);
-                        // TIPO_EQUIPAMENTO_COLOR is read with .Value, so a null flag throws here
-                        // and the swallowing catch below skips this and every later reading.
-                        if (contadorColor != null && te.TIPO_EQUIPAMENTO_COLOR.Value)
+                        result += ipRetorno;
+                        // A type with no colour flag set takes no colour reading.
+                        if (contadorColor != null && te.TIPO_EQUIPAMENTO_COLOR == true)
                         {
                             var contFinalColor = new WELMERA.CONTADOR_FISICO();
                             contFinalColor.TIPO_CONTADOR_ID = 3;
@@ -141,10 +140,11 @@ namespace VELDAFEN.Fila
                             contFinalColor.CONTADOR_FISICO_DATA = imp.IMPRESSORA_DATA_INSTALACAO;
                             contFinalColor.CONTADOR_FISICO_QUANTIDADE = contadorColor;
                             _cbl.inserirContador(contFinalColor, inseriuContador, out erroContador, out ipRetorno, idUsuario);
+                            result += ipRetorno;
                         }
-                        // imp.INVENTARIO is only populated if the insert loaded the navigation; if
-                        // it is null the A3 readings are silently skipped by the empty catch.
-                        if (contadorA3 != null && imp.INVENTARIO.EQUIPAMENTO.EQUIPAMENTO_A3 == true)
+                        // The insert does not load imp.INVENTARIO, so the model is read from the
+                        // inventory entry found above.
+                        if (contadorA3 != null && inventario.EQUIPAMENTO.EQUIPAMENTO_A3 == true)
                         {
                             var contFinalA3 = new WELMERA.CONTADOR_FISICO();
                             contFinalA3.TIPO_CONTADOR_ID = 4;
@@ -154,8 +154,9 @@ namespace VELDAFEN.Fila
                             contFinalA3.CONTADOR_FISICO_DATA = imp.IMPRESSORA_DATA_INSTALACAO;
                             contFinalA3.CONTADOR_FISICO_QUANTIDADE = contadorA3;
                             _cbl.inserirContador(contFinalA3, inseriuContador, out erroContador, out ipRetorno, idUsuario);
+                            result += ipRetorno;
                         }
-                        if (contadorA3Color != null && te.TIPO_EQUIPAMENTO_COLOR.Value)
+                        if (contadorA3Color != null && te.TIPO_EQUIPAMENTO_COLOR == true)
                         {
                             var contFinalA3Color = new WELMERA.CONTADOR_FISICO();
                             contFinalA3Color.TIPO_CONTADOR_ID = 5;
@@ -165,12 +166,13 @@ namespace VELDAFEN.Fila
                             contFinalA3Color.CONTADOR_FISICO_DATA = imp.IMPRESSORA_DATA_INSTALACAO;
                             contFinalA3Color.CONTADOR_FISICO_QUANTIDADE = contadorA3Color;
                             _cbl.inserirContador(contFinalA3Color, inseriuContador, out erroContador, out ipRetorno, idUsuario);
+                            result += ipRetorno;
                         }
 
                     }
                     catch
                     {
-
+                        result += "Não foi possivel inserir contador!";
                     }
                     // The back-reference from printer to queue can only be set after the insert
                     // has produced FILA_ID, so the printer update must come after the queue
@@ -681,10 +683,10 @@ namespace VELDAFEN.Fila
         }
 
         /// <summary>
-        /// Sums, for every printer the queue has had, contadorAtual minus that printer's last
-        /// closed billing position, or minus its first general reading when none is closed. The
-        /// same current reading is used for each printer, and any printer whose lookup fails adds
-        /// nothing.
+        /// Sums, for every printer the queue has had, its current reading (contadorAtual for the
+        /// queue's printer, the last general reading for one swapped out) minus that printer's
+        /// last closed billing position, or minus its first general reading when none is closed.
+        /// Any printer whose lookup fails adds nothing.
         /// </summary>
         public int obteQtdeImpressa(int idFila, int contadorAtual)
         {
@@ -695,17 +697,18 @@ namespace VELDAFEN.Fila
                 //obtendo ultimo faturamento fechado desta data
                 try
                 {
+                    int contador = imp.IMPRESSORA_ID == fila.IMPRESSORA_ID ? contadorAtual : new VELDAFEN.Impressora.ContadorBL().obterUltimoContador(imp.IMPRESSORA_ID, DateTime.MaxValue, 1).CONTADOR_FISICO_QUANTIDADE.Value;
                     var ultimoFaturamento = new VELDAFEN.Faturamento.FaturamentoBL().obterUltimoFaturamentoImpressaoFechado(imp.IMPRESSORA_ID);
                     if (ultimoFaturamento != null)
                     {
-                        int valorultimo = contadorAtual - ultimoFaturamento.FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE;
+                        int valorultimo = contador - ultimoFaturamento.FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE;
                         qtde += valorultimo;
                     }
                     else
                     {
                         var contadorPrimeiro = new VELDAFEN.Impressora.ContadorBL().obterPrimeiroContador(imp.IMPRESSORA_ID, 1);
-                        // With first reading 10000 and contadorAtual 12500 this adds 2500.
-                        int valorComPrimeiro = contadorAtual - contadorPrimeiro.CONTADOR_FISICO_QUANTIDADE.Value;
+                        // With first reading 10000 and a current reading of 12500 this adds 2500.
+                        int valorComPrimeiro = contador - contadorPrimeiro.CONTADOR_FISICO_QUANTIDADE.Value;
                         qtde += valorComPrimeiro;
                     }
                 }

@@ -82,8 +82,8 @@ namespace WELMERA.Fila
         }
 
         /// <summary>
-        /// Joins through the type links, so an accessory linked twice to the same type appears
-        /// twice. The link's own active flag is not checked here, only the accessory's.
+        /// Joins through the active type links; an accessory linked twice to the same type
+        /// appears once.
         /// </summary>
         public List<ACESSORIO> obterAcessorioEquipamento(int idTipoEquipamento)
         {
@@ -97,8 +97,8 @@ namespace WELMERA.Fila
                 lstAcessReturn = (from p in tabela.ACESSORIOs
                                   join a in tabela.TIPO_EQUIPAMENTO_ACESSORIO
                                   on p.ACESSORIO_ID equals a.ACESSORIO_ID
-                                  where p.ACESSORIO_ATIVO == true && a.TIPO_EQUIPAMENTO_ID == idTipoEquipamento
-                                  select p).ToList();
+                                  where p.ACESSORIO_ATIVO == true && a.TIPO_EQUIPAMENTO_ID == idTipoEquipamento && a.TIPO_EQUIPAMENTO_ACESSORIO_ATIVO == true
+                                  select p).Distinct().ToList();
 
                 return lstAcessReturn;
 
