@@ -135,7 +135,44 @@ namespace LORNEVIK.Tests
             Assert.Equal(100m, Assert.Single(bl.RelFaturamentoLocal(null, idFat, c.LocalA.LOCAL_ID)).valorMI);
             Assert.Equal(2, bl.RelFaturamentoLocal(null, idFat, null).Count);
             Assert.Equal("SA" + c.Tag, Assert.Single(bl.ObtemRelatorioFaturamentoDetalhado(idFat, c.Usuario.USUARIO_ID)).Serial);
+            // Printer B has no reading at its start counter: the row keeps the period's start and still gets its colour start.
+            var linhaB = bl.ObtemRelatorioFaturamentoDetalhado(idFat, null).Single(r => r.idImpressora == c.FilaB.IMPRESSORA_ID);
+            Assert.Equal(new object[] { c.Faturamento.FATURAMENTO_DATA_INICIAL, 0L }, new object[] { linhaB.dtContadorInicial, linhaB.ContadorColorInicial });
             Assert.Equal(c.FilaB.FILA_ID, new VELDAFEN.Fila.FilaBL().obterFila("SB" + c.Tag, idFat).FILA_ID);
+            // A printer swapped out of queue A in the period carries its own print amount, 400 × 0.05.
+            var linhaA = db.FATURAMENTO_IMPRESSAO.First(f => f.FATURAMENTO_ID == idFat && f.IMPRESSORA_ID == c.FilaA.IMPRESSORA_ID);
+            var trocada = new IMPRESSORA
+            {
+                IMPRESSORA_IP = "127.0.0.23", IMPRESSORA_REDE = true, IMPRESSORA_DATA_CADASTRO = DateTime.Now, IMPRESSORA_DATA_INSTALACAO = DateTime.Now.AddMonths(-3), FILA_ID = c.FilaA.FILA_ID,
+                INVENTARIO = new INVENTARIO { INVENTARIO_SERIAL = "ST" + c.Tag, INVENTARIO_DATA_CADASTRO = DateTime.Now, EQUIPAMENTO_ID = c.FilaA.IMPRESSORA.INVENTARIO.EQUIPAMENTO_ID }
+            };
+            db.CONTADOR_FISICO.Add(new CONTADOR_FISICO { IMPRESSORA = trocada, TIPO_CONTADOR_ID = 1, CONTADOR_FISICO_QUANTIDADE = 100, CONTADOR_FISICO_DATA = DateTime.Now.AddMonths(-3), CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now });
+            db.FATURAMENTO_IMPRESSAO.Add(new FATURAMENTO_IMPRESSAO
+            {
+                FATURAMENTO_ID = idFat, FATURAMENTO_LOCACAO_ID = linhaA.FATURAMENTO_LOCACAO_ID, IMPRESSORA = trocada, TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_ID = linhaA.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_ID,
+                FATURAMENTO_IMPRESSAO_CONTADOR_INICIAL = 100, FATURAMENTO_IMPRESSAO_CONTADOR_FINAL = 500, FATURAMENTO_IMPRESSAO_CONTADOR_QTDE = 400, FATURAMENTO_IMPRESSAO_VALOR_UNITARIO = 0.05m, FATURAMENTO_IMPRESSAO_DATA_CADASTRO = DateTime.Now
+            });
+            db.FATURAMENTO_COTADOR_FISICO_POSICAO.Add(new FATURAMENTO_COTADOR_FISICO_POSICAO { FATURAMENTO_ID = idFat, IMPRESSORA = trocada, TIPO_CONTADOR_ID = 1, FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE = 500, FATURAMENTO_COTADOR_FISICO_POSICAO_DATA_BILHETAGEM = DateTime.Today, FATURAMENTO_COTADOR_FISICO_POSICAO_DATA_CADASTRO = DateTime.Now });
+
+            // The next period: printer A's colour start is this period's colour position, 50; with no colour
+            // position of its own it printed no colour, and both of its counters lose the 50.
+            db.FATURAMENTO_COTADOR_FISICO_POSICAO.Add(new FATURAMENTO_COTADOR_FISICO_POSICAO { FATURAMENTO_ID = idFat, IMPRESSORA_ID = c.FilaA.IMPRESSORA_ID, TIPO_CONTADOR_ID = 3, FATURAMENTO_COTADOR_FISICO_POSICAO_QTDE = 50, FATURAMENTO_COTADOR_FISICO_POSICAO_DATA_BILHETAGEM = DateTime.Today, FATURAMENTO_COTADOR_FISICO_POSICAO_DATA_CADASTRO = DateTime.Now });
+            var proximo = new FATURAMENTO
+            {
+                PROJETO_ID = c.Projeto.PROJETO_ID, CONTRATO_ID = c.Contrato.CONTRATO_ID, FATURAMENTO_STATUS_ID = 4, FATURAMENTO_ATIVO = true, FATURAMENTO_DATA_CADASTRO = DateTime.Now,
+                FATURAMENTO_DATA_INICIAL = DateTime.Today, FATURAMENTO_DATA_FINAL = DateTime.Today.AddMonths(1), FATURAMENTO_DATA_LIBERADO_APROVACAO = DateTime.Now
+            };
+            db.FATURAMENTO_IMPRESSAO.Add(new FATURAMENTO_IMPRESSAO
+            {
+                FATURAMENTO = proximo, FATURAMENTO_LOCACAO_ID = linhaA.FATURAMENTO_LOCACAO_ID, IMPRESSORA_ID = c.FilaA.IMPRESSORA_ID, TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_ID = linhaA.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_ID,
+                FATURAMENTO_IMPRESSAO_CONTADOR_INICIAL = 3000, FATURAMENTO_IMPRESSAO_CONTADOR_FINAL = 3500, FATURAMENTO_IMPRESSAO_CONTADOR_QTDE = 500, FATURAMENTO_IMPRESSAO_VALOR_UNITARIO = 0.05m, FATURAMENTO_IMPRESSAO_DATA_CADASTRO = DateTime.Now
+            });
+            db.SaveChanges();
+
+            Assert.Equal(new[] { 20m, 100m }, bl.RelFaturamentoLocal(null, idFat, c.LocalA.LOCAL_ID).Select(r => r.valorMI).OrderBy(v => v));
+            var seguinte = Assert.Single(bl.ObtemRelatorioFaturamentoDetalhado(proximo.FATURAMENTO_ID, null));
+            Assert.Equal(new[] { 2950L, 3450L }, new[] { seguinte.ContadorInicial, seguinte.ContadorFinal });
+
             // A price switched off is no longer charged.
             db.TIPO_EQUIPAMENTO_VALOR_IMPRESSAO.Single(p => p.TIPO_EQUIPAMENTO.TIPO_EQUIPAMENTO_NOME == "Tipo " + c.Tag && p.TIPO_IMPRESSAO_ID == 1).TIPO_EQUIPAMENTO_VALOR_IMPRESSAO_ATIVO = false;
             db.SaveChanges();

@@ -215,8 +215,9 @@ namespace VELDAFEN.Faturamento
                 }
                 else
                 {
-                    // Later printers of the same queue get valorTotalMI in place of their own
-                    // amounts. No step in this method changes it from its initial value.
+                    // Later printers of the same queue carry their own amounts, without the
+                    // queue's rental, which the first printer's total already holds.
+                    valorTotalMI = (relFaturamento.valorMIMono ?? 0) + (relFaturamento.valorMIColor ?? 0) + (relFaturamento.valorMIMonoA3 ?? 0) + (relFaturamento.valorMIColorA3 ?? 0);
                     relFaturamento.valorMI = valorTotalMI;
                     relFaturamento.ValorTotalFila = valorTotalMI;
                 }

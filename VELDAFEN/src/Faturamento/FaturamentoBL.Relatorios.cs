@@ -97,10 +97,10 @@ namespace VELDAFEN.Faturamento
                     {
                         objContagemFinal = objDaoContador.obterContador(item.idImpressora, item.ContadorInicial, 1);
                         // Contract 56 always uses the billing period's start date, whatever
-                        // counter was found.
+                        // counter was found. Without a counter the date loaded by the query stays.
                         if (objFaturamento.CONTRATO_ID == 56)
                             item.dtContadorInicial = Convert.ToDateTime(objFaturamento.FATURAMENTO_DATA_INICIAL);
-                        else
+                        else if (objContagemFinal != null)
                             item.dtContadorInicial = Convert.ToDateTime(objContagemFinal.CONTADOR_FISICO_DATA);
 
                         var objContagemFinalPb = objDaoContador.obterPrimeiroContador(item.idImpressora, 3);
@@ -127,7 +127,7 @@ namespace VELDAFEN.Faturamento
                             objContagemFinal = objDaoContador.obterContador(item.idImpressora, item.ContadorInicial, 1);
                             if (objFaturamento.CONTRATO_ID == 56)
                                 item.dtContadorInicial = Convert.ToDateTime(objFaturamento.FATURAMENTO_DATA_INICIAL);
-                            else
+                            else if (objContagemFinal != null)
                                 item.dtContadorInicial = Convert.ToDateTime(objContagemFinal.CONTADOR_FISICO_DATA);
 
                         }
@@ -151,11 +151,12 @@ namespace VELDAFEN.Faturamento
                         // Color counts are taken out of the initial and final counters only when
                         // an initial color count exists, so those two fields then hold the counts
                         // left after color. For example, 10000 and 12000 with color 4000 and 4500
-                        // become 6000 and 7500.
+                        // become 6000 and 7500. With no final color count, no color was printed:
+                        // the final one is the initial.
                         if (item.ContadorColorInicial > 0)
                         {
                             item.ContadorInicial = item.ContadorInicial - item.ContadorColorInicial.Value;
-                            item.ContadorFinal = item.ContadorFinal - item.ContadorColorFinal.Value;
+                            item.ContadorFinal = item.ContadorFinal - (item.ContadorColorFinal ?? item.ContadorColorInicial).Value;
                         }
                     }
 
