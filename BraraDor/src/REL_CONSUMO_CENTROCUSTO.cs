@@ -4,8 +4,6 @@ namespace BraraDor
     {
         /// <summary>
         /// Only the first type slot is filled here; slots 2 to 5 keep their defaults.
-        /// _VALOR_LOCACAO and _VALOR_IMPRESSAO are accepted but not stored, so VALOR_LOCACAO_1 and
-        /// VALOR_IMPRESSAO_1 stay 0 until set.
         /// </summary>
         public REL_CONSUMO_CENTROCUSTO(string _CENTRO_CUSTO_CLIENTE_NOME, string _TIPO_EQUIPAMENTO_NOME, int _CENTRO_CUSTO_CLIENTE_ID, int _TIPO_EQUIPAMENTO_ID, int _QTDE_IMPRESSORA, decimal _VALOR_LOCACAO, decimal _VALOR_IMPRESSAO)
         {
@@ -14,6 +12,8 @@ namespace BraraDor
             QTDE_IMPRESSORA = _QTDE_IMPRESSORA;
             TIPO_EQUIPAMENTO_NOME_1 = _TIPO_EQUIPAMENTO_NOME;
             TIPO_EQUIPAMENTO_ID_1 = _TIPO_EQUIPAMENTO_ID;
+            VALOR_LOCACAO_1 = _VALOR_LOCACAO;
+            VALOR_IMPRESSAO_1 = _VALOR_IMPRESSAO;
         }
 
         public REL_CONSUMO_CENTROCUSTO()

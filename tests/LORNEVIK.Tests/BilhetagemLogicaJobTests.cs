@@ -81,7 +81,8 @@ namespace LORNEVIK.Tests
             var db = new LORNEVIKEntities();
             db.BILHETADORs.Add(bilhetador);
             db.SaveChanges();
-            return bilhetador;
+            // BilhetagemLogicaBL reads meter 28 as meter 2.
+            return bilhetador.BILHETADOR_ID == 28 ? Bilhetador(projeto) : bilhetador;
         }
     }
 
@@ -210,6 +211,14 @@ namespace LORNEVIK.Tests
                 var linhas = Enumerable.Range(3, 2).Select(l => planilha.Cells[l, 4].Text + ":" + planilha.Cells[l, 10].Text + ":" + planilha.Cells[l, 11].Text).OrderBy(l => l);
                 Assert.Equal(new[] { "SA" + tag + ":20:15", "SB" + tag + ":7:7" }, linhas);
             }
+            // A printer that counted pages but logged no job is listed, with no difference.
+            var filaC = JobDados.Fila(projeto, "C" + tag, "127.0.0.27", false);
+            foreach (var leitura in new[] { Tuple.Create(1, 300), Tuple.Create(20, 309) })
+                db.CONTADOR_FISICO.Add(new CONTADOR_FISICO { IMPRESSORA_ID = filaC.IMPRESSORA_ID, TIPO_CONTADOR_ID = 1, CONTADOR_FISICO_DATA = t0.AddHours(leitura.Item1), CONTADOR_FISICO_DATA_REGISTRO = DateTime.Now, CONTADOR_FISICO_QUANTIDADE = leitura.Item2 });
+            db.SaveChanges();
+            var semJobs = Assert.Single(bl.obterFisicoXLogico(id, null, null, ini, fim, 1, 0), f => f.Serial == "SC" + tag);
+            Assert.Equal(new[] { 9, 0 }, new[] { semJobs.QtdeFisico, semJobs.QtdeLogico });
+            Assert.Null(semJobs.Diferenca);
         }
 
         // The page counts of a printer's jobs follow its counter: the rise to the next job is the earlier job's pages.
@@ -305,6 +314,11 @@ namespace LORNEVIK.Tests
             Assert.Equal(new[] { 38, 25 }, new[] { app.qtdeMono, app.qtdeColor });
             var centro = EmPtBr(() => cota.ObterCotaCentroCusto(cc.CENTRO_CUSTO_CLIENTE_ID));
             Assert.Equal(new[] { 18, 1000 }, new[] { centro.qtdeMono, centro.qtdeColor });
+            // An extension that holds a shorter stored one is its own application, whose quotas apply.
+            var longo = new APLICATIVO { APLICATIVO_NOME = "App longo " + tag, APLICATIVO_EXTENSAO = "x" + tag + "z" };
+            db.APLICATIVOes.Add(longo);
+            db.SaveChanges();
+            Assert.Equal(longo.APLICATIVO_ID, new AplicativoBL().obterAplicativo("x" + tag + "z").APLICATIVO_ID);
 
             var idAna = cota.ObterListaCotaUsuario(projeto.PROJETO_ID).Single(c => c.USUARIO_BILHETAGEM_COTA_LOGIN == "ana" + tag).USUARIO_BILHETAGEM_COTA_ID;
             Assert.True(cota.atualizarCotaUsuario(idAna, 14, 5));

@@ -880,11 +880,14 @@ namespace VELDAFEN.BilhetagemLogica
                             && a.BILHETAGEM_LOGICA_DATA < ContadorFim.CONTADOR_FISICO_DATA.Value).Select(a => a.BILHETAGEM_LOGICA_PAGINAS_IMPRESSA).Sum();
                         fis.QtdeLogico = bilLogico;
                         // Example: counters 5000 to 5600 give 600 physical pages. With 500 logged,
-                        // por is 120 and the difference is -20. Zero logged pages throws, and the
-                        // printer is skipped.
-                        decimal por = (decimal)(fis.ContadorFinal - fis.ContadorInicial) / (decimal)(fis.QtdeLogico) * 100;
-                        decimal dif = 100 - por;
-                        fis.Diferenca = string.Format("{0:0.##}", dif);
+                        // por is 120 and the difference is -20. With zero logged pages there is no
+                        // percentage, and the printer is listed without a difference.
+                        if (fis.QtdeLogico != 0)
+                        {
+                            decimal por = (decimal)(fis.ContadorFinal - fis.ContadorInicial) / (decimal)(fis.QtdeLogico) * 100;
+                            decimal dif = 100 - por;
+                            fis.Diferenca = string.Format("{0:0.##}", dif);
+                        }
                         lista.Add(fis);
                     }
                     catch

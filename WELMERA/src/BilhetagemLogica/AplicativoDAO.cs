@@ -18,9 +18,8 @@ namespace WELMERA.BilhetagemLogica
             {
                 LORNEVIKEntities dbContext = new LORNEVIKEntities();
                 // Matches when the given text contains the stored extension, so ".docx" matches a
-                // row storing ".doc". With several matches, the first one found wins, with no
-                // ordering.
-                APLICATIVO objAplicativo = dbContext.APLICATIVOes.Where(a => extensao.Contains(a.APLICATIVO_EXTENSAO)).FirstOrDefault();
+                // row storing ".doc". With several matches, the longest stored extension wins.
+                APLICATIVO objAplicativo = dbContext.APLICATIVOes.Where(a => extensao.Contains(a.APLICATIVO_EXTENSAO)).OrderByDescending(a => a.APLICATIVO_EXTENSAO.Length).FirstOrDefault();
 
                 return objAplicativo;
             }
