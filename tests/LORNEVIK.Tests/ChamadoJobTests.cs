@@ -35,7 +35,9 @@ namespace LORNEVIK.Tests
             db.USUARIOs.Add(c.Solicitante);
             db.USUARIOs.Add(c.Tecnico);
             db.SaveChanges();
-            c.Tipo = new TipoChamadoBL().inserirTipoChamado("Corretiva " + c.Tag, null, c.Solicitante.USUARIO_ID);
+            // Type 6 registers a printer (ChamadoBL.AtualizarChamadoTecnico): a scenario skips it.
+            do c.Tipo = new TipoChamadoBL().inserirTipoChamado("Corretiva " + c.Tag, null, c.Solicitante.USUARIO_ID);
+            while (c.Tipo == 6);
             Assert.True(new SLABL().inserirSLA(c.Projeto.PROJETO_ID, null, c.Tipo, "SLA " + c.Tag, 8, 0, 2, 0, new TimeSpan(8, 0, 0), new TimeSpan(18, 0, 0), true, c.Solicitante.USUARIO_ID));
             c.Sla = new SLABL().obterSLA(c.Projeto.PROJETO_ID, null, c.Tipo).SLA_ID;
             var grupos = new GrupoAtendimentoBL();
