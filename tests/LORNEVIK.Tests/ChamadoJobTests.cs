@@ -269,6 +269,11 @@ namespace LORNEVIK.Tests
 
             // In attendance, a description shorter than five characters is refused.
             Assert.False(bl.AtualizarChamadoTecnico(id, 4, c.Tecnico.USUARIO_ID, " ok ", null, null, "", "", null, null, 0, out erro));
+            // Parts asked while waiting for them become requests of the ticket; a part that is not stored fails the call.
+            int toner = new VELDAFEN.Consumivel.ConsumivelBL().inserirConsumivel(new CONSUMIVEL { CONSUMIVEL_DESCRICAO = "Toner " + c.Tag, TIPO_CONSUMIVEL_ID = 1, TIPO_TONER_ID = 1, CONSUMIVEL_RENDIMENTO = 10000 }, c.Tecnico.USUARIO_ID);
+            Assert.True(bl.AtualizarChamadoTecnico(id, 3, c.Tecnico.USUARIO_ID, "Falta o toner", true, toner + ":2", "", "", null, null, 0, out erro), erro);
+            Assert.False(bl.AtualizarChamadoTecnico(id, 3, c.Tecnico.USUARIO_ID, "Falta o toner", true, int.MaxValue + ":1", "", "", null, null, 0, out erro));
+            Assert.Equal(new[] { 2 }, new LORNEVIKEntities().SOLICITACAO_CONSUMIVEL.Where(s => s.CHAMADO_ID == id).Select(s => s.SOLICITACAO_CONSUMIVEL_QUANTIDADE));
             Assert.True(bl.AtualizarChamadoTecnico(id, 4, c.Tecnico.USUARIO_ID, "Trocado o cilindro", null, null, "", "", null, null, 12, out erro), erro);
             var finalizado = bl.obterChamado(id);
             Assert.Equal(4, finalizado.CHAMADO_STATUS_ID);

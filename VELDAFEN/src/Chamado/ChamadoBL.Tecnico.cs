@@ -399,6 +399,13 @@ namespace VELDAFEN.Chamado
                                     eSolicitacao.CHAMADO_ID = chamado.CHAMADO_ID;
                                     eSolicitacao.USUARIO_SOLICITANTE = idUsuario;
                                     new WELMERA.Consumivel.SolicitacaoDAO().inserirSolicitacaoConsumivel(eSolicitacao, out erroSql, idUsuario);
+                                    // A part request that is not stored ends the call with false.
+                                    if (!string.IsNullOrEmpty(erroSql))
+                                    {
+                                        msgerro = erroSql;
+                                        blWS.EscreverLogWS(1, "Resultado: " + erroSql, DateTime.Now, "Chamado " + idChamado.ToString());
+                                        return false;
+                                    }
                                 }
                             }
                             catch (Exception ex)
